@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace DranoVan.Windows.Base
+{
+    /// <summary>
+    /// A collection of templates
+    /// </summary>
+    public class TemplateCollection : List<Template>
+    {
+    }
+}

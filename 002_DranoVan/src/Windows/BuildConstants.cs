@@ -1,0 +1,14 @@
+namespace DranoVan.Windows
+{
+    public class BuildConstants
+    {
+        public bool IsDebug
+        {
+            get
+            {
+            
+                return true;
+            }
+        }
+    }
+}
