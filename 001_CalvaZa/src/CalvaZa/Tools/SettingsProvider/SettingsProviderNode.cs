@@ -183,7 +183,7 @@ namespace CalvaZa.Tools.SettingsProvider {
             return Convert.ToDouble(value, CultureInfo.InvariantCulture);
         }
 
-        private double ConvertToFloat(string value) {
+        private float ConvertToFloat(string value) {
             if (!string.IsNullOrEmpty(value)) {
                 value = value.Replace(',', '.');
             }

@@ -43,15 +43,15 @@ namespace Dynamics.Frameworks.Relay
         }
 
         /// <summary>
-        /// Конвертирует время из формата UnixTimeMilliseconds в DateTime
+        /// Конвертирует время из формата UnixTimeNanoseconds в DateTime
         /// </summary>
-        /// <param name="time">Время из формата UnixTimeMilliseconds</param>
+        /// <param name="time">Время из формата UnixTimeNanoseconds</param>
         /// <returns>Время DateTime</returns>
         public static DateTime FromUnixTimeNanoseconds(long time)
         {
             return time < 0
               ? default(DateTime)
-              : new DateTime(1970, 1, 1).AddMilliseconds(time);
+              : new DateTime(1970, 1, 1).AddTicks(time / 100);
         }
     }
 }

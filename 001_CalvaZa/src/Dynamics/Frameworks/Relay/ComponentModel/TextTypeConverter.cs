@@ -77,7 +77,7 @@ namespace Dynamics.Frameworks.Relay.ComponentModel
         {
             return destinationType == typeof(string)
                        ? (this.ConvertToText(value) ?? DependencyProperty.UnsetValue)
-                       : (value == null ? DependencyProperty.UnsetValue : base.ConvertFrom(context, culture, value));
+                       : (value == null ? DependencyProperty.UnsetValue : base.ConvertTo(context, culture, value, destinationType));
         }
 
         #endregion

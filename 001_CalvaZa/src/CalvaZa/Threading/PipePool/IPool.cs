@@ -1,0 +1,9 @@
+namespace CalvaZa.Threading.PipePool
+{
+    /// <summary>
+    /// One end of a pipe channel between two programs.
+    /// </summary>
+    public interface IPool
+    {
+    }
+}

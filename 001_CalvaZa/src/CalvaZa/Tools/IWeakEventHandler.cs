@@ -1,0 +1,10 @@
+namespace CalvaZa.Tools
+{
+    /// <summary>
+    /// A subscription made by <see cref="WeakEventHandler"/>.
+    /// </summary>
+    public interface IWeakEventHandler
+    {
+        void Deregister();
+    }
+}
