@@ -137,13 +137,14 @@ namespace DradaFen
                         else if (line.StartsWith("{"))
                         {
                             // A '{' line is followed by a line holding the group name. is1 marks
-                            // that the previous item opened a section with no parameters yet, so
-                            // the new section nests under it.
-                            is2 = 0;
-                            if (is1 == 1)
+                            // that a section has been opened; while it is still open (no '}'
+                            // since, is2 == 0), the new section nests under it, also after its
+                            // parameters.
+                            if (is1 == 1 && is2 == 0)
                             {
                                 MenuItemGroup = MenuItemSect;
                             }
+                            is2 = 0;
                             // Throws if the file ends right after '{', because line is then null.
                             line = strRead.ReadLine();
                             // Parsing stops at the oscillograph group for old versions and at the
@@ -202,10 +203,10 @@ namespace DradaFen
                                     string[] arr1 = GetArrSt(line);
                                     string st2 = "";
                                     double min = 0, max = 0;
-                                    // Lines with more than 10 fields carry min and max in fields 5
+                                    // Lines with more than 11 fields carry min and max in fields 5
                                     // and 6 and a value in field 11. Shorter lines are added with
                                     // 0..0 limits and an empty value.
-                                    if (arr1.Count() > 10)
+                                    if (arr1.Count() > 11)
                                     {
                                         st2 = arr1[11];
                                         TextBoxValid.ConvertToDouble(arr1[5], out min);
@@ -214,7 +215,6 @@ namespace DradaFen
                                     (arrm.m_ob as ObservableCollection<DataParam>).Add(new DataParam(0, strP, "", st2, line, min, max));
                                 }
                                 is2 = 0;
-                                is1 = 0;
                             }
                         }
                     }
@@ -224,7 +224,8 @@ namespace DradaFen
                 //проверка доп. предупреждения
                 if (arrList.Count > 0)
                 {
-                    while ((line = strRead.ReadLine()) != null)
+                    // The line that ended the settings block is checked first: it may be [DS].
+                    for (; line != null; line = strRead.ReadLine())
                     {
                         if (line.StartsWith("[DS]"))
                         {

@@ -1,4 +1,3 @@
-using MelraNix;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
