@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
-using System.Windows;
 using System.ComponentModel;
-using CalvaZa;
-using System.Windows.Forms;
 
-using System.Collections.Concurrent;
 using CalvaZa.Module;
-using DradaFen;
 
 
 namespace DradaFen

@@ -31,6 +31,35 @@ namespace DradaFen
         private string _checkPointValue;
         private System.Timers.Timer _timerOut;
 
+        /// <summary>
+        /// Creates the server connector, the caches and the connect timer, and attaches the
+        /// server's events to the OnOle* handlers.
+        /// </summary>
+        public SybenorDeviceOleModel()
+        {
+            _sybenorConnector = new SybenorTestConnector();
+            _deviceInfo = new DeviceInfo();
+            _progress = new ProgressInfo();
+            _error = new ErrorInfo();
+            _timerOut = new System.Timers.Timer(30000);
+            _timerOut.Elapsed += OnTimerEvent;
+
+            _sybenorConnector.Connected += OnOleConnected;
+            _sybenorConnector.Disconnected += OnOleDisconnected;
+            _sybenorConnector.ErrorEvent += OnOleErrorEvent;
+            _sybenorConnector.FindStarted += OnOleFindStarted;
+            _sybenorConnector.FindEnded += OnOleFindEnded;
+            _sybenorConnector.Found += OnOleFound;
+            _sybenorConnector.CheckPointRead += OnOleCheckPointRead;
+            _sybenorConnector.CheckPointWritten += OnOleCheckPointWritten;
+            _sybenorConnector.SettingsRead += OnOleSettingsRead;
+            _sybenorConnector.SettingsWritten += OnOleSettingsWritten;
+            _sybenorConnector.ProgressDone += OnOleProgressDone;
+            _sybenorConnector.ActivationStarted += OnOleActivationStarted;
+            _sybenorConnector.ActivationEnded += OnOleActivationEnded;
+            _sybenorConnector.AnalogValuesRead += OnOleAnalogValuesRead;
+        }
+
         #region sybenor ole answers
 
         /// <summary>

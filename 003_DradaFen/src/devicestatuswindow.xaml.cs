@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO.Ports;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace DradaFen;
@@ -116,6 +114,13 @@ public partial class DeviceStatusWindow : Window
         _model.TimeOut += OnTimeOut;
 
         _model.Load();
+
+        // The window only hides until the host's main window closes; then it closes for good and
+        // the shared model is released.
+        var mainWindow = Application.Current?.MainWindow;
+        if (mainWindow != null && mainWindow != this)
+            mainWindow.Closed += (sender, e) => { CanBeClosed(true); Close(); };
+        Closed += (sender, e) => SybenorDeviceModelFactory.ReleaseSybenorDeviceModel();
     }
 
     private void ButtonFind_Click(object sender, RoutedEventArgs e)
@@ -266,6 +271,8 @@ public partial class DeviceStatusWindow : Window
     {
         // сбрасывается в false при ошибке или превышении времени ожидания in OnErrorEvent(), in OnTimeOut()
         _resultOfCommands = true;
+        // Only an analog read of this call fills Result again.
+        Result = "";
 
 
         // Collects the parameters this window does not handle, for the caller to process.

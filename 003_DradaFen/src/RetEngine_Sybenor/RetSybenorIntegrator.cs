@@ -208,13 +208,17 @@ namespace RetEngine_Sybenor
                     if (RetSybenorWrapper.statusWindow.IsFirstStart)
                     {
                         RetSybenorWrapper.statusWindow.AutomaticClose = true;
-                        RetSybenorWrapper.statusWindow.Closing += (sender, e) =>
+                        // Each run's handler removes itself, so that it runs for this close only.
+                        System.ComponentModel.CancelEventHandler onClosing = null;
+                        onClosing = (sender, e) =>
                         {
+                            RetSybenorWrapper.statusWindow.Closing -= onClosing;
                             outResult = RetSybenorWrapper.statusWindow.Result;
                             automaticResult = RetSybenorWrapper.statusWindow.IsResultOk();
                             Logging.LogWriteLine($"Результат подключения модели терминала ЭКРА: {automaticResult.ToString()}");
                             EventFinished.Set();
                         };
+                        RetSybenorWrapper.statusWindow.Closing += onClosing;
                         secondShow = true;
                         Logging.LogWriteLine("Подключение модели терминала ЭКРА");
                         RetSybenorWrapper.statusWindow.Topmost = true;
@@ -224,13 +228,17 @@ namespace RetEngine_Sybenor
                     else if (RetSybenorWrapper.statusWindow.IsModelReady())
                     {
                         RetSybenorWrapper.statusWindow.AutomaticClose = true;
-                        RetSybenorWrapper.statusWindow.Closing += (sender, e) =>
+                        // Each run's handler removes itself, so that it runs for this close only.
+                        System.ComponentModel.CancelEventHandler onClosing = null;
+                        onClosing = (sender, e) =>
                         {
+                            RetSybenorWrapper.statusWindow.Closing -= onClosing;
                             outResult = RetSybenorWrapper.statusWindow.Result;
                             automaticResult = RetSybenorWrapper.statusWindow.IsResultOk();
                             Logging.LogWriteLine($"Результат выполнения команд моделью терминала ЭКРА: {automaticResult.ToString()}");
                             EventFinished.Set();
                         };
+                        RetSybenorWrapper.statusWindow.Closing += onClosing;
                         secondShow = false;
                         RetSybenorWrapper.statusWindow.Topmost = true;
                         RetSybenorWrapper.statusWindow.Show();
@@ -278,13 +286,17 @@ namespace RetEngine_Sybenor
                         {
                             RetSybenorWrapper.statusWindow.AutomaticClose = true;
 
-                            RetSybenorWrapper.statusWindow.Closing += (sender, e) =>
+                            // Each run's handler removes itself, so that it runs for this close only.
+                            System.ComponentModel.CancelEventHandler onClosing = null;
+                            onClosing = (sender, e) =>
                             {
+                                RetSybenorWrapper.statusWindow.Closing -= onClosing;
                                 outResult = RetSybenorWrapper.statusWindow.Result;
                                 automaticResult = RetSybenorWrapper.statusWindow.IsResultOk();
                                 Logging.LogWriteLine($"Результат выполнения команд моделью терминала ЭКРА: {automaticResult.ToString()}");
                                 EventFinished.Set();
                             };
+                            RetSybenorWrapper.statusWindow.Closing += onClosing;
 
                             RetSybenorWrapper.statusWindow.Topmost = true;
                             RetSybenorWrapper.statusWindow.Show();
