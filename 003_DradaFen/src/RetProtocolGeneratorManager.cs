@@ -1,11 +1,8 @@
-using DocReportFormatter;
-using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.IO;
-using System.Windows;
 using System.Windows.Forms;
 using System.Xml.Linq;
 

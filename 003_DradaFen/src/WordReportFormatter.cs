@@ -3,17 +3,12 @@ using System.Text;
 using System.Collections.Generic;
 using System.Reflection;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using System.Collections;
 using System.Xml.XPath;
 using System.Xml.Linq;
 using System.Net;
-using System.Windows.Controls;
-using RetManager_DradaFen;
-using RetManager_DradaFen.Commands;
 using System.Printing;
 
 namespace DradaFen
@@ -352,7 +347,10 @@ namespace DradaFen
         private bool _WordStart()
         {
             _LogMessages(LogEntryType.Enter, "_WordStart");
-            _appWord = (Microsoft.Office.Interop.Word.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("000209FF-0000-0000-C000-000000000046")));
+            // With the Word interop assembly this creates Word's class (CLSID
+            // 000209FF-0000-0000-C000-000000000046), as the COM activation by that CLSID did; it
+            // also takes the stand-in that this build references.
+            _appWord = new Microsoft.Office.Interop.Word.Application();
             if (_appWord == null)
             {
                 _LogMessages(LogEntryType.Exit, "_WordStart", false.ToString());
@@ -390,7 +388,7 @@ namespace DradaFen
             object encoding = Microsoft.Office.Core.MsoEncoding.msoEncodingAutoDetect;
             var document = _appWord.Documents.Open(ref file,
                                                        ref ConfirmConversions,
-                                                       ref ConfirmConversions,
+                                                       ref ReadOnly,
                                                        ref ConfirmConversions,
                                                        ref missing,
                                                        ref missing,

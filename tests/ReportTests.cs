@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+using DradaFen;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// RetProtocolGeneratorManager.Export as the test manager calls it: WordReportFormatter fills
+    /// the templates' links on the Word stand-in, which writes a document as its text.
+    /// </summary>
+    public class ReportTests
+    {
+        static string Data(string name, [CallerFilePath] string source = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(source), "Data", "Dradafen", "Report", name);
+        }
+
+        [Fact]
+        public void TemplateLinksAreFilledFromProtocolXml()
+        {
+            XElement protocol = XElement.Load(Data("protocol.xml"));
+            protocol.SetAttributeValue("TemplateFilePath", Data("main.doc"));
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string report = Path.Combine(folder, "Протокол.doc");
+
+                string result = new RetProtocolGeneratorManager().Export(report, protocol.ToString(), new Dictionary<string, object>());
+
+                Assert.Equal(report, result);
+                Assert.Equal(File.ReadAllLines(Data("report.expected.txt")), File.ReadAllLines(report));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
