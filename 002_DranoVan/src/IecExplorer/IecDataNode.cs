@@ -8,11 +8,8 @@ using System.Text;
 using System.IO;
 using System.Collections.Specialized;
 using System.Windows.Forms;
-using Dynamics.Frameworks.ModelExplorer;
 using Dynamics.Frameworks.MMS;
 using CalvaZa.NotifyPropertyChanged;
-using CalvaZa.Log;
-using DranoVan.IecExplorer.Resources;
 using DranoVan.Windows.Base;
 using System;
 

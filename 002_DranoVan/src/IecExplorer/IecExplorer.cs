@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using CalvaZa.Log;
-using DranoVan.IecExplorer.Resources;
 using Dynamics.Frameworks.MMS;
 
 namespace DranoVan.IecExplorer
@@ -103,9 +102,12 @@ namespace DranoVan.IecExplorer
 			_ActiveViewModel.MultiSelect = multiSelect;
 			_ActiveViewModel.DataModel.SelectedAttributeCategory = _ActiveViewModel.Options.AttributeCategory;
 			_ActiveViewModel.DataModel.SelectedCategoryElement = _ActiveViewModel.Options.ControlBlock;
+			// A cached view model still holds the selection of its last Show.
+			_ActiveViewModel.ReturnValue = string.Empty;
 
 			// One static window is reused across calls.
 			_View.DataContext = _ActiveViewModel;
+			_View.Closing -= OnWindowClosing;
 			_View.Closing += OnWindowClosing;
 			_View.Topmost = true;
 			// In non-dialog mode this returns at once with whatever ReturnValue holds then.

@@ -1,10 +1,8 @@
-using Dynamics.Frameworks.IEC61850.IED;
 using Dynamics.Frameworks.Relay.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using DranoVan.Windows.Base;
 using System;
-using CalvaZa;
 
 namespace DranoVan.IecExplorer
 {

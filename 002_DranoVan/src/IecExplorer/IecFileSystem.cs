@@ -5,7 +5,6 @@ using DranoVan.Windows.Base;
 using System.Windows.Forms;
 using System.Collections.ObjectModel;
 using Dynamics.Frameworks.MMS;
-using Dynamics.Frameworks.IEC61850.IED;
 using System;
 
 namespace DranoVan.IecExplorer

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Win32;
-using CalvaZa.Log;
-using CalvaZa.NotifyPropertyChanged;
 using Dynamics.Frameworks.Relay.ComponentModel;
 using DranoVan.Windows.Base;
 using DranoVan.IecExplorer.Resources;

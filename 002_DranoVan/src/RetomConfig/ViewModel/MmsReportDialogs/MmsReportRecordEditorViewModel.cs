@@ -54,7 +54,7 @@ namespace DranoVan.RetomConfig.ViewModel.MmsReportDialogs
 
         private void SelectRCBCommandEval()
         {
-            var Result = IecExplorer.IecExplorer.Show(sel_mode: IecSelectionModes.ManufacturingReport, coll_mode: IecAttributeCategories.FunctionalConstraint, device_IP: EditingRecord.IP);
+            var Result = IecExplorer.IecExplorer.Show(selectionMode: IecSelectionModes.ManufacturingReport, attributeCategory: IecAttributeCategories.FunctionalConstraint, ipAddress: EditingRecord.IP);
             // An empty or null result means the browser was dismissed, and the current block is
             // kept.
             if (!string.IsNullOrEmpty(Result))
@@ -71,11 +71,11 @@ namespace DranoVan.RetomConfig.ViewModel.MmsReportDialogs
             // The variable browser is scoped to the currently chosen block, so choosing a new
             // block first narrows the variables offered.
             var Result = IecExplorer.IecExplorer.Show(
-                sel_mode: IecSelectionModes.DataAttribute,
-                coll_mode: IecAttributeCategories.ManufacturingReport,
-                device_IP: EditingRecord.IP,
-                ld: Dynamics.Frameworks.MMS.MmsHelper.GetIEDLD(EditingRecord.RCB, true),
-                ln: EditingRecord.RCB);
+                selectionMode: IecSelectionModes.DataAttribute,
+                attributeCategory: IecAttributeCategories.ManufacturingReport,
+                ipAddress: EditingRecord.IP,
+                logicalDevice: Dynamics.Frameworks.MMS.MmsHelper.GetIEDLD(EditingRecord.RCB, true),
+                controlBlock: EditingRecord.RCB);
             // As with the block, an empty result leaves the variable unchanged.
             if (!string.IsNullOrEmpty(Result))
             {
