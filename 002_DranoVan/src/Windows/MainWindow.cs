@@ -148,7 +148,7 @@ namespace DranoVan.Windows
                             string[] props = options.DeviceCommunicationString.Split(';');
                             if (props[0] == "IP")
                             {
-                                info.WorkingRetoms[0].Communication.ConnectionType = ConnectTypeEnum.NET;
+                                info.WorkingRetoms[0].Communication.ConnectionType = ConnectTypeEnum.ETHERNET;
                                 info.WorkingRetoms[0].Communication.NET_IPAddress = System.Net.IPAddress.Parse(props[1]);
                             }
                             else if (props[0] == "USB")

@@ -21,12 +21,10 @@ using RetDriver.Info.Model;
 using CalvaZa.MarkerSequences;
 using DranoVan.RetomConfig.View.RetomListDialogs;
 using DranoVan.Windows.View;
-using RetDriver.Info.Calculate.Advanced;
 using DranoVan.ChagneableHSProj.View;
 using DranoVan.ChagneableHSProj.Model;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using DranoVan.RetomConfig.Model.Chanel;
-using RetDriver.Info.Calculate;
 using DranoVan.Analogs.View;
 using System.Windows.Forms;
 using System.Windows.Xps.Packaging;
@@ -42,10 +40,8 @@ using DranoVan.Equipment.Model;
 using DranoVan.Equipment.Model.Message;
 using DranoVan.Windows.Extensions;
 using CalvaZa.MarkerSequences.Comparetors;
-using RetDriver.Info.Arch;
 using DranoVan.Windows.Wizards;
 using RetDriver.Info.Psinc;
-using RetDriver.Info.Arch.Refrence;
 using RetDriver.Server;
 
 namespace DranoVan.Windows
@@ -72,7 +68,7 @@ namespace DranoVan.Windows
 					{
 						// IEC61850 devices are skipped here. Only the test sets themselves go
 						// through search, address checks and association.
-						foreach (var retom in _retomInfo.WorkingRetoms.Where(x => x.Type != RetomDeviceTypeEnum.IEC61850))
+						foreach (var retom in _retomInfo.WorkingRetoms.Where(x => x.Type != RetDriver.Info.Base.RetomTypeEnum.IEC61850))
 						{
 							// A negative serial number means the device has not been found yet, so
 							// a search popup is shown until the finder reports success or its
@@ -126,7 +122,7 @@ namespace DranoVan.Windows
 							// still run, on whatever status is present at that point.
 							_isFindComplite.WaitOne(2000);
 
-							if (retom.Communication.ConnectionType == ConnectTypeEnum.Ethernet &&
+							if (retom.Communication.ConnectionType == RetDriver.Info.Base.ConnectTypeEnum.ETHERNET &&
 								FinderPlugins != null && FinderPlugins.Any())
 							{
 
@@ -134,7 +130,7 @@ namespace DranoVan.Windows
 								// stays open. The worker checks the status every 500 ms and closes
 								// the popup once the status changes.
 								if (retom.Communication.NET_RetomFindStatus ==
-									RetomStatusEnum.NET_RETOMFIND_STATUS_DUBLICATE_IP)
+									RetDriver.Info.Find.RetomStatusEnum.NET_RETOMFIND_STATUS_DUBLICATE_IP)
 								{
 									AutoResetEvent wait_testing_complite = new AutoResetEvent(false);
 									AutoResetEvent wait_testing_starting = new AutoResetEvent(false);
@@ -155,7 +151,7 @@ namespace DranoVan.Windows
 										wait_testing_starting.Set();
 
 										while (retom.Communication.NET_RetomFindStatus ==
-											RetomStatusEnum.NET_RETOMFIND_STATUS_DUBLICATE_IP)
+											RetDriver.Info.Find.RetomStatusEnum.NET_RETOMFIND_STATUS_DUBLICATE_IP)
 										{
 											Thread.Sleep(500);
 										}
@@ -175,10 +171,10 @@ namespace DranoVan.Windows
 								// ready" popup. The worker closes it as soon as it becomes
 								// visible.
 								if (retom.Communication.NET_RetomFindStatus ==
-									(RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
+									(RetDriver.Info.Find.RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
 									NET_RETOMFIND_STATUS_RETOM_NOT_FOUND ||
 									retom.Communication.NET_RetomFindStatus ==
-									(RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
+									(RetDriver.Info.Find.RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
 									NET_RETOMFIND_STATUS_UNKNOWN)
 								{
 									var whaitDialog = WaitingPopup.ShowMessage(Parent as Window,
@@ -205,7 +201,7 @@ namespace DranoVan.Windows
 								}
 
 								if (retom.Communication.NET_RetomFindStatus ==
-									(RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
+									(RetDriver.Info.Find.RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
 									NET_RETOMFIND_STATUS_RETOM_NOT_FOUND)
 								{
 									// Yes or OK opens the replacement wizard on the finder tab and
@@ -242,7 +238,7 @@ namespace DranoVan.Windows
 								}
 
 								else if (retom.Communication.NET_RetomFindStatus ==
-									(RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
+									(RetDriver.Info.Find.RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
 									NET_RETOMFIND_STATUS_DUBLICATE_IP)
 								{
 									// Yes or OK lets the user assign a new address. Cancel aborts
@@ -263,7 +259,7 @@ namespace DranoVan.Windows
 									}
 								}
 								else if (retom.Communication.NET_IPStatus !=
-									RetDriver.Info.Find.IPStatus.WIN_IPSTATUS_SUCCESS)
+									System.Net.NetworkInformation.IPStatus.Success)
 								{
 									var whaitDialog = WaitingPopup.ShowMessage(Parent as Window,
 										string.Format(LanguageResource.GetResource(null).MainWindow_DeviceCheckConnection,
@@ -310,7 +306,7 @@ namespace DranoVan.Windows
 							// At least one non-IEC61850 device must be present, otherwise the
 							// start fails with a "not found" error.
 							if (_retomInfo.Empty || _retomInfo.WorkingRetoms.Count == 0 ||
-							_retomInfo.WorkingRetoms.Where(p => p.Type != RetomDeviceTypeEnum.IEC61850).Count() == 0)
+							_retomInfo.WorkingRetoms.Where(p => p.Type != RetDriver.Info.Base.RetomTypeEnum.IEC61850).Count() == 0)
 
 							{
 								c.IsExcepts = true;
@@ -319,7 +315,7 @@ namespace DranoVan.Windows
 
 								return;
 							}
-							foreach (var item in _retomInfo.WorkingRetoms.Where(p => p.Type != RetomDeviceTypeEnum.IEC61850))
+							foreach (var item in _retomInfo.WorkingRetoms.Where(p => p.Type != RetDriver.Info.Base.RetomTypeEnum.IEC61850))
 							{
 								// Every test set must report one of the two known slot states.
 								// Because both values belong to the same property, the XOR is true

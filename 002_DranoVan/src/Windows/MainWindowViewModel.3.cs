@@ -6,7 +6,6 @@ using CalvaZa.Log;
 using CalvaZa.NotifyPropertyChanged;
 using CalvaZa.Programms;
 using CalvaZa.Threading.PipePool;
-using RetDriver.Attributes;
 using RetDriver.Driver;
 using RetDriver.Info;
 using RetDriver.Info.Base;
@@ -42,7 +41,6 @@ using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
 using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
 
-using RetDriver.Info.Mms_pq;
 using static RetDriver.Info.Retom;
 using static DranoVan.Windows.Controls.WaitingPopup;
 

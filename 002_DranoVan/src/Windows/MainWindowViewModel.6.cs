@@ -14,28 +14,21 @@ using DranoVan.Windows.Core.Messages;
 using DranoVan.Windows.Data;
 using DranoVan.Windows.Model;
 using RetDriver.Driver;
-using RetDriver.Driver.Devices.RetomHardware;
 using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Commands;
 using RetDriver.Info.Find;
-using RetDriver.IO;
-using RetDriver.Info.Math;
 using Dynamics.Frameworks.MMS.Reports;
 using RetDriver.Info.Mms;
-using RetDriver.IO.UsbUart;
 using System.CodeDom;
 using System.Windows.Threading;
-using RetDriver.IO.Communication;
 using System.Windows.Forms;
-using RetDriver.Info.InfoHelpers;
 using RetDriver.Server;
 using DranoVan.AsynInvoker.Base;
 using DranoVan.Threading.Communication.Client;
 using DranoVan.Threading.Communication.Server;
 using DranoVan.Windows.Resources;
 using Window = System.Windows.Window;
-using RetDriver.Info.Parameters;
 
 namespace DranoVan.Windows
 {

@@ -23,7 +23,6 @@ namespace DranoVan.Windows
 
     using RetDriver.Info;
     using RetDriver.Info.Base;
-    using RetDriver.Info.Base.State;
     using RetDriver.Info.Commands;
 
     using DranoVan.Diagnostics;

@@ -1,4 +1,3 @@
-using RetDriver.Exchange;
 using RetDriver.Info;
 using DranoVan.ObjExchangeManagment;
 using DranoVan.Windows.Base;

@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using RetDriver.Info.Base;
 using RetDriver.Info.ViewModel;
-using RetDriver.IO;
 using DranoVan.Resources;
 using DranoVan.RetomConfig.Resources;
 using DranoVan.RetomConfig.Tools;
@@ -13,7 +12,6 @@ using RetIEC61850Classes.Ret_IEC61850.IO;
 using System.Windows;
 
 using RetDriver;
-using RetDriver.Info.Association;
 using KitDrivers.Base.Mms.IdentityClasses;
 using RetDriver.Info.Mms;
 using KitDrivers.Base.Mms;

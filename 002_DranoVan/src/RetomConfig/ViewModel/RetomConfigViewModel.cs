@@ -117,7 +117,7 @@ namespace DranoVan.RetomConfig.ViewModel
                     // 61850-only.
                     if (e.InfoChangeType == InfoChangeEventEnum.EventRetomInfoRetomsCollectionChanged ||
                         e.InfoChangeType == InfoChangeEventEnum.EventRetomInfoRetomsCollectionItemChanged)
-                        IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomDriverTypeEnum._61850);
+                        IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomTypeEnum._61850);
                 }
             };
         }
@@ -814,10 +814,10 @@ namespace DranoVan.RetomConfig.ViewModel
                         if (Parent != null && Parent.IsLoaded)
                             IsInfoChanged = true;
 
-                        IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomDriverTypeEnum._61850);
+                        IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomTypeEnum._61850);
                     };
 
-                    IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomDriverTypeEnum._61850);
+                    IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomTypeEnum._61850);
                     RaisePropertyChanged(() => CopyOfInfoModel);
                 }
             }

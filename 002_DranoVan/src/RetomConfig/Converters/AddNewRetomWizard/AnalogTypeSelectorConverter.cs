@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Win32;
 using System;
 using RetDriver.Info.Base;
-using RetDriver.ViewModel;
 using DranoVan.Windows.Base;
 using RetDriver.Info;
 using System.Globalization;

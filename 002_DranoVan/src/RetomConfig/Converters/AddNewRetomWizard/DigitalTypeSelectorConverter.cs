@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using System;
 using RetDriver.Info.Base;
-using RetDriver.ViewModel;
 using DranoVan.Windows.Base;
 using RetDriver.Info;
 using DranoVan.RetomConfig.ViewModel;

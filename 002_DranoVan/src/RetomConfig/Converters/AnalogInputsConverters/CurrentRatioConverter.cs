@@ -1,6 +1,5 @@
 using System;
 using RetDriver.Info.Base;
-using RetDriver.ViewModel;
 using DranoVan.Windows.Base;
 using RetDriver.Info;
 

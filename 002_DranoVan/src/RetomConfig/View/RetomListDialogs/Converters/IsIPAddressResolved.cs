@@ -17,7 +17,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Converters
                 {
                 return true;
                 }
-            return (ic.ConnectionType != ConnectTypeEnum.ETHERNET || ic.NET_RetomFindStatus!=IPAddressRetoms.IP_ADDRESS_RETOM_NOT_FIND);
+            return (ic.ConnectionType != ConnectTypeEnum.ETHERNET || ic.NET_RetomFindStatus!=RetDriver.Info.Find.RetomStatusEnum.NET_RETOMFIND_STATUS_RETOM_NOT_FOUND);
             }
         }
     }

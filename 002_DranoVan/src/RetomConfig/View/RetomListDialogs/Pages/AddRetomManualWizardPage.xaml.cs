@@ -1,4 +1,3 @@
-using RetDriver.Devices;
 using RetDriver.Info;
 using DranoVan.Auxiliar;
 using DranoVan.RetomConfig.Base;

@@ -150,7 +150,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             {
                 // Network devices need user confirmation first; answering No reports IsOK = null,
                 // meaning cancelled, and skips the binding.
-                if (Device.Type == RetomTypeEnum.Retom61850)
+                if (Device.Type == RetDriver.Info.Base.RetomTypeEnum.Retom61850)
                 {
                     var res = MessageBoxResult.No;
                     Invoke(new Action(() =>
@@ -180,7 +180,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                 {
                     _association_wait_thread = new Thread(new ParameterizedThreadStart(WaitAssociation));
                     _association_wait_thread.Start(
-                        Device.Type == RetomTypeEnum.Retom61850 ?
+                        Device.Type == RetDriver.Info.Base.RetomTypeEnum.Retom61850 ?
                         _retom61850AssociationWaitTimeMs :
                         10000);
                 }
@@ -189,7 +189,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 
                 // For network devices, the binding counts as done only once a search reply reports
                 // this serial number and model as associated.
-                if (Device.Type == RetomTypeEnum.Retom61850 &&
+                if (Device.Type == RetDriver.Info.Base.RetomTypeEnum.Retom61850 &&
                     FinderPlugin.Instance != null &&
                     FinderPlugin.Instance.FinderPlugins.Any())
                 {

@@ -411,7 +411,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                 if (Device != null && e != null &&
                     e.RetomSN.Equals(Device.RetomSN) &&
                     e.RetomType.Equals(Device.Type) &&
-                    e.Connection == ConnectTypeEnum.Ethernet)
+                    e.Connection == ConnectTypeEnum.ETHERNET)
                 {
                     if (e.PingReplay != null && e.PingReplay.ClientIPAddress != null)
                     {
@@ -448,7 +448,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 
                 // Only Ethernet connections are tested; the finally block still clears the running
                 // flag and detaches the plugins.
-                if (Device.Communication.ConnectionType != ConnectTypeEnum.Ethernet)
+                if (Device.Communication.ConnectionType != ConnectTypeEnum.ETHERNET)
                     return;
 
                 AddressStruct targetaddress = new AddressStruct();

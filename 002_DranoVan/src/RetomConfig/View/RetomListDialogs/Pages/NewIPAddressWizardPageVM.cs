@@ -13,7 +13,6 @@ using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
 using DranoVan.Windows.Core;
 using System.Windows;
-using RetDriver.Implementation.Find;
 using CalvaZa.Tools.Xml;
 using CalvaZa.Tools.Xml.Processing;
 using MessageBox = DranoVan.Windows.Core.MessageBox;
@@ -237,7 +236,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 				{
 					if( Device == null )
 						return;
-					if( e2.RetomType == Device.Type && e2.RetomSN == Device.RetomSN && e2.Connection == ConnectTypeEnum.EthernetTcpClient )
+					if( e2.RetomType == Device.Type && e2.RetomSN == Device.RetomSN && e2.Connection == ConnectTypeEnum.ETHERNET )
 					{
 						retomFindEvent.Set();
 						if( isRetomFindIPAddressEventFire )

@@ -12,7 +12,6 @@ using DranoVan.RetomConfig.Resources;
 using CalvaZa.Tools.Linq;
 using System.Net.NetworkInformation;
 using RetDriver.Info.ViewModel;
-using RetDriver.Log;
 using DranoVan.RetomConfig.View.RetomListDialogs.Pages;
 using DranoVan.RetomConfig.ViewModel;
 using RetDriver.Info.Base;
