@@ -136,7 +136,7 @@ namespace DranoVan.Tools
                             username = ntuser.User.Value;
                         }
                         if (string.IsNullOrEmpty(username))
-                            writer.WriteValue(CryptoSupport.Salt(new System.Net.NetworkCredential("", (SecureString)obj).Password, "<ENCRYPTION_KEY>"));
+                            writer.WriteValue(CryptoSupport.Salt(new System.Net.NetworkCredential("", (SecureString)obj).Password, "1.z8Iz9{-0"));
                         else
                             writer.WriteValue(CryptoSupport.Salt(new System.Net.NetworkCredential("", (SecureString)obj).Password, CryptoSupport.Salt(username, "1.z8Iz9{-0")));
                     }

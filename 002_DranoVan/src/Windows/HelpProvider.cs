@@ -50,7 +50,7 @@ namespace DranoVan.Windows
 
         public static bool GetIsHelpProvider(DependencyObject obj) => (bool)obj.GetValue(IsHelpProviderProperty);
 
-        public static void SetIsHelpProvider(DependencyObject obj, string value) => obj.SetValue(IsHelpProviderProperty, (object)value);
+        public static void SetIsHelpProvider(DependencyObject obj, bool value) => obj.SetValue(IsHelpProviderProperty, (object)value);
 
         public static void ShowHelpTopic(string path, string helpTopic)
         {

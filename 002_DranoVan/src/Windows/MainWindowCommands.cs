@@ -1,9 +1,5 @@
-using CalvaZa.Constants;
-using CalvaZa.Signalisation;
 using RetDriver.Info.Base;
 using RetDriver.Info.Enums;
-using DranoVan.ContainerManage.DeviceProperties.Core;
-using DranoVan.RetomConfig.Core;
 using DranoVan.RetomConfig.View;
 using DranoVan.RetomConfig.ViewModel;
 using System.Windows.Input;

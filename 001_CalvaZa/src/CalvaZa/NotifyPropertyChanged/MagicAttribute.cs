@@ -3,9 +3,9 @@ using System;
 namespace CalvaZa.NotifyPropertyChanged
 {
     /// <summary>
-    /// Marks a class whose properties report their changes.
+    /// Marks a class whose properties report their changes, or one such property.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, Inherited = true)]
     public class MagicAttribute : Attribute
     {
     }

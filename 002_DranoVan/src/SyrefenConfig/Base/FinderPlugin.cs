@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 
-namespace DranoVan.SyrefenConfig.Base
+namespace DranoVan.RetomConfig.Base
 {
     /// <summary>
     /// Finder plugin를 불러오기 위한 클래스. 싱글톤.
@@ -32,7 +32,7 @@ namespace DranoVan.SyrefenConfig.Base
         /// <summary>
         /// 로딩된 플러그인 목록
         /// </summary>
-        public ISyrefenFinderClient[] FinderPlugins { get; private set; }
+        public IRetomFinderClient[] FinderPlugins { get; private set; }
 
         /// <summary>
         /// Finder plugin을 로드함.
@@ -46,14 +46,14 @@ namespace DranoVan.SyrefenConfig.Base
                 try
                 {
                     // Searches the exports of RetFinderService.exe beside this assembly and takes
-                    // the first type whose contract is ISyrefenFinderClient.
+                    // the first type whose contract is IRetomFinderClient.
                     var pluginType = Dynamics.Frameworks.Relay.ComponentModel.Composition.CompositionHelper.GetExportedTypes(
                         Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "RetFinderService.exe")
-                        .Where(x => x.Value.ContractType == typeof(ISyrefenFinderClient))
+                        .Where(x => x.Value.ContractType == typeof(IRetomFinderClient))
                         .Select(type => type.Key).FirstOrDefault();
                     // If no exported type matches, pluginType is null and Activator.CreateInstance
                     // throws; the catch logs it and FinderPlugins stays null.
-                    FinderPlugins = new ISyrefenFinderClient[] { (ISyrefenFinderClient)Activator.CreateInstance(pluginType) };
+                    FinderPlugins = new IRetomFinderClient[] { (IRetomFinderClient)Activator.CreateInstance(pluginType) };
                 }
                 catch (Exception ex)
                 {
@@ -63,7 +63,7 @@ namespace DranoVan.SyrefenConfig.Base
                 }
 
                 if (FinderPlugins == null)
-                    Logging.LogWriteLine<FinderPlugin>(Resources.SyrefenConfigLocalization.Message.FailedLoadSearchPlugin.GetValue(null),
+                    Logging.LogWriteLine<FinderPlugin>(Resources.RetomConfigLocalization.Message.FailedLoadSearchPlugin.GetValue(null),
                         Logging.LogLevelEnum.Warning);
                 else
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Data;
+using DranoVan.Windows.Base;
 
 namespace DranoVan.Windows.Converters
 {

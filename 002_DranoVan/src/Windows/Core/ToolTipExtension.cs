@@ -1,6 +1,4 @@
 using System.Windows;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using CalvaZa.NotifyPropertyChanged;
 using CalvaZa.Tools.SettingsProvider;
 

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using CalvaZa.NotifyPropertyChanged;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using RetDriver.Profiling;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Automation.Peers;

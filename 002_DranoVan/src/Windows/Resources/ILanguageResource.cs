@@ -71,6 +71,11 @@ namespace DranoVan.Windows.Resources
         string MainWindow_MmsFault_Title { get; }
         string MainWindow_SyncFault_Title { get; }
         string MainWindow_UnknownFault { get; }
+        /// <summary>
+        /// Start refusals: no test set besides IEC 61850 devices, or a TM-9 slot fault.
+        /// </summary>
+        string IECComm_NotRetomFound { get; }
+        string TM_9_ConnectionError { get; }
         #endregion
     }
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Xceed.Wpf.Toolkit;
 
 namespace DranoVan.Windows.ViewConfig
 {
@@ -13,7 +12,7 @@ namespace DranoVan.Windows.ViewConfig
             DefaultStyleKeyProperty.OverrideMetadata(typeof(ViewConfig), new FrameworkPropertyMetadata(typeof(ViewConfig)));
         }
     }
-    public partial class ViewConfigDialog : CaldeVik
+    public partial class ViewConfigDialog : RetWindow
     {
         public ViewConfigDialog() : base()
         {

@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using CalvaZa.NotifyPropertyChanged;
-using CalvaZa.OtherTools;
 using CalvaZa.Tools;
-using QuaneDor.Windows.Base;
 using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
 using DranoVan.Windows.Core;

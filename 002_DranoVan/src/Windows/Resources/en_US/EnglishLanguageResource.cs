@@ -74,5 +74,8 @@ namespace DranoVan.Windows.Resources.en_US
         /// {0} carries the unrecognised fault value.
         /// </summary>
         public string MainWindow_UnknownFault { get { return "Unknown fault: {0}"; } }
+
+        public string IECComm_NotRetomFound { get { return "No RETOM test set found besides the IEC 61850 devices."; } }
+        public string TM_9_ConnectionError { get { return "TM-9 connection error: each RETOM must sit in its own TM-9 slot."; } }
     }
 }

@@ -77,5 +77,8 @@ namespace DranoVan.Windows.Resources.ru_RU
         /// text exists.
         /// </summary>
         public string MainWindow_UnknownFault { get { return "Неизвестная авария: {0}"; } }
+
+        public string IECComm_NotRetomFound { get { return "Кроме устройств МЭК 61850 не найдено ни одного РЕТОМа."; } }
+        public string TM_9_ConnectionError { get { return "Ошибка подключения ТМ-9: каждый РЕТОМ должен стоять в своём слоте ТМ-9."; } }
     }
 }
