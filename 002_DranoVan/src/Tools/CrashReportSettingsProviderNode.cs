@@ -27,7 +27,12 @@ namespace DranoVan.Tools
         {
             get
             {
-                if (_instance == null) _instance = new CrashReportSettingsProviderNode();
+                if (_instance == null)
+                {
+                    _instance = new CrashReportSettingsProviderNode();
+                    // Registered so that the settings file fills it and keeps its changes.
+                    SettingsProvider.Instance.AddSettingsNode(_instance);
+                }
                 return _instance;
             }
         }
