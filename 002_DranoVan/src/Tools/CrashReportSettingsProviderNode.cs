@@ -27,7 +27,12 @@ namespace DranoVan.Tools
         {
             get
             {
-                if (_instance == null) _instance = new CrashReportSettingsProviderNode();
+                if (_instance == null)
+                {
+                    _instance = new CrashReportSettingsProviderNode();
+                    // Registered so that the settings file fills it and keeps its changes.
+                    SettingsProvider.Instance.AddSettingsNode(_instance);
+                }
                 return _instance;
             }
         }
@@ -136,7 +141,7 @@ namespace DranoVan.Tools
                             username = ntuser.User.Value;
                         }
                         if (string.IsNullOrEmpty(username))
-                            writer.WriteValue(CryptoSupport.Salt(new System.Net.NetworkCredential("", (SecureString)obj).Password, "<ENCRYPTION_KEY>"));
+                            writer.WriteValue(CryptoSupport.Salt(new System.Net.NetworkCredential("", (SecureString)obj).Password, "1.z8Iz9{-0"));
                         else
                             writer.WriteValue(CryptoSupport.Salt(new System.Net.NetworkCredential("", (SecureString)obj).Password, CryptoSupport.Salt(username, "1.z8Iz9{-0")));
                     }

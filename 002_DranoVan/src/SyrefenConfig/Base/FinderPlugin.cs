@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 
-namespace DranoVan.SyrefenConfig.Base
+namespace DranoVan.RetomConfig.Base
 {
     /// <summary>
     /// Finder plugin를 불러오기 위한 클래스. 싱글톤.
@@ -63,7 +63,7 @@ namespace DranoVan.SyrefenConfig.Base
                 }
 
                 if (FinderPlugins == null)
-                    Logging.LogWriteLine<FinderPlugin>(Resources.SyrefenConfigLocalization.Message.FailedLoadSearchPlugin.GetValue(null),
+                    Logging.LogWriteLine<FinderPlugin>(Resources.RetomConfigLocalization.Message.FailedLoadSearchPlugin.GetValue(null),
                         Logging.LogLevelEnum.Warning);
                 else
                 {
