@@ -1,13 +1,10 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Windows;
 using CalvaZa.Log;
-using DranoVan.Windows;
 using System.ComponentModel.Composition;
 using System.Collections.Generic;
-using DranoVan.Windows.Core;
 using DradaFen;
 using MessageBox = DranoVan.Windows.Core.MessageBox;
 
