@@ -12,7 +12,7 @@ namespace CalvaZa.XML
     /// </summary>
     public class XmlSerializableCore<T> where T : IXmlSerializable
     {
-        const string NamespaceAttribute = "Namespace";
+        internal const string NamespaceAttribute = "Namespace";
         const string ClrPrefix = "clr-namespace:";
         const string AssemblyPrefix = ";assembly=";
 
