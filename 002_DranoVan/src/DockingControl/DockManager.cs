@@ -12,7 +12,6 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.Xml;
 using System.Xml.Serialization;
-using CalvaZa;
 using CalvaZa.Log;
 using CalvaZa.Tools;
 using CalvaZa.Tools.SettingsProvider;
@@ -152,8 +151,8 @@ namespace DranoVan.DockingControl
 		#region Methods and Functionality
 
 		/// <summary>
-		/// Only drop and drag-move get handlers; nothing subscribes to DockingWindowDrag here, so
-		/// OnDockingWindowDrag has no effect unless a handler is added.
+		/// Dragging a docked pane's title floats it (drag), moving a floating window over the grid
+		/// shows where it would dock (drag-move), and releasing it docks it (drop).
 		/// </summary>
 		public DockManager() : base()
 		{
@@ -161,6 +160,7 @@ namespace DranoVan.DockingControl
 			_settings_provider = new DockManagerSettingsProviderNode(this);
 			_instance.Add(this);
 			DockType = DockTypeEnum.Column;
+			DockingWindowDrag += FenvevikDockingGrid_DockingWindowDrag;
 			DockingWindowDrop += FenvevikDockingGrid_DockingWindowDrop;
 			DockingWindowDragMove += FenvevikDockingGrid_DockingWindowDragMove;
 
@@ -567,7 +567,7 @@ namespace DranoVan.DockingControl
 				if (child.Content == null) continue;
 				if (child is IXmlSerializable)
 				{
-					FenvevikXmlWriter.Save(child, writer);
+					XmlObjectWriter.Save(child, writer);
 					continue;
 				}
 				XamlDesignerSerializationManager manager = new XamlDesignerSerializationManager(writer);
@@ -660,7 +660,7 @@ namespace DranoVan.DockingControl
 							XmlReader wndSubTree = subTree.ReadSubtree();
 							wndSubTree.MoveToContent();
 							// Read the child windows
-							Window newItem = FenvevikXmlReader.Load(reader.ReadSubtree()) as Window;
+							Window newItem = XmlObjectReader.Load(reader.ReadSubtree()) as Window;
 							if (newItem != null)
 							{
 								// Windows are set up at Loaded priority so the owner window and

@@ -645,8 +645,30 @@ namespace DranoVan.DockingControl
             return null;
         }
 
+        /// <summary>
+        /// Reads back what WriteXml writes: one "DockingWindow.Property" element per value. A
+        /// saved binding is bound again; the hosted control comes back as Content.
+        /// </summary>
         public void ReadXml(System.Xml.XmlReader reader)
         {
+            reader.MoveToContent();
+            if (reader.IsEmptyElement)
+                return;
+            reader.Read();
+            while (reader.MoveToContent() == System.Xml.XmlNodeType.Element)
+            {
+                string name = reader.LocalName.Substring(reader.LocalName.IndexOf('.') + 1);
+                object value = CalvaZa.Tools.XML.XmlObjectReader.Load(reader);
+                var descriptor = System.ComponentModel.DependencyPropertyDescriptor.FromName(name, GetType(), GetType());
+                if (descriptor != null)
+                {
+                    if (value is BindingBase binding)
+                        BindingOperations.SetBinding(this, descriptor.DependencyProperty, binding);
+                    else
+                        SetValue(descriptor.DependencyProperty, value);
+                }
+                reader.Read();
+            }
         }
 
         public void WriteXml(System.Xml.XmlWriter writer)
@@ -664,7 +686,7 @@ namespace DranoVan.DockingControl
                     if (localValueEnumerator.Current.Value is System.Xml.Serialization.IXmlSerializable)
                     {
                         writer.WriteStartElement(string.Format("{0}.{1}", GetType().Name, localValueEnumerator.Current.Property.Name));
-                        CalvaZa.Tools.XML.IxviZa.Save(localValueEnumerator.Current.Value, writer);
+                        CalvaZa.Tools.XML.XmlObjectWriter.Save(localValueEnumerator.Current.Value, writer);
                         writer.WriteEndElement();
                     }
                     else if (localValueEnumerator.Current.Value is System.Windows.Data.BindingExpression)

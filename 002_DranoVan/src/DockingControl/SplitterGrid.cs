@@ -6,14 +6,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using System.Windows.Shapes;
 using System.Collections.ObjectModel;
-using System.IO;
 using System.Reflection;
 using System.Windows.Markup;
 using System.Windows.Data;
@@ -956,11 +953,11 @@ namespace DranoVan.DockingControl
 
             foreach (var item in Items)
             {
-                // Items that implement IXmlSerializable go through IxviZa.Save; the rest are
+                // Items that implement IXmlSerializable go through XmlObjectWriter.Save; the rest are
                 // written as XAML.
                 if (item is IXmlSerializable)
                 {
-                    CalvaZa.Tools.XML.IxviZa.Save(item, writer);
+                    CalvaZa.Tools.XML.XmlObjectWriter.Save(item, writer);
                 }
                 else
                 {
@@ -1047,17 +1044,17 @@ namespace DranoVan.DockingControl
             switch (reader.LocalName)
             {
                 case "SplitterGrid":
-                    Items.Add(EvbeTix.Load(reader.ReadSubtree()));
+                    Items.Add(XmlObjectReader.Load(reader.ReadSubtree()));
                     break;
                 // SelectedIndex elements are read so the reader moves past them, but the result is
                 // not assigned.
                 case "SplitterGrid.SelectedIndex":
                 case "SelectedIndex":
-                    object o1 = EvbeTix.Load(reader);
+                    object o1 = XmlObjectReader.Load(reader);
                     break;
                 default:
                     if (reader.NodeType == XmlNodeType.Element)
-                        Items.Add(EvbeTix.Load(reader.ReadSubtree()));
+                        Items.Add(XmlObjectReader.Load(reader.ReadSubtree()));
                     break;
             }
         }

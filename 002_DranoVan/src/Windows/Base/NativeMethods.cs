@@ -10,5 +10,22 @@ namespace DranoVan.Windows.Base
         /// </summary>
         [DllImport("user32.dll", EntryPoint = "SwitchToThisWindow")]
         public static extern void SwitchToThisWindow(IntPtr hWnd, bool fAltTab);
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct POINT
+        {
+            public int X;
+            public int Y;
+        }
+
+        /// <summary>
+        /// The cursor position in screen coordinates.
+        /// </summary>
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool GetCursorPos(out POINT lpPoint);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
     }
 }
