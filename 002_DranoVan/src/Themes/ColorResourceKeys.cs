@@ -459,6 +459,21 @@ namespace DranoVan.Themes
                 writer.WriteValue(_color_converter.ConvertToString(MenuForegroundNormalColor.ToString()));
             writer.WriteEndElement();
 
+            writer.WriteStartElement(GetName(() => this.MenuForegroundMouseOverColor));
+            if (MenuForegroundMouseOverColor != null)
+                writer.WriteValue(_color_converter.ConvertToString(MenuForegroundMouseOverColor.ToString()));
+            writer.WriteEndElement();
+
+            writer.WriteStartElement(GetName(() => this.MenuForegroundPressedColor));
+            if (MenuForegroundPressedColor != null)
+                writer.WriteValue(_color_converter.ConvertToString(MenuForegroundPressedColor.ToString()));
+            writer.WriteEndElement();
+
+            writer.WriteStartElement(GetName(() => this.MenuForegroundFocusedColor));
+            if (MenuForegroundFocusedColor != null)
+                writer.WriteValue(_color_converter.ConvertToString(MenuForegroundFocusedColor.ToString()));
+            writer.WriteEndElement();
+
             writer.WriteStartElement(GetName(() => this.MenuForegroundDisabledColor));
             if (MenuForegroundDisabledColor != null)
                 writer.WriteValue(_color_converter.ConvertToString(MenuForegroundDisabledColor.ToString()));
@@ -639,6 +654,42 @@ namespace DranoVan.Themes
                     MenuForegroundNormalColor = (Color?)ColorConverter.ConvertFromString(reader.ReadElementContentAsString());
                 }
             }
+            else if (GetName(() => this.MenuForegroundMouseOverColor).Equals(reader.LocalName))
+            {
+                if (reader.IsEmptyElement == true)
+                {
+                    reader.Read();
+                    MenuForegroundMouseOverColor = null;
+                }
+                else
+                {
+                    MenuForegroundMouseOverColor = (Color?)ColorConverter.ConvertFromString(reader.ReadElementContentAsString());
+                }
+            }
+            else if (GetName(() => this.MenuForegroundPressedColor).Equals(reader.LocalName))
+            {
+                if (reader.IsEmptyElement == true)
+                {
+                    reader.Read();
+                    MenuForegroundPressedColor = null;
+                }
+                else
+                {
+                    MenuForegroundPressedColor = (Color?)ColorConverter.ConvertFromString(reader.ReadElementContentAsString());
+                }
+            }
+            else if (GetName(() => this.MenuForegroundFocusedColor).Equals(reader.LocalName))
+            {
+                if (reader.IsEmptyElement == true)
+                {
+                    reader.Read();
+                    MenuForegroundFocusedColor = null;
+                }
+                else
+                {
+                    MenuForegroundFocusedColor = (Color?)ColorConverter.ConvertFromString(reader.ReadElementContentAsString());
+                }
+            }
             else if (GetName(() => this.MenuForegroundDisabledColor).Equals(reader.LocalName))
             {
                 if (reader.IsEmptyElement == true)
@@ -803,6 +854,9 @@ namespace DranoVan.Themes
             MenuFocusedBorderColor = null;
             MenuDisabledBorderColor = null;
             MenuForegroundNormalColor = null;
+            MenuForegroundMouseOverColor = null;
+            MenuForegroundPressedColor = null;
+            MenuForegroundFocusedColor = null;
             MenuForegroundDisabledColor = null;
             GlyphNormalMenuColor = null;
             GlyphPressedMenuColor = null;

@@ -633,7 +633,7 @@ namespace DranoVan.Themes
             ResourceKeys.ButtonPressedOuterBorderColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonPressedOuterBorderColorKey");
             ResourceKeys.ButtonFocusedBackgroundColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonFocusedBackgroundColorKey");
             // The id string given here is exactly what dictionaries must use to find this key.
-            ResourceKeys.ButtonFocusedInnerBackgroundColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonFocusedBackgroundColorKey");
+            ResourceKeys.ButtonFocusedInnerBackgroundColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonFocusedInnerBackgroundColorKey");
             ResourceKeys.ButtonFocusedOuterBorderColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonFocusedOuterBorderColorKey");
             ResourceKeys.ButtonCheckedBackgroundColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonCheckedBackgroundColorKey");
             ResourceKeys.ButtonCheckedInnerBackgroundColorKey = new ComponentResourceKey(typeof(ResourceKeys), "ButtonCheckedInnerBackgroundColorKey");
