@@ -1,13 +1,8 @@
-using RetDriver.Info.Base;
-using DranoVan.Windows;
 using DranoVan.Windows.Base;
-using DranoVan.Windows.MainWindowViewModel;
+using static DranoVan.Windows.MainWindowViewModel;
 using System;
 using System.Windows;
-using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using System.Windows.Resources;
-using System.Windows.Controls;
 
 namespace DranoVan.StatusBar
 {
