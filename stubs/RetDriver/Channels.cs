@@ -72,14 +72,34 @@ namespace RetDriver.Info
     {
         private InputTriggerEnum _trigger = InputTriggerEnum.Off;
 
-        public InputTriggerEnum Trigger { get => _trigger; set => Set(ref _trigger, value); }
+        /// <summary>A virtual input's trigger is that of the device inputs it holds.</summary>
+        public InputTriggerEnum Trigger
+        {
+            get => _trigger;
+            set
+            {
+                if (Set(ref _trigger, value))
+                    foreach (var item in this)
+                        item.Trigger = value;
+            }
+        }
     }
 
     public class DigitalOutputInfo : DigitalInfo<DigitalOutputInfo>
     {
         private DigitalOutputTriggerEnum _trigger;
 
-        public DigitalOutputTriggerEnum Trigger { get => _trigger; set => Set(ref _trigger, value); }
+        /// <summary>A virtual output's trigger is that of the device outputs it holds.</summary>
+        public DigitalOutputTriggerEnum Trigger
+        {
+            get => _trigger;
+            set
+            {
+                if (Set(ref _trigger, value))
+                    foreach (var item in this)
+                        item.Trigger = value;
+            }
+        }
     }
 
     public class VirtualDigitalInputInfo : DigitalInputInfo, IVirtualGroupChanel

@@ -1,5 +1,4 @@
 using RetDriver.Info;
-using DranoVan.ObjExchangeManagment;
 using DranoVan.Windows.Base;
 using System;
 

@@ -1,7 +1,6 @@
 using RetDriver.Info;
 using RetDriver.Info.Enums;
 using RetDriver.Info.Extensions;
-using DranoVan.ObjExchangeManagment;
 using DranoVan.RetomConfig.ViewModel;
 using DranoVan.Windows.Base;
 using System;

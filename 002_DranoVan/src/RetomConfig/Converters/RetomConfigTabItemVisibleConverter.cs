@@ -1,6 +1,5 @@
 using DranoVan.RetomConfig.View;
 using DranoVan.Windows.Base;
-using RetViewModel;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows;
 using RetDriver.Info.Base;
 using DranoVan.Windows.Base;
-using DranoVan.RetomConfig.Templates;
 using DranoVan.RetomConfig.View;
 
 namespace DranoVan.RetomConfig.Converters

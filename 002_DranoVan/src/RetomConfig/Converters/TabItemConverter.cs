@@ -2,7 +2,6 @@ using RetDriver.Info.Base;
 using RetDriver.Info.Enums;
 using DranoVan.RetomConfig.View;
 using DranoVan.Windows.Base;
-using RetViewModel;
 using System;
 using System.Globalization;
 

@@ -2,24 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-
-using Ret_IEC61850;
-using Ret_IEC61850.IEC61850;
-using Ret_IEC61850.RetWeb;
+using System.Linq;
 
 using DranoVan.Windows.Base;
 
 using DranoVan.RetomConfig.Base;
-using DranoVan.Commands;
-using DranoVan.Windows.View.Dialog;
 
-using ExtensionMethods;
-
-using ComtradeVizualizer.Config.Build;
-using ComtradeVizualizer.Config.Basic;
-using ComtradeVizualizer.Processing.Basic;
-
-using RetDriver;
 using RetDriver.Info;
 using RetDriver.Info.Extensions;
 using RetDriver.Info.Base;
@@ -29,8 +17,6 @@ using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
 using RetDriver.Info.ViewModel;
 
-
-
 namespace DranoVan.RetomConfig.ViewModel
 {
 	/// <summary>
@@ -39,9 +25,40 @@ namespace DranoVan.RetomConfig.ViewModel
 	/// </summary>
 	public class ChanelsBaseViewModel<T> : InfoModelViewModel, IDisposable where T : class, IVirtualGroupChanel
 	{
+		/// <summary>
+		/// Groups follow the model: they are the groups of the model's virtual channels of kind T,
+		/// read anew when a model is set and whenever its channel list changes.
+		/// </summary>
 		public override IInfo InfoModel
 		{
 			get { return base.InfoModel; }
+			set
+			{
+				if (ModelChanels != null) ModelChanels.CollectionChanged -= ModelChanels_CollectionChanged;
+				base.InfoModel = value;
+				if (ModelChanels != null) ModelChanels.CollectionChanged += ModelChanels_CollectionChanged;
+				ModelChanels_CollectionChanged(this, null);
+			}
+		}
+
+		private INotifyCollectionChanged ModelChanels
+		{
+			get
+			{
+				if (_retominfomodel == null) return null;
+				if (typeof(T) == typeof(VirtualDigitalOutputInfo)) return _retominfomodel.VirtualDigitalOutputs;
+				if (typeof(T) == typeof(VirtualDigitalInputInfo)) return _retominfomodel.VirtualDigitalInputs;
+				if (typeof(T) == typeof(VirtualAnalogOutputInfo)) return _retominfomodel.VirtualAnalogOutputChanels;
+				return _retominfomodel.VirtualAnalogInputChanels;
+			}
+		}
+
+		private void ModelChanels_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			var chanels = (IEnumerable)ModelChanels;
+			Groups = chanels?.Cast<object>()
+				.Select(x => x is AnalogInfo ? ((AnalogInfo)x).Parent : x is DigitalInputInfo ? ((DigitalInputInfo)x).Parent : (object)(x as DigitalOutputInfo)?.Parent)
+				.OfType<T>().Distinct().ToList();
 		}
 
 		protected RelayCommand _removeVirtualChanelCommand, _addNewVitualChanelCommand, _addNewGroupCommand, _removeAllGroupsCommand, _setDefaultGroupCommand;
@@ -213,7 +230,7 @@ namespace DranoVan.RetomConfig.ViewModel
 			if (typeof(T) == typeof(VirtualDigitalOutputInfo))
 			{
 				// When a Parent view exists, its localized resource replaces the default name.
-				if (Parent != null) name = (string)Parent.TryFindResource("DigitalOutputs_NewGroup_Name");
+				if (Parent != null) name = (Parent as FrameworkElement)?.TryFindResource("DigitalOutputs_NewGroup_Name") as string ?? name;
 				// Case-insensitive unique naming. On each clash the index grows and i = -1
 				// restarts the scan from the first group. For example, with "New Group" and "new
 				// group 1" present, the result is "New Group 2".
@@ -235,7 +252,7 @@ namespace DranoVan.RetomConfig.ViewModel
 			}
 			else if (typeof(T) == typeof(VirtualDigitalInputInfo))
 			{
-				if (Parent != null) name = (string)Parent.TryFindResource("DigitalInputs_NewGroup_Name");
+				if (Parent != null) name = (Parent as FrameworkElement)?.TryFindResource("DigitalInputs_NewGroup_Name") as string ?? name;
 				for (int i = 0; i < Groups.Count; i++)
 				{
 					if (Groups[i].Name.ToLower() == (index == 0 ? name.ToLower() : name.ToLower() + " " + index.ToString()))
@@ -252,7 +269,7 @@ namespace DranoVan.RetomConfig.ViewModel
 			}
 			else if (typeof(T) == typeof(VirtualAnalogOutputInfo))
 			{
-				if (Parent != null) name = (string)Parent.TryFindResource("AnalogOutputs_NewGroup_Name");
+				if (Parent != null) name = (Parent as FrameworkElement)?.TryFindResource("AnalogOutputs_NewGroup_Name") as string ?? name;
 				for (int i = 0; i < Groups.Count; i++)
 				{
 					if (Groups[i].Name.ToLower() == (index == 0 ? name.ToLower() : name.ToLower() + " " + index.ToString()))
@@ -272,7 +289,7 @@ namespace DranoVan.RetomConfig.ViewModel
 			}
 			else if (typeof(T) == typeof(VirtualAnalogInputInfo))
 			{
-				if (Parent != null) name = (string)Parent.TryFindResource("AnalogInputs_NewGroup_Name");
+				if (Parent != null) name = (Parent as FrameworkElement)?.TryFindResource("AnalogInputs_NewGroup_Name") as string ?? name;
 				for (int i = 0; i < Groups.Count; i++)
 				{
 					if (Groups[i].Name.ToLower() == (index == 0 ? name.ToLower() : name.ToLower() + " " + index.ToString()))

@@ -4,7 +4,7 @@ using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Commands;
 using RetDriver.Info.ViewModel;
-using DranoVan.RetomConfig.Resources.RetomConfigLocalization;
+using DranoVan.RetomConfig.Resources;
 using DranoVan.Threading.Communication.Base;
 using DranoVan.Windows.Base;
 using System;
@@ -167,8 +167,8 @@ namespace DranoVan.RetomConfig.ViewModel
                 {
                     if (this.Parent != null)
                     {
-                        var text = this.Parent.FindResource("DCOutputs_AlertMessage_SwitchON_MessageBox_Text") as string;
-                        var title = this.Parent.FindResource("DCOutputs_AlertMessage_SwitchON_MessageBox_Title") as string;
+                        var text = ((FrameworkElement)this.Parent).FindResource("DCOutputs_AlertMessage_SwitchON_MessageBox_Text") as string;
+                        var title = ((FrameworkElement)this.Parent).FindResource("DCOutputs_AlertMessage_SwitchON_MessageBox_Title") as string;
                         // A serial number of zero or less is treated as unknown, so the
                         // placeholder is removed instead of showing a number.
                         if (retom.RetomSN > 0)

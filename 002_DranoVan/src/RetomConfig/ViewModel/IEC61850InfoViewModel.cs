@@ -1,20 +1,13 @@
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using RetDriver.Info.Base;
 using RetDriver.Info.ViewModel;
-using DranoVan.Resources;
 using DranoVan.RetomConfig.Resources;
-using DranoVan.RetomConfig.Tools;
 using DranoVan.RetomConfig.View.MmsReportDialog;
 using DranoVan.RetomConfig.ViewModel.MmsReportDialogs;
 using DranoVan.Windows.Base;
-using RetIEC61850Classes.Ret_IEC61850.IO;
 using System.Windows;
 
-using RetDriver;
-using KitDrivers.Base.Mms.IdentityClasses;
 using RetDriver.Info.Mms;
-using KitDrivers.Base.Mms;
 
 namespace DranoVan.RetomConfig.ViewModel
     {

@@ -73,7 +73,7 @@ namespace DranoVan.RetomConfig.ViewModel
 
 		public bool IsInDesignMode
 		{
-			get { return DesignMode.IsInDesignMode; }
+			get { return CalvaZa.Tools.DesignMode.IsInDesignMode; }
 		}
 
 		public InfoModelViewModel()

@@ -5,7 +5,6 @@ using RetDriver.Info.Model;
 using RetDriver.Info;
 using RetDriver.Info.Extensions;
 using RetDriver.Info.Base;
-using CalvaZa.Operators;
 
 namespace DranoVan.RetomConfig.ViewModel
 {

@@ -14,17 +14,15 @@ using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Extensions;
 using DranoVan.Properties;
-using iec61850dotnet;
 using System.Xml.XPath;
 using DranoVan.Windows.Base;
-using DranoVan.Windows.MainWindowCommands;
+using static DranoVan.Windows.MainWindowCommands;
 using Microsoft.Win32;
 using CalvaZa.NotifyPropertyChanged;
 using System.IO;
 using System.Linq;
 using DranoVan.Threading.Communication.Base;
 using CalvaZa.Log;
-using CalvaZa.Tools.Task;
 using DranoVan.RetomConfig.View;
 
 namespace DranoVan.RetomConfig.ViewModel
@@ -100,6 +98,7 @@ namespace DranoVan.RetomConfig.ViewModel
             {
                 if (e.PropertyName != "IsStarted")
                 {
+                    _infoChangeEventEnum |= e.InfoChangeType;
                     try
                     {
                         // The dirty flag is set through Invoke and only while the window is
@@ -119,6 +118,13 @@ namespace DranoVan.RetomConfig.ViewModel
                         e.InfoChangeType == InfoChangeEventEnum.EventRetomInfoRetomsCollectionItemChanged)
                         IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomTypeEnum._61850);
                 }
+            };
+            // Whichever way the view is set (this property or the attached
+            // ViewModelBase.ParentProperty), its tabs and OK command are wired.
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Parent")
+                    OnParentChanged();
             };
         }
 
@@ -746,9 +752,11 @@ namespace DranoVan.RetomConfig.ViewModel
             IsLoadData = false;
             ValueAttribute.LoadValue = false;
 
-            // Loading raises change events that can mark the copy as changed. It is reset here so
-            // a freshly opened window starts clean and OK stays disabled.
+            // Loading raises change events that can mark the copy as changed. They are reset here
+            // so a freshly opened window starts clean, OK stays disabled and only the edits of
+            // this session count as changes.
             IsInfoChanged = false;
+            _infoChangeEventEnum = InfoChangeEventEnum.None;
 
             IsAdvancedMode = isAdvancedMode;
             IsManualMode = manualMode;
@@ -878,13 +886,15 @@ namespace DranoVan.RetomConfig.ViewModel
         }
 
         [NoMagic]
-        public RetomConfigView Parent
+        public new RetomConfigView Parent
         {
-            get { return (RetomConfigView)base.Parent; }
-            set
-            {
-                base.Parent = value;
+            get { return base.Parent as RetomConfigView; }
+            set { base.Parent = value; }
+        }
 
+        private void OnParentChanged()
+        {
+            {
                 if (Parent != null)
                 {
                     // A resource key missing from the view just leaves that tab out.
@@ -969,7 +979,7 @@ namespace DranoVan.RetomConfig.ViewModel
 
                 // In the designer the live RetomInfo is bound directly, so the view has data to
                 // show.
-                if (DesignMode.IsInDesignMode)
+                if (CalvaZa.Tools.DesignMode.IsInDesignMode)
                 {
                     CopyOfInfoModel = Info.RetomInfo;
                 }

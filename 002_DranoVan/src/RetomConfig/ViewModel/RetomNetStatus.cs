@@ -47,7 +47,6 @@ namespace DranoVan.RetomConfig.ViewModel
         /// restarts the average between tests.
         /// </summary>
         private long _roundtripTimeAvrg = 0;
-        private long _roundtripTimeMax = 0;
         public long RoundtripTimeAvrg
         {
             get
@@ -65,11 +64,9 @@ namespace DranoVan.RetomConfig.ViewModel
                     // (10*2+16)/3 = 12. Integer division truncates each step, so small errors
                     // accumulate.
                     this._roundtripTimeAvrg = (this._roundtripTimeAvrg * _count++ + value) / this._count;
-                    // This updates the private _roundtripTimeMax field, not the RoundtripTimeMax
-                    // property's backing field, so the displayed maximum is not raised here and no
-                    // change is announced for it.
-                    if (value > this._roundtripTimeMax)
-                        this._roundtripTimeMax = value;
+                    // Each sample also raises the shown maximum when it exceeds it.
+                    if (value > this.RoundtripTimeMax)
+                        this.RoundtripTimeMax = value;
                     RaisePropertyChanged("RoundtripTimeAvrg");
                 }
             }

@@ -7,7 +7,6 @@ using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Extensions;
 using RetDriver.Info.ViewModel;
-using DranoVan.Debug;
 using DranoVan.RetomConfig.Converters.BinaryInputsConverters;
 using DranoVan.Windows.Base;
 using System.Windows;

@@ -25,6 +25,8 @@ namespace DranoVan.RetomConfig.Converters.AnalogOutputsConverters
                 return null;
             switch (union)
             {
+                // The analog inputs' external union reads as a sum, their internal one as equal.
+                case AnalogDataUnionEnum.EXTERNAL:
                 case AnalogDataUnionEnum.Accumulate:
                     // When the list object is itself a channel, its name leads the expression as
                     // "name = ...".
@@ -32,6 +34,7 @@ namespace DranoVan.RetomConfig.Converters.AnalogOutputsConverters
                         return ((IAnalogInfo)values[1]).Name + " = " + string.Join(" + ", list.Select(x => x.Name));
                     else
                         return string.Join(" + ", list.Select(x => x.Name));
+                case AnalogDataUnionEnum.INTERNAL:
                 case AnalogDataUnionEnum.Equal:
                     if (values[1] is IAnalogInfo)
                         return ((IAnalogInfo)values[1]).Name + " = " + string.Join(" = ", list.Select(x => x.Name));

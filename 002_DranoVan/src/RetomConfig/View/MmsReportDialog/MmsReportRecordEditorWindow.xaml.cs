@@ -1,4 +1,3 @@
-using KitDrivers.Base.Mms;
 using RetDriver.Info.Mms;
 using DranoVan.RetomConfig.ViewModel;
 using DranoVan.RetomConfig.ViewModel.MmsReportDialogs;

@@ -1,9 +1,7 @@
 using RetDriver.Info;
-using DranoVan.Auxiliar;
 using DranoVan.RetomConfig.Base;
 using System.Windows.Controls;
 using System.Windows;
-using DranoVan.ViewModel;
 using DranoVan.Windows.Controls;
 using IP = System.Net.IPAddress;
 using System.Net;

@@ -28,12 +28,12 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             _selectedRetom.RetomSN = _selectedRetom.GetMinValidSN();
         }
 
-        private void SetRetomType()
+        private void SetRetomType(BaseWizardViewModel.RetomSeriesEnum series)
         {
             if (SelectedRetom == null)
                 return;
 
-            switch (RetomSeries)
+            switch (series)
             {
                 case BaseWizardViewModel.RetomSeriesEnum.Retom51:
                     // Within the 51 series the serial number picks the model: below 3000 is
@@ -194,12 +194,34 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             }
             set
             {
-                // SetRetomType switches on the current series, not on value, and nothing stores
-                // value, so the type is recomputed from the device's existing series.
+                // The series is kept as the device's type: the chosen series and the serial
+                // number give the model.
                 if (RetomSeries != value)
                 {
-                    SetRetomType();
+                    SetRetomType(value);
                     RaisePropertyChanged("RetomSeries");
+                    RaisePropertyChanged(() => RetomType);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Address of the device added by hand, as text; text that is not an address is not
+        /// taken.
+        /// </summary>
+        public string IPAddress
+        {
+            get
+            {
+                return SelectedRetom?.Communication.NET_IPAddress?.ToString();
+            }
+            set
+            {
+                System.Net.IPAddress address;
+                if (SelectedRetom != null && System.Net.IPAddress.TryParse(value, out address) && !address.Equals(SelectedRetom.Communication.NET_IPAddress))
+                {
+                    SelectedRetom.Communication.NET_IPAddress = address;
+                    RaisePropertyChanged("IPAddress");
                 }
             }
         }

@@ -211,14 +211,16 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 
             this.Dispatcher.Invoke(new Action(() => { IsOK = false; }));
 
-            // If the device refuses the change, the error is shown and the wizard does not move
-            // on.
+            // If the device refuses the change, the page gets the error and Command runs, so the
+            // wizard can report it.
             if (!RetomFind.SetIPAddress(Device, NewIPAddress, NewMask, NewGateway))
             {
                this.Dispatcher.Invoke(new Action(() =>
                {
                   Exception = new Exception("Не удалось установить IP-адрес: РЕТОМ недоступен.");
                   IsOK = false;
+                  if (parent != null) parent.Expression = Exception;
+                  if (Command != null) Command.Execute(Parent);
                }));
                
                return;

@@ -11,7 +11,6 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
     using CalvaZa.Tools.Linq;
     using RetDriver.Info.Find;
     using Xceed.Wpf.Toolkit;
-    using DranoVan.Drivers;
 
     public partial class NewIPAddressWizardPage : WizardPage
     {

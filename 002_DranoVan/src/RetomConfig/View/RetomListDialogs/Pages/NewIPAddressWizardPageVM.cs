@@ -7,14 +7,11 @@ using RetDriver;
 using RetDriver.Info.Base;
 using RetDriver.Info.Find;
 using DranoVan.RetomConfig.Base;
-using DranoVan.RetomConfig.Base.Controls;
 using DranoVan.RetomConfig.Resources;
 using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
 using DranoVan.Windows.Core;
 using System.Windows;
-using CalvaZa.Tools.Xml;
-using CalvaZa.Tools.Xml.Processing;
 using MessageBox = DranoVan.Windows.Core.MessageBox;
 
 namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages

@@ -70,6 +70,8 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 		public RetomSearchWizardPage()
 		{
 			_view_model = new RetomSearchWizardPageVM() { Parent = this };
+			// The page lists the devices that the view model finds.
+			WorkingDeviceList = _view_model.DeviceList;
 			// Searching runs only while the page is visible: it starts when the page is shown and
 			// stops when it is hidden.
 			IsVisibleChanged += RetomSearchWizardPage_IsVisibleChanged;

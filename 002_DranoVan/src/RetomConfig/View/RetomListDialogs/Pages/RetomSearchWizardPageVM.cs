@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using CalvaZa.Log;
-using CalvaZa.Tools.Threading;
 using RetCommon;
 using RetDriver.Info;
 using RetDriver.Info.Find;
@@ -72,14 +71,14 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
         readonly object _lockObject = new object();
 
         /// <summary>
-        /// Creates and starts the finder thread only while _find_thread is null. Otherwise it only
-        /// clears the stop signal and raises the running flag.
+        /// Creates and starts the finder thread unless one still runs. Otherwise it only clears
+        /// the stop signal and raises the running flag.
         /// </summary>
         internal void StartDeviceFind()
             {
             IsRetomFindRunning = true;
             _stop_find_event.Reset();
-            if (_find_thread == null) {
+            if (_find_thread == null || !_find_thread.IsAlive) {
                 _find_thread = new Thread(RetomFinderThread);
                 _find_thread.Start();
                 }
