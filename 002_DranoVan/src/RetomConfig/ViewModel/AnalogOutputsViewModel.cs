@@ -80,7 +80,27 @@ namespace DranoVan.RetomConfig.ViewModel
 
         #region Public Properties
 
-        public override IInfo InfoModel => base.InfoModel;
+        /// <summary>
+        /// Items follows the model's analog outputs and their changes.
+        /// </summary>
+        public override IInfo InfoModel
+        {
+            get => base.InfoModel;
+            set
+            {
+                if (base.InfoModel is InfoBase old)
+                {
+                    old.InfoChangeEvent -= AnalogOutputsViewModel_InfoChangeEvent;
+                    old.VirtualAnalogOutputChanels.CollectionChanged -= AnalogOutputsViewModel_CollectionChanged;
+                }
+                base.InfoModel = value;
+                if (value is InfoBase model)
+                {
+                    model.InfoChangeEvent += AnalogOutputsViewModel_InfoChangeEvent;
+                    model.VirtualAnalogOutputChanels.CollectionChanged += AnalogOutputsViewModel_CollectionChanged;
+                }
+            }
+        }
 
         #endregion
 

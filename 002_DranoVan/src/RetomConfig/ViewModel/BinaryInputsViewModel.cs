@@ -19,7 +19,19 @@ namespace DranoVan.RetomConfig.ViewModel
     /// </summary>
     public class BinaryInputsViewModel : ChanelsBaseViewModel<VirtualDigitalInputInfo>
     {
-        public override RetDriver.Info.Base.IInfo InfoModel { get => base.InfoModel; }
+        /// <summary>
+        /// The grouping flag of the model is followed, so a loaded configuration shows its own.
+        /// </summary>
+        public override RetDriver.Info.Base.IInfo InfoModel
+        {
+            get => base.InfoModel;
+            set
+            {
+                if (base.InfoModel is INotifyPropertyChanged old) old.PropertyChanged -= RetomInfoModel_PropertyChanged;
+                base.InfoModel = value;
+                if (value is INotifyPropertyChanged model) model.PropertyChanged += RetomInfoModel_PropertyChanged;
+            }
+        }
 
 
         /// <summary>

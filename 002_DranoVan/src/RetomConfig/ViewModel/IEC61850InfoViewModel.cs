@@ -16,6 +16,7 @@ namespace DranoVan.RetomConfig.ViewModel
         public override IInfo InfoModel
             {
             get { return base.InfoModel; }
+            set { base.InfoModel = value; UpdateRetomMmsReportConfig(); }
             }
 
 

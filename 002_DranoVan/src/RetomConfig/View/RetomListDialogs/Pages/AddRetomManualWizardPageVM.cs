@@ -156,12 +156,15 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                 if (RetomSN != value)
                 {
                     SelectedRetom.RetomSN = value;
+                    // Within the series the serial number gives the model.
+                    SetRetomType(RetomSeries);
                     // Keeps the device already handed to the parent in step with edits made after
                     // the page was left.
                     if (Parent != null && Parent.SelectedDevice != null)
                         Parent.SelectedDevice.RetomSN = SelectedRetom.RetomSN;
 
                     RaisePropertyChanged("RetomSN");
+                    RaisePropertyChanged(() => RetomType);
                 }
             }
         }

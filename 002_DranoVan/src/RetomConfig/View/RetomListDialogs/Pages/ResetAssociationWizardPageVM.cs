@@ -164,6 +164,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 					FinderPlugin.Instance.FinderPlugins.ForEach( plugin =>
 					{
 						plugin.OnRetomSearchMessageResive -= RetomFindEvent;
+						plugin.StopSearchRetoms();
 					} );
 				}
 
