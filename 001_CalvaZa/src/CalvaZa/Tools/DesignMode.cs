@@ -10,9 +10,13 @@ namespace CalvaZa.Tools
         {
             get
             {
-                if(_isInDesignMode == null) _isInDesignMode = DesignerProperties.GetIsInDesignMode(new DependencyObject());
+                if(_isInDesignMode == null) _isInDesignMode = GetIsInDesignMode();
                 return _isInDesignMode == true;
             }
         }
+
+        // The WPF query stands apart: a method that names a PresentationFramework type cannot start
+        // at all where WPF is missing (the tests under Mono), there the cached answer is set instead.
+        static bool GetIsInDesignMode() => DesignerProperties.GetIsInDesignMode(new DependencyObject());
     }
 }

@@ -5,5 +5,8 @@ namespace CalvaZa.Threading.PipePool
     /// </summary>
     public interface IPool
     {
+        bool IsConnected { get; }
+
+        bool IsClient { get; }
     }
 }

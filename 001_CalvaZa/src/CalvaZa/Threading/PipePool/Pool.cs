@@ -135,6 +135,12 @@ namespace CalvaZa.Threading.PipePool
 
         protected virtual int ConstWaitCommand { get { return _constWaitCommand; } }
 
+        /// <summary>
+        /// Pipe ACLs and WaitForPipeDrain exist on Windows only; Mono on Unix throws
+        /// PlatformNotSupportedException for them.
+        /// </summary>
+        private static readonly bool _isWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
         protected virtual void InitClient(string giud)
         {
             if(giud == null) return;
@@ -146,34 +152,40 @@ namespace CalvaZa.Threading.PipePool
             }
             catch(Exception ex) { Logging.LogWriteException(ex); return; }
 
-            if(!_pipeStream.IsConnected)
-            {
-                Debug.WriteLine(String.Format("ERROR connecting to server {0} ...\n", giud));
-                MessageBox.Show(String.Format("ERROR connecting to server {0} ...\n", giud));
-            }
-            else if(!StartQuery(ConstWaitCommand))
-            {
-                Debug.WriteLine(String.Format("ERROR connecting to server {0} ...\n", giud));
-                MessageBox.Show(String.Format("ERROR connecting to server {0} ...\n", giud));
-            }
+            if(!_pipeStream.IsConnected || !StartQuery(ConstWaitCommand))
+                ShowConnectError(giud);
+        }
+
+        // Kept apart from InitClient: a method that names a WPF type cannot even start where WPF is
+        // missing (Mono), and only this failure path needs one.
+        private static void ShowConnectError(string giud)
+        {
+            Debug.WriteLine(String.Format("ERROR connecting to server {0} ...\n", giud));
+            MessageBox.Show(String.Format("ERROR connecting to server {0} ...\n", giud));
         }
 
         protected void InitServer(string guid, int NumThreads)
         {
             _isClient = false;
 
-            PipeSecurity pipeSa = new PipeSecurity();
+            // Mono on Unix makes the pipe a socket file: it has no pipe ACL (PlatformNotSupportedException)
+            // nor WindowsIdentity.Owner (NotImplementedException), so there the pipe is made without one.
+            PipeSecurity pipeSa = null;
+            if(_isWindows)
+            {
+                pipeSa = new PipeSecurity();
 
-            pipeSa.AddAccessRule(
-                new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                                   PipeAccessRights.ReadData | PipeAccessRights.WriteData |
-                                   PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes |
-                                   PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes |
-                                   PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions,
-                                   AccessControlType.Allow));
-            pipeSa.AddAccessRule(new PipeAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().Owner,
-                                                    PipeAccessRights.FullControl,
-                                                    AccessControlType.Allow));
+                pipeSa.AddAccessRule(
+                    new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                                       PipeAccessRights.ReadData | PipeAccessRights.WriteData |
+                                       PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes |
+                                       PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes |
+                                       PipeAccessRights.CreateNewInstance | PipeAccessRights.ReadPermissions,
+                                       AccessControlType.Allow));
+                pipeSa.AddAccessRule(new PipeAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().Owner,
+                                                        PipeAccessRights.FullControl,
+                                                        AccessControlType.Allow));
+            }
 
             _cancelEvent = new ManualResetEventSlim(false);
             try
@@ -240,7 +252,7 @@ namespace CalvaZa.Threading.PipePool
                     xmlwrite.WriteEndElement();
 
                     xmlwrite.WriteEndElement();
-                    _pipeStream.WaitForPipeDrain();
+                    if(_isWindows) _pipeStream.WaitForPipeDrain();
                 }
                 _isSendHelloMesage = true;
             }
@@ -323,6 +335,8 @@ namespace CalvaZa.Threading.PipePool
 
                                 }
                             }
+                            // end of stream: the partner closed the pipe (on Unix IsConnected stays true)
+                            else break;
                         }
                     }
                     catch(Exception ex) { Logging.LogWriteException(ex); }
@@ -511,7 +525,7 @@ namespace CalvaZa.Threading.PipePool
                         xmlwrite.WriteEndElement();
                         xmlwrite.Flush();
                     }
-                    _pipeStream.WaitForPipeDrain();
+                    if(_isWindows) _pipeStream.WaitForPipeDrain();
                 }
                 catch(Exception ex)
                 {
@@ -1464,9 +1478,9 @@ namespace CalvaZa.Threading.PipePool
         {
             return ParseXmlReader(reader, null, parse_array, null, def_elem_parser);
         }
-        protected static bool ParseAttrXmlReader(XmlReader reader, IDictionary<string, Func<XmlReader, bool>> parse_array, Func<XmlReader, bool> def_elem_parser = null)
+        protected static bool ParseAttrXmlReader(XmlReader reader, IDictionary<string, Func<XmlReader, bool>> parse_array, Func<XmlReader, bool> def_attr_parser = null)
         {
-            return ParseXmlReader(reader, parse_array, null, def_elem_parser);
+            return ParseXmlReader(reader, parse_array, null, def_attr_parser);
         }
 
          protected static bool ParseXmlReader(XmlReader reader,
@@ -1478,8 +1492,6 @@ namespace CalvaZa.Threading.PipePool
 
             bool result = true;
             string parse_elem_name = reader.LocalName;
-            reader.ReadStartElement();
-            string parse_array_name = reader.LocalName;
 
             if(parse_attr != null && reader.MoveToFirstAttribute())
             {
@@ -1499,6 +1511,9 @@ namespace CalvaZa.Threading.PipePool
 
                 reader.MoveToContent();
             }
+
+            reader.ReadStartElement();
+            string parse_array_name = reader.LocalName;
 
             //если массива плагинов нету, то ищем только элемент Plugins
             if(parse_array == null || reader.IsEmptyElement)

@@ -1,6 +1,5 @@
 using CalvaZa.Threading;
 using CalvaZa.Threading.PipePool;
-using DranoVan.Threading.Communication.Enums;
 using System;
 using System.Xml.Linq;
 

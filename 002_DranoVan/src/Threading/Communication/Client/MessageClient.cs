@@ -1,7 +1,5 @@
 using DranoVan.Threading.Communication.Base;
-using DranoVan.Threading.Communication.Enums;
 using System;
-using System.Xml.Serialization;
 
 namespace DranoVan.Threading.Communication.Client
 {

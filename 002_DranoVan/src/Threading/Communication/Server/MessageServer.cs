@@ -1,14 +1,11 @@
 using CalvaZa.Tools;
 using CalvaZa.Tools.Linq;
-using CalvaZa.Threading;
 using CalvaZa.Threading.PipePool;
 using RetDriver.Info;
 using RetDriver.Info.Base;
-using RetDriver.Info.ViewModel;
 using RetDriver.Server;
 using DranoVan.Threading.Communication.Base;
 using DranoVan.Threading.Communication.Enums;
-using DranoVan.Threading.Communication.Resources;
 using DranoVan.Windows.Base;
 using System;
 using System.ComponentModel;
@@ -17,6 +14,7 @@ using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using ProgrammType = CalvaZa.Programms.ApplicationPluginConstants.ProgrammType;
 
 namespace DranoVan.Threading.Communication.Server
 {
@@ -421,7 +419,7 @@ namespace DranoVan.Threading.Communication.Server
         /// </summary>
         private Boolean GetMasterMode(BasePool sender, IntPtr hWnd)
         {
-            if (sender.Remote_Type == HardwareType.NotApplicable)
+            if (sender.Remote_Type == ProgrammType.NotGroup)
             {
                 // The local flag is set before the remote notice is queued, so later checks here
                 // already see the new state. The remote call runs on the thread pool, so this
@@ -437,13 +435,13 @@ namespace DranoVan.Threading.Communication.Server
                 return true;
             }
 
-            var _isLocalMaster = sender.Remote_Type != HardwareType.NotApplicable;
+            var _isLocalMaster = sender.Remote_Type != ProgrammType.NotGroup;
 
             _isLocalMaster &= !_serverPools.Any(
                 srv => srv.IsConnected &&
                        srv.IsMaster &&
                        srv != sender &&
-                       srv.Remote_Type != HardwareType.NotApplicable);
+                       srv.Remote_Type != ProgrammType.NotGroup);
 
             // The remote side is notified only when the flag actually changes.
             if (sender.IsMaster != _isLocalMaster)
@@ -510,7 +508,7 @@ namespace DranoVan.Threading.Communication.Server
                     // released by this UID.
                     foreach (var server in _serverPools)
                     {
-                        if (server.IsConnected && server != sender && server.Remote_Type != HardwareType.NotApplicable)
+                        if (server.IsConnected && server != sender && server.Remote_Type != ProgrammType.NotGroup)
                             server.ServerIsFree(sender.Remote_UID);
                     }
                 }
@@ -660,7 +658,7 @@ namespace DranoVan.Threading.Communication.Server
             // server.
             foreach (var server in _serverPools)
             {
-                if (server.IsMaster && server.Remote_Type != HardwareType.NotApplicable)
+                if (server.IsMaster && server.Remote_Type != ProgrammType.NotGroup)
                 {
                     ThreadPool.QueueUserWorkItem(
                         (a) =>
@@ -676,13 +674,17 @@ namespace DranoVan.Threading.Communication.Server
         }
         private void ServerDisconnectedEvent(object sender, EventArgs e)
         {
+            // The pools are read at the moment; during Dispose they are dropped one by one.
+            var pools = _serverPools;
+            IsConnected = pools != null && pools.Any(x => x != null && x.IsConnected);
+
             BasePool basePool = sender as BasePool;
             // Only a disconnect of the master matters. For a real remote type, every powered
             // working instrument with a driver is stopped, and the stop callback powers it off.
             if (basePool.IsMaster)
             {
                 RetDriver.Info.Info info = RetDriver.Info.Info.GetInfo();
-                if (info != null && basePool.Remote_Type != HardwareType.NotApplicable)
+                if (info != null && basePool.Remote_Type != ProgrammType.NotGroup)
                 {
                     foreach (var retIn in info.WorkingRetoms)
                     {
@@ -701,6 +703,9 @@ namespace DranoVan.Threading.Communication.Server
                 ResetMasterMode(basePool);
                 basePool.IsMaster = false;
             }
+
+            if (DisconnectedEvent != null)
+                DisconnectedEvent(sender, e);
         }
         private bool MessageServer_SetRetomConfigCheckAccess(IPool sender)
         {
@@ -732,7 +737,7 @@ namespace DranoVan.Threading.Communication.Server
                         // если srv - не мастер, но мастера не существует, то srv считается новым мастером и приоритетным в установке.
                         bool isMasterExists = false;
                         foreach (BasePool server in _serverPools)
-                            if(server.IsMaster && server.Remote_Type != HardwareType.NotApplicable)
+                            if(server.IsMaster && server.Remote_Type != ProgrammType.NotGroup)
                             {
                                 isMasterExists = true;
                                 break;
@@ -741,14 +746,14 @@ namespace DranoVan.Threading.Communication.Server
                         // The sender's config is relayed when the sender is NotApplicable or holds
                         // master. It is also relayed when no real-type master exists, and the
                         // sender then takes priority.
-                        if (srv.Remote_Type == HardwareType.NotApplicable || srv.IsMaster || !isMasterExists)
+                        if (srv.Remote_Type == ProgrammType.NotGroup || srv.IsMaster || !isMasterExists)
                         {
                             // Receivers are connected pools other than the sender that are
                             // NotApplicable or have Remote_UID 1.
                             foreach (var server in _serverPools
                                 .Where(x => x != sender
                                     && x.IsConnected
-                                    && (x.Remote_Type == HardwareType.NotApplicable || x.Remote_UID == 1)))
+                                    && (x.Remote_Type == ProgrammType.NotGroup || x.Remote_UID == 1)))
                             {
                                 // Each relay runs on the thread pool. Query must start with an
                                 // element: either an XQuery wrapper whose first child is the

@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using CalvaZa.Log;
+using CalvaZa.Threading.PipePool;
+using CalvaZa.Tools;
+using DranoVan;
+using DranoVan.Threading.Communication.Base;
+using DranoVan.Threading.Communication.Client;
+using DranoVan.Threading.Communication.Enums;
+using DranoVan.Threading.Communication.Server;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The pipe channel between the programs: a MessageServer (the host) and a MessageClient (a
+    /// program) over a real named pipe, which Mono makes a socket file.
+    /// </summary>
+    public class PipeTests
+    {
+        static PipeTests()
+        {
+            // The Hello asks DesignMode, which asks WPF (PresentationFramework, missing under Mono);
+            // outside a designer its answer is false.
+            typeof(DesignMode).GetField("_isInDesignMode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+
+        /// <summary>
+        /// A program that waits one second for a result instead of the pool's minute.
+        /// </summary>
+        private class Client : MessageClient
+        {
+            public Client(string guid) : base(guid) { }
+
+            protected override int ConstWaitCommand => 1000;
+        }
+
+        private static MessageServer Server(out Func<Client> connect)
+        {
+            string id = Guid.NewGuid().ToString("N");
+            var server = new MessageServer(id);
+            connect = () => new Client(Constants.PipeName + "_" + id);
+            return server;
+        }
+
+        [Fact]
+        public void ClientAndServerConnectWithTheHandshake()
+        {
+            using (var server = Server(out var connect))
+            {
+                var connected = new ManualResetEventSlim();
+                server.ConnectedEvent += (s, e) => connected.Set();
+                using (var client = connect())
+                {
+                    Assert.True(client.IsConnected);
+                    Assert.True(connected.Wait(5000));
+                    Assert.True(server.IsConnected);
+                }
+            }
+        }
+
+        [Fact]
+        public void CommandsOfTheClientReachTheServerAndTheirResultsComeBack()
+        {
+            using (var server = Server(out var connect))
+            using (var client = connect())
+            {
+                server.GetAdvancedModeFunction = () => true;
+                Assert.True(client.GetAdvancedMode());
+
+                object advancedBy = null;
+                server.SetAdvancedModeAction = (mode, sender) => advancedBy = mode ? sender : null;
+                client.SetAdvancedMode(true);
+                Assert.Same(server, advancedBy);
+
+                XElement config = null;
+                server.SetRetomConfigXMLAction = (pool, xml, done) => { config = xml; return null; };
+                client.SetRetomConfig(new XElement("Info", new XAttribute("OscilloscopeTime", "2.5")));
+                Assert.Equal("2.5", (string)config.Attribute("OscilloscopeTime"));
+            }
+        }
+
+        [Fact]
+        public void CommandRefusedOrUnansweredEndsInBasePoolException()
+        {
+            using (var server = Server(out var connect))
+            using (var client = connect())
+            {
+                server.SetRetomConfigXMLAction = (pool, xml, done) => "refused";
+                var refused = Assert.Throws<BasePoolException>(() => client.SetRetomConfig(new XElement("Info")));
+                Assert.Equal("refused", refused.Message);
+
+                var busy = new ManualResetEventSlim();
+                server.GetAdvancedModeFunction = () => busy.Wait(5000);
+                var timeout = Assert.Throws<BasePoolException>(() => client.GetAdvancedMode());
+                Assert.Equal(PoolErrors.Command_ResultNotResive, timeout.ResultCode);
+                busy.Set();
+            }
+        }
+
+        [Fact]
+        public void EventOfTheServerReachesTheClient()
+        {
+            using (var server = Server(out var connect))
+            using (var client = connect())
+            {
+                MessageEventReciveArg received = null;
+                client.EventRecive += (s, e) => received = e;
+                server.SendEvent(EventsEnum.StartEvent, new XElement("Retom", "7"));
+                Assert.Equal(EventsEnum.StartEvent, received.Event);
+                Assert.Equal("7", (string)received.Query.Element("Retom"));
+            }
+        }
+
+        [Fact]
+        public void LogLineOfTheClientGoesToTheLogOfTheServer()
+        {
+            using (var server = Server(out var connect))
+            using (var client = connect())
+            {
+                // what Logging does with a line once SetBasePool(client) is set
+                string line = "[Warning] pipe log " + Guid.NewGuid();
+                client.LogWriteLine(line.Substring(10), Logging.LogLevelEnum.Warning);
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(Logging.LogFilePath) && File.ReadAllText(Logging.LogFilePath).Contains(line), 5000));
+            }
+        }
+
+        [Fact]
+        public void ClientReportsDisconnectedWhenTheServerIsDisposed()
+        {
+            var server = Server(out var connect);
+            using (var client = connect())
+            {
+                var disconnected = new ManualResetEventSlim();
+                client.DisconnectedEvent += (s, e) => disconnected.Set();
+                server.Dispose();
+                Assert.True(disconnected.Wait(5000));
+                Assert.False(client.IsConnected);
+            }
+        }
+
+        [Fact]
+        public void ServerReportsDisconnectedWhenTheClientLeaves()
+        {
+            using (var server = Server(out var connect))
+            {
+                var connected = new ManualResetEventSlim();
+                var disconnected = new ManualResetEventSlim();
+                server.ConnectedEvent += (s, e) => connected.Set();
+                server.DisconnectedEvent += (s, e) => disconnected.Set();
+                using (var client = connect())
+                    Assert.True(connected.Wait(5000));
+                Assert.True(disconnected.Wait(5000));
+                Assert.False(server.IsConnected);
+            }
+        }
+    }
+}
