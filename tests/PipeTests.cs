@@ -29,31 +29,31 @@ namespace Tests
         }
 
         /// <summary>
-        /// A program that waits one second for a result instead of the pool's minute.
+        /// A program that waits two seconds for a result (and for the server's Hello) instead of
+        /// the pool's minute.
         /// </summary>
-        private class Client : MessageClient
+        private class QuickClient : MessageClient
         {
-            public Client(string guid) : base(guid) { }
+            public QuickClient(string guid) : base(guid) { }
 
-            protected override int ConstWaitCommand => 1000;
+            protected override int ConstWaitCommand => 2000;
         }
 
-        private static MessageServer Server(out Func<Client> connect)
+        private static MessageServer Server(out string pipe)
         {
             string id = Guid.NewGuid().ToString("N");
-            var server = new MessageServer(id);
-            connect = () => new Client(Constants.PipeName + "_" + id);
-            return server;
+            pipe = Constants.PipeName + "_" + id;
+            return new MessageServer(id);
         }
 
         [Fact]
         public void ClientAndServerConnectWithTheHandshake()
         {
-            using (var server = Server(out var connect))
+            using (var server = Server(out var pipe))
             {
                 var connected = new ManualResetEventSlim();
                 server.ConnectedEvent += (s, e) => connected.Set();
-                using (var client = connect())
+                using (var client = new MessageClient(pipe))
                 {
                     Assert.True(client.IsConnected);
                     Assert.True(connected.Wait(5000));
@@ -65,8 +65,8 @@ namespace Tests
         [Fact]
         public void CommandsOfTheClientReachTheServerAndTheirResultsComeBack()
         {
-            using (var server = Server(out var connect))
-            using (var client = connect())
+            using (var server = Server(out var pipe))
+            using (var client = new MessageClient(pipe))
             {
                 server.GetAdvancedModeFunction = () => true;
                 Assert.True(client.GetAdvancedMode());
@@ -86,8 +86,8 @@ namespace Tests
         [Fact]
         public void CommandRefusedOrUnansweredEndsInBasePoolException()
         {
-            using (var server = Server(out var connect))
-            using (var client = connect())
+            using (var server = Server(out var pipe))
+            using (var client = new QuickClient(pipe))
             {
                 server.SetRetomConfigXMLAction = (pool, xml, done) => "refused";
                 var refused = Assert.Throws<BasePoolException>(() => client.SetRetomConfig(new XElement("Info")));
@@ -104,8 +104,8 @@ namespace Tests
         [Fact]
         public void EventOfTheServerReachesTheClient()
         {
-            using (var server = Server(out var connect))
-            using (var client = connect())
+            using (var server = Server(out var pipe))
+            using (var client = new MessageClient(pipe))
             {
                 MessageEventReciveArg received = null;
                 client.EventRecive += (s, e) => received = e;
@@ -118,21 +118,31 @@ namespace Tests
         [Fact]
         public void LogLineOfTheClientGoesToTheLogOfTheServer()
         {
-            using (var server = Server(out var connect))
-            using (var client = connect())
+            using (var server = Server(out var pipe))
+            using (var client = new MessageClient(pipe))
             {
                 // what Logging does with a line once SetBasePool(client) is set
                 string line = "[Warning] pipe log " + Guid.NewGuid();
                 client.LogWriteLine(line.Substring(10), Logging.LogLevelEnum.Warning);
-                Assert.True(SpinWait.SpinUntil(() => File.Exists(Logging.LogFilePath) && File.ReadAllText(Logging.LogFilePath).Contains(line), 5000));
+                Assert.True(SpinWait.SpinUntil(() => LogContains(line), 5000));
             }
+        }
+
+        // Read beside the writer: a reader that shares the file for reading only makes Logging's
+        // append fail, and Logging drops the line.
+        private static bool LogContains(string line)
+        {
+            Thread.Sleep(50);
+            if (!File.Exists(Logging.LogFilePath)) return false;
+            using (var log = new StreamReader(new FileStream(Logging.LogFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return log.ReadToEnd().Contains(line);
         }
 
         [Fact]
         public void ClientReportsDisconnectedWhenTheServerIsDisposed()
         {
-            var server = Server(out var connect);
-            using (var client = connect())
+            var server = Server(out var pipe);
+            using (var client = new MessageClient(pipe))
             {
                 var disconnected = new ManualResetEventSlim();
                 client.DisconnectedEvent += (s, e) => disconnected.Set();
@@ -145,13 +155,13 @@ namespace Tests
         [Fact]
         public void ServerReportsDisconnectedWhenTheClientLeaves()
         {
-            using (var server = Server(out var connect))
+            using (var server = Server(out var pipe))
             {
                 var connected = new ManualResetEventSlim();
                 var disconnected = new ManualResetEventSlim();
                 server.ConnectedEvent += (s, e) => connected.Set();
                 server.DisconnectedEvent += (s, e) => disconnected.Set();
-                using (var client = connect())
+                using (var client = new MessageClient(pipe))
                     Assert.True(connected.Wait(5000));
                 Assert.True(disconnected.Wait(5000));
                 Assert.False(server.IsConnected);
