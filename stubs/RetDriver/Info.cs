@@ -251,7 +251,8 @@ namespace RetDriver.Info.Commands
             _info = info;
         }
 
-        /// <summary>Set by a success callback that refuses the result; the command is undone.</summary>
+        /// <summary>Set by a success callback that refuses the result; the command is undone and
+        /// the error callback gets ExceptionMessage.</summary>
         public bool IsExcepts { get; set; }
         public string ExceptionMessage { get; set; }
 
@@ -329,6 +330,7 @@ namespace RetDriver.Info.Commands
                 {
                     _info.ErrorLogger.LogWriteLine(ExceptionMessage, Logging.LogLevelEnum.Error);
                     undo?.Invoke();
+                    error?.Invoke(new InfoException(ExceptionMessage, Title, null));
                 }
             });
         }

@@ -15,7 +15,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-using CalvaZa.Extern.InterOp;
 using CalvaZa.Log;
 using CalvaZa.Programms;
 using CalvaZa.Tools;
@@ -25,7 +24,6 @@ using RetDriver.Info.Base;
 using RetDriver.Info.Extensions;
 using RetDriver.Server;
 
-using DranoVan.Extern.InterOp;
 using DranoVan.Threading.Communication.Base;
 using DranoVan.Threading.Communication.Client;
 using DranoVan.Threading.Communication.Server;
@@ -160,7 +158,7 @@ namespace DranoVan.Windows
                                 info.WorkingRetoms[0].Communication.ConnectionType = ConnectTypeEnum.COM;
                             }
 
-                            Logging.LogWriteLine(string.Format(_cli_localization.Loging_RetomTypeParse, info.WorkingRetoms[0].Communication.ConnectionType.ToString()), Logging.LogLevelEnum.Debug, needLocalization: true);
+                            Logging.LogWriteLine(string.Format(_cli_localization.Loging_RetomConnectionTypeParse, info.WorkingRetoms[0].Communication.ConnectionType.ToString()), Logging.LogLevelEnum.Debug, needLocalization: true);
                         }
                     }
                 }
@@ -329,6 +327,10 @@ namespace DranoVan.Windows
             // Manual placement lets the bound WindowTop and WindowLeft decide where the window
             // opens.
             this.WindowStartupLocation = WindowStartupLocation.Manual;
+
+            // F1 and the view model's help command (ApplicationCommands.Help on this window)
+            // open the program's help through HelpProvider.
+            HelpProvider.SetIsHelpProvider(this, true);
 
             this.ManipulationStarting += MainWindow_ManipulationStarting;
             this.ManipulationDelta += MainWindow_ManipulationDelta;

@@ -9,7 +9,6 @@ using CalvaZa.Programms;
 using CalvaZa.Log;
 using RetDriver.Info;
 using RetDriver.Info.Commands;
-using DranoVan.Windows.Help;
 using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
 using System.Windows.Media;
@@ -18,29 +17,10 @@ using CalvaZa.Tools.Linq;
 using System.Threading;
 using DranoVan.RetomConfig.View;
 using RetDriver.Info.Model;
-using CalvaZa.MarkerSequences;
 using DranoVan.RetomConfig.View.RetomListDialogs;
-using DranoVan.Windows.View;
-using DranoVan.ChagneableHSProj.View;
-using DranoVan.ChagneableHSProj.Model;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using DranoVan.RetomConfig.Model.Chanel;
-using DranoVan.Analogs.View;
 using System.Windows.Forms;
-using System.Windows.Xps.Packaging;
-using System.Windows.Xps;
-using System.Windows.Xps.Serialization;
-using System.Printing;
 using DranoVan.Threading.Communication.Base;
-using DranoVan.Documents.View;
-using System.Drawing.Design;
-using DranoVan.Equipment.View.Equipment;
 using System.Windows.Threading;
-using DranoVan.Equipment.Model;
-using DranoVan.Equipment.Model.Message;
-using DranoVan.Windows.Extensions;
-using CalvaZa.MarkerSequences.Comparetors;
-using DranoVan.Windows.Wizards;
 using RetDriver.Info.Psinc;
 using RetDriver.Server;
 
@@ -56,9 +36,7 @@ namespace DranoVan.Windows
 		/// </summary>
 		protected virtual bool ConnectAndPowerOnAndStartProcess(Action<MainWindowViewModel> postAction, StartTestSettings settings)
 		{
-			var isSetNewRetom = false;
-			Retom findRetom = null;
-			AutoResetEvent compliteEvent = new AutoResetEvent(false);
+			var qd = new u { qa = this, compliteEvent = new AutoResetEvent(false) };
 			while (true)
 			{
 				if (!_retomInfo.IsConnected || _retomInfo.IsDisconnected)
@@ -70,35 +48,29 @@ namespace DranoVan.Windows
 						// through search, address checks and association.
 						foreach (var retom in _retomInfo.WorkingRetoms.Where(x => x.Type != RetDriver.Info.Base.RetomTypeEnum.IEC61850))
 						{
+							var retomContext = new v { retom = retom, qd = qd };
 							// A negative serial number means the device has not been found yet, so
-							// a search popup is shown until the finder reports success or its
-							// timer runs out.
+							// a search popup is shown until the finder reports a working, associated
+							// device (which is swapped in) or five search rounds have passed.
 							if (retom.RetomSN < 0)
 							{
 								var dlg = WaitingPopup.ShowMessage(Parent as Window,
 									LanguageResource.GetResource(null).MainWindow_DeviceSearching,
 									LanguageResource.GetResource(null).MainWindow_DeviceSearching_Title);
-								AutoResetEvent complite = new AutoResetEvent(false);
-								var RetomFindEvent = new EventHandler<RetDriver.Info.Find.RetomSearchEventHandlerArg>(
-									(object sender, RetDriver.Info.Find.RetomSearchEventHandlerArg e) =>
-									{
-										if (e.IsSuccesFinded || e.TimeindercIsComplite)
-										{
-											complite.Set();
-										}
-									});
-								// The search popup is modal, so this worker thread waits for the
-								// finder event and then closes it. The handler is unsubscribed
-								// first so that later searches cannot signal this popup.
+								var search = new RetomSearchContext { complete = new AutoResetEvent(false), PopupWindow = dlg, retomContext = retomContext };
+								var RetomFindEvent = search.RetomFindEvent = search.OnRetomFound;
+								// The search popup is modal, so this worker thread subscribes the
+								// handler, runs the search rounds and then closes the popup. The
+								// handler is unsubscribed so that later searches cannot signal it.
 								var thread = new Thread(() =>
 								{
-									complite.WaitOne();
+									search.SearchRetoms();
 									FinderPlugins.ForEach(x => x.OnRetomSearchMessageResive -= RetomFindEvent);
 									dlg.Close(true);
 								});
 								thread.Start();
 								dlg.ShowDialog();
-								if (compliteEvent.WaitOne(1))
+								if (qd.compliteEvent.WaitOne(1))
 								{
 									restart = true;
 									break;
@@ -126,9 +98,9 @@ namespace DranoVan.Windows
 								FinderPlugins != null && FinderPlugins.Any())
 							{
 
-								// While the finder still reports a duplicate address, a wait popup
-								// stays open. The worker checks the status every 500 ms and closes
-								// the popup once the status changes.
+								// While the finder reports a duplicate address, a wait popup is
+								// shown. The worker waits up to 10 s while the ping is in progress
+								// and then closes it.
 								if (retom.Communication.NET_RetomFindStatus ==
 									RetDriver.Info.Find.RetomStatusEnum.NET_RETOMFIND_STATUS_DUBLICATE_IP)
 								{
@@ -138,26 +110,7 @@ namespace DranoVan.Windows
 										string.Format(LanguageResource.GetResource(null).MainWindow_DeviceCheckConnection,
 										retom.RetomSN),
 										LanguageResource.GetResource(null).MainWindow_DeviceSearching_Title);
-									ThreadPool.QueueUserWorkItem((s) =>
-									{
-										// The worker waits until the popup is visible before it
-										// signals or closes it, so the close cannot arrive before
-										// the popup is shown.
-										while (!dlg.IsVisible)
-										{
-											Thread.Sleep(100);
-										}
-
-										wait_testing_starting.Set();
-
-										while (retom.Communication.NET_RetomFindStatus ==
-											RetDriver.Info.Find.RetomStatusEnum.NET_RETOMFIND_STATUS_DUBLICATE_IP)
-										{
-											Thread.Sleep(500);
-										}
-										Invoke(new Action(() => { dlg.Close(true); }));
-										wait_testing_complite.Set();
-									});
+									ThreadPool.QueueUserWorkItem(new PingTestContext { wait_testing_starting = wait_testing_starting, wait_testing_complite = wait_testing_complite, PopupWindow = dlg, retomContext = retomContext }.WaitPingResult);
 
 									// This makes sure the worker has started watching before this
 									// thread blocks in the modal dialog.
@@ -168,8 +121,9 @@ namespace DranoVan.Windows
 
 
 								// Not-found and unknown statuses both get a short "wait until
-								// ready" popup. The worker closes it as soon as it becomes
-								// visible.
+								// ready" popup. The worker closes it once the status is neither
+								// Finded nor PingFailed (at once for these two), at the latest
+								// after 10 s; the Set after the dialog stops the worker.
 								if (retom.Communication.NET_RetomFindStatus ==
 									(RetDriver.Info.Find.RetomStatusEnum)RetDriver.Info.Find.RetomFindStatus.
 									NET_RETOMFIND_STATUS_RETOM_NOT_FOUND ||
@@ -182,18 +136,7 @@ namespace DranoVan.Windows
 										LanguageResource.GetResource(null).MainWindow_WaitReady);
 									AutoResetEvent waite_assign_complite = new AutoResetEvent(false);
 									AutoResetEvent waite_assign_running = new AutoResetEvent(false);
-									ThreadPool.QueueUserWorkItem((s) =>
-									{
-										while (!whaitDialog.IsVisible)
-										{
-											Thread.Sleep(100);
-										}
-
-										waite_assign_running.Set();
-
-										Invoke(new Action(() => { whaitDialog.Close(true); }));
-										waite_assign_complite.Set();
-									});
+									ThreadPool.QueueUserWorkItem(new FirmwareCheckContext { waite_assign_running = waite_assign_running, whaitDialog = whaitDialog, waite_assign_complite = waite_assign_complite, retomContext = retomContext }.WaitFirmwareCheck);
 
 									waite_assign_running.WaitOne();
 									whaitDialog.ShowDialog();
@@ -267,18 +210,10 @@ namespace DranoVan.Windows
 										LanguageResource.GetResource(null).MainWindow_WaitReady);
 									AutoResetEvent waite_assign_complite = new AutoResetEvent(false);
 									AutoResetEvent waite_assign_running = new AutoResetEvent(false);
-									ThreadPool.QueueUserWorkItem((s) =>
-									{
-										while (!whaitDialog.IsVisible)
-										{
-											Thread.Sleep(100);
-										}
-
-										waite_assign_running.Set();
-
-										Invoke(new Action(() => { whaitDialog.Close(true); }));
-										waite_assign_complite.Set();
-									});
+									// The worker asks the finders again every 10 s and closes the
+									// popup once the ping succeeds, at the latest after 30 s; the Set
+									// after the dialog stops the worker.
+									ThreadPool.QueueUserWorkItem(new FindProcessAssignContext { waite_assign_running = waite_assign_running, waite_assign_complite = waite_assign_complite, whaitDialog = whaitDialog, retomContext = retomContext }.WaitAssign);
 
 									waite_assign_running.WaitOne();
 									whaitDialog.ShowDialog();
@@ -346,6 +281,19 @@ namespace DranoVan.Windows
 									return;
 
 								}
+							}
+						}
+						// A device whose firmware is older than required asks whether to update
+						// it. Only No goes on with the start; Yes and Cancel refuse the connect.
+						foreach (var retom in _retomInfo.WorkingRetoms.Where(p => p.FirmwareVersion?.CompareTo(p.RequiredVersion) < 0))
+						{
+							var question = new FirmwareUpdateQuestionContext { retomContext = new RetomContext { retom = retom, owner = qd } };
+							Invoke(new Action(question.ShowFirmwareUpdateQuestion));
+							if (question.messres != MessageBoxResult.No)
+							{
+								c.IsExcepts = true;
+								c.ExceptionMessage = LanguageResource.GetResource(null).MainWindow_NeedUpdateRetomFirmware;
+								return;
 							}
 						}
 						if (!PowerOnAndStartProcess(postAction, settings))

@@ -1,6 +1,4 @@
-using Dynamics.Frameworks.MMS.Reports;
 using Microsoft.Win32;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using CalvaZa;
 using CalvaZa.Log;
 using CalvaZa.NotifyPropertyChanged;
@@ -11,20 +9,12 @@ using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Mms;
 using RetDriver.Server;
-using DranoVan.Classes;
 using DranoVan.Threading.Communication.Base;
 using DranoVan.Threading.Communication.Client;
 using DranoVan.Themes;
 using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
-using DranoVan.Windows.Controls.DataGrid;
-using DranoVan.Windows.Controls.Test;
-using DranoVan.Windows.IO.Configuration;
-using DranoVan.Windows.IO.Configuration.Core;
-using DranoVan.Windows.IO.Configuration.Workspace;
-using DranoVan.Windows.Menu;
 using DranoVan.Windows.Model;
-using DranoVan.Windows.Parameters;
 using DranoVan.Windows.Resources;
 using DranoVan.Windows.ViewConfig;
 using System;
@@ -82,7 +72,7 @@ namespace DranoVan.Windows
                 return _isCanConnect && !_isServerBusy && !_is_starting && IsConnected;
             }
         }
-        [NotifyPropertyChanged.NoMagic]
+        [NoMagic]
         public virtual bool CanStart
         {
             get
@@ -110,7 +100,7 @@ namespace DranoVan.Windows
                 }
             }
         }
-        [NotifyPropertyChanged.NoMagic]
+        [NoMagic]
         public virtual bool CanStop
         {
             get
@@ -172,7 +162,7 @@ namespace DranoVan.Windows
         {
             return true;
         }
-        [NotifyPropertyChanged.NoMagic]
+        [NoMagic]
         public virtual bool CanClearCommand
         {
             get
@@ -321,6 +311,23 @@ namespace DranoVan.Windows
                     }
                 }
             }
+        }
+        /// <summary>
+        /// The routed HardwareSettings (Ctrl+H) opens the hardware settings of the window's view
+        /// model on the tab given as parameter; CastomSettingsCommand (Ctrl+F1) opens its view
+        /// configuration dialog.
+        /// </summary>
+        private static void HardwareSettingsExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            MainWindow w = e.OriginalSource is DependencyObject ? Window.GetWindow(e.OriginalSource as DependencyObject) as MainWindow : null;
+            if (w != null && w.MainViewModel != null && w.MainViewModel.HardwareSettingsCommand.CanExecute(e.Parameter))
+                w.MainViewModel.HardwareSettings(e.Parameter);
+        }
+        private static void CastomSettingsExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            MainWindow w = e.OriginalSource is DependencyObject ? Window.GetWindow(e.OriginalSource as DependencyObject) as MainWindow : null;
+            if (w != null && w.MainViewModel != null)
+                w.MainViewModel.DoShowViewConfigCommand();
         }
         private static void CanSingleHardwareSettingsExecuted(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -525,6 +532,8 @@ namespace DranoVan.Windows
             // Window.GetWindow.
             CommandBinding cbSinglHardwareSettings = new CommandBinding(MainWindowCommands.SinglHardwareSettings, SingleHardwareSettingsExecuted, CanSingleHardwareSettingsExecuted);
             CommandManager.RegisterClassCommandBinding(typeof(FrameworkElement), cbSinglHardwareSettings);
+            CommandManager.RegisterClassCommandBinding(typeof(FrameworkElement), new CommandBinding(MainWindowCommands.HardwareSettings, HardwareSettingsExecuted));
+            CommandManager.RegisterClassCommandBinding(typeof(FrameworkElement), new CommandBinding(MainWindowCommands.CastomSettingsCommand, CastomSettingsExecuted));
 
             CommandBinding cbExecuteOscilloscope = new CommandBinding(MainWindowCommands.ExecuteOscilloscope, ExecuteOscilloscopeExecuted, CanExecuteOscilloscopeExecuted);
             CommandManager.RegisterClassCommandBinding(typeof(FrameworkElement), cbExecuteOscilloscope);

@@ -2,22 +2,18 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Dynamics.Frameworks.Relay.Threads;
-using Dynamics.Frameworks.Relay.Tools;
 using Dynamics.Frameworks.Relay.Xaml;
-using CalvaZa.Common.Consts;
 using CalvaZa.Log;
 using CalvaZa.Tools;
 using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
 using DranoVan.Windows.Core;
-using DranoVan.Actions.Parameters;
-using DranoVan.Windows.Module_Framework.Controls;
 using RetDriver.Driver;
 using RetDriver.Info;
 using RetDriver.Info.Find;
@@ -25,7 +21,6 @@ using RetDriver.Info.Mms;
 using RetDriver.Resources;
 using RetDriver.Server;
 using RetDriver.Info.Base;
-using Dynamics.Frameworks.MMS.Reports;
 using RetomStatusEnum = RetDriver.Driver.RetomStatusEnum;
 
 namespace DranoVan.Windows
@@ -388,7 +383,7 @@ namespace DranoVan.Windows
       {
         // In design mode, or when there are no finder plugins, no checks are started. Instead each
         // Retom's network status is reset to Unknown and its association to null.
-        if (!DesignMode.IsInDesignMode && FinderPlugins != null)
+        if (!CalvaZa.Tools.DesignMode.IsInDesignMode && FinderPlugins != null)
         {
           foreach (Retom retom in retomCollection)
           {
@@ -410,7 +405,7 @@ namespace DranoVan.Windows
 
     private void StopRetomCollectionCheckAccess(IEnumerable<Retom> retomCollection)
     {
-      if (retomCollection != null && !DesignMode.IsInDesignMode && FinderPlugins != null)
+      if (retomCollection != null && !CalvaZa.Tools.DesignMode.IsInDesignMode && FinderPlugins != null)
       {
         foreach (Retom retom in retomCollection)
         {

@@ -8,13 +8,11 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Dynamics.Frameworks.MMS.Reports;
 using Dynamics.Frameworks.Relay.ComponentModel.Composition;
 using Microsoft.Win32;
 using CalvaZa.Log;
 using CalvaZa.NotifyPropertyChanged;
 using CalvaZa.Programms;
-using CalvaZa.Supports;
 using CalvaZa.Tools;
 using CalvaZa.Tools.Linq;
 using RetDriver;
@@ -26,13 +24,11 @@ using RetDriver.Info.Find;
 using RetDriver.Info.Mms;
 using RetDriver.Info.ViewModel;
 using RetDriver.Resources;
-using DranoVan.Files;
 using DranoVan.RetomConfig;
 using DranoVan.RetomConfig.Resources;
 using DranoVan.RetomConfig.View;
 using DranoVan.Threading.Communication.Client;
 using DranoVan.Themes;
-using DranoVan.Threading.Base;
 using DranoVan.Windows.Base;
 using DranoVan.Windows.Controls;
 using DranoVan.Windows.Model;
@@ -122,6 +118,8 @@ namespace DranoVan.Windows
 
         private bool _isCanConnect = true;
 
+        private bool md, mf, mg, mh;
+
         private readonly MainWindowModel _mainWindowModel = null;
 
         private MainThreadStatus _threadStatus = MainThreadStatus.Stoped;
@@ -147,7 +145,7 @@ namespace DranoVan.Windows
             var assembly = Assembly.GetAssembly(GetType());
             _mainWindowModel = new MainWindowModel(assembly.GetName().Name);
 
-            CanConnect = true;
+            _isCanConnect = true;
             CanStart = true;
             CanStop = false;
             CanPower = false;
@@ -178,7 +176,7 @@ namespace DranoVan.Windows
         {
             // Loads the finder only once; it is skipped when disabled by the constructor or inside
             // the designer, and later calls do nothing once PrivateFinderPlugins is set.
-            if (_EnableLoadFindPlugins && PrivateFinderPlugins == null && !DesignMode.IsInDesignMode)
+            if (_EnableLoadFindPlugins && PrivateFinderPlugins == null && !CalvaZa.Tools.DesignMode.IsInDesignMode)
             {
                 try
                 {
@@ -315,10 +313,9 @@ namespace DranoVan.Windows
 
         internal static bool IsProgramSyncModeEnabled(RetomSyncRunningModeEnum mode, int programmUID, int programmType)
         {
-            // This compares programmUID, not programmType, with a program-type constant. For that
-            // program the operate sync mode is rejected; every other mode and every other program
-            // is allowed.
-            if (programmUID == (int)ApplicationPluginConstants.ProgrammType.OBSSTM32)
+            // For programs of that type the operate sync mode is rejected; every other mode and
+            // every other program is allowed.
+            if (programmType == (int)ApplicationPluginConstants.ProgrammType.OBSSTM32)
             {
                 return mode != RetomSyncRunningModeEnum.OperateMode;
             }
@@ -337,7 +334,7 @@ namespace DranoVan.Windows
         {
             // For this program family the six-current groupings are not supported; the CUSTOM
             // grouping is judged later by the advanced-mode check.
-            if (programmUID == (int)ApplicationPluginConstants.ProgrammType.RETOM || ProgrammUID.IsProgrammFromTestObjectFamily(programmUID))
+            if (programmType == (int)ApplicationPluginConstants.ProgrammType.RETOM || ProgrammUID.IsProgrammFromTestObjectFamily(programmUID))
             {
                 return group != DefaultVirtualOutputConfigEnum.SIX_I_MAIN &&
                        group != DefaultVirtualOutputConfigEnum.SIX_I_RESERVE &&
@@ -356,7 +353,7 @@ namespace DranoVan.Windows
 
         internal static bool IsAnalogVoltageOutputsGroupingEnabled(DefaultVirtualOutputConfigEnum group, int programmUID, int programmType)
         {
-            if (programmUID == (int)ApplicationPluginConstants.ProgrammType.RETOM)
+            if (programmType == (int)ApplicationPluginConstants.ProgrammType.RETOM)
             {
                 return group != DefaultVirtualOutputConfigEnum.CUSTOM;
             }

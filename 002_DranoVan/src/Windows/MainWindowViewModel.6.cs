@@ -5,26 +5,20 @@ using CalvaZa;
 using CalvaZa.Log;
 using CalvaZa.Tools;
 using CalvaZa.Tools.Linq;
-using CalvaZa.Tools.Navigation;
-using CalvaZa.Tools.Threading;
 using DranoVan.Threading;
 using DranoVan.Tools;
 using DranoVan.Windows.Base;
-using DranoVan.Windows.Core.Messages;
-using DranoVan.Windows.Data;
 using DranoVan.Windows.Model;
 using RetDriver.Driver;
 using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Commands;
 using RetDriver.Info.Find;
-using Dynamics.Frameworks.MMS.Reports;
 using RetDriver.Info.Mms;
 using System.CodeDom;
 using System.Windows.Threading;
 using System.Windows.Forms;
 using RetDriver.Server;
-using DranoVan.AsynInvoker.Base;
 using DranoVan.Threading.Communication.Client;
 using DranoVan.Threading.Communication.Server;
 using DranoVan.Windows.Resources;
@@ -250,7 +244,7 @@ namespace DranoVan.Windows
         /// </summary>
         internal void SetPool(IMainWindowVMClientServer pool)
         {
-            if (DesignMode.IsInDesignMode)
+            if (CalvaZa.Tools.DesignMode.IsInDesignMode)
                 return;
 
             _pool = pool;

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using CalvaZa.Tools.Extensions;
-using RetDriver.Driver.EmergencyStateRetom;
+using static RetDriver.Driver.EmergencyStateRetom;
 using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Find;
@@ -23,7 +22,17 @@ namespace DranoVan.Windows
 {
 	public abstract partial class MainWindowViewModel : ViewModelBase
     {
+        private sealed class u{
+        	public MainWindowViewModel qa;
+        	public bool isSetNewRetom;
+        	public Retom findRetom;
+        	public AutoResetEvent compliteEvent;
+        }
         private sealed partial class v{
+        	public Retom retom;
+        	public MainWindowViewModel.u qd;
+        	public Action qe;
+        	public Action<IRetomFinderClient> qf;
         	/// <summary>
         	/// Swaps the found device in for the configured one. A different type is removed and
         	/// added again with a default virtual configuration. The same type keeps its place, and

@@ -9,7 +9,6 @@ namespace DranoVan.Windows
     using System.Linq;
     using System.Linq.Expressions;
     using System.Runtime.InteropServices;
-    using System.Runtime.Remoting.Messaging;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
@@ -26,22 +25,13 @@ namespace DranoVan.Windows
     using RetDriver.Info.Commands;
 
     using DranoVan.Diagnostics;
-    using DranoVan.General;
     using DranoVan.Language;
-    using DranoVan.Logging;
     using DranoVan.RetomConfig.View;
     using DranoVan.RetomConfig.View.RetomListDialogs;
     using DranoVan.Threading.Communication.Base;
-    using DranoVan.Updating;
-    using DranoVan.Velocity2000.FileIO;
-    using DranoVan.Velocity2000.FileIO.TestObject;
-    using DranoVan.Velocity2000.View;
     using DranoVan.Windows.Base;
-    using DranoVan.Windows.Base.Language;
     using DranoVan.Windows.Core;
     using DranoVan.Windows.Model;
-    using DranoVan.Windows.Model.Helper;
-    using DranoVan.Windows.Model.Settings;
     using DranoVan.Windows.Resources;
     using Screen = System.Windows.Forms.Screen;
 
@@ -660,7 +650,7 @@ namespace DranoVan.Windows
                                                                                                         _retomInfo.WorkingRetoms.ForEach(
                                                                                                                 retom => retom.OnConnect());
                                                                                                         OnConnected(postAction);
-                                                                                                    }, false);
+                                                                                                    });
                                                                         }
                                                                     }, exc =>
                                                                             DranoVan.Windows.Core.MessageBox.Show(Parent as System.Windows.Window, exc.Message, DranoVan.Windows.Resources.LanguageResource.GetResource(null).Error_Title, MessageBoxButton.OK,
@@ -718,7 +708,7 @@ namespace DranoVan.Windows
                                                                                                         {
                                                                                                             retomCommands.OnDisconnect();
                                                                                                             OnDisconnected();
-                                                                                                        }, false);
+                                                                                                        });
                                                                             }
                                                                         }));
                     }
@@ -740,7 +730,7 @@ namespace DranoVan.Windows
                                                                                                        {
                                                                                                            retomCommands.OnDisconnect();
                                                                                                            OnDisconnected();
-                                                                                                       }, false);
+                                                                                                       });
                                                                            }
                                                                        }, null);
                     }
@@ -871,6 +861,26 @@ namespace DranoVan.Windows
         /// </summary>
         protected virtual void Started()
         {
+        }
+
+        /// <summary>
+        /// Runs on the UI thread once the devices are connected, and hands on to postAction.
+        /// </summary>
+        protected virtual void OnConnected(Action<MainWindowViewModel> postAction)
+        {
+            if (postAction != null) postAction(this);
+        }
+
+        /// <summary>
+        /// Runs on the UI thread once the devices are disconnected: connect and start are
+        /// allowed again.
+        /// </summary>
+        protected virtual void OnDisconnected()
+        {
+            _is_disconnecting = false;
+            _isCanConnect = true;
+            RaisePropertyChanged(() => CanConnect);
+            RaisePropertyChanged(() => CanStart);
         }
 
         #endregion

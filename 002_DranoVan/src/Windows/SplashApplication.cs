@@ -6,7 +6,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using CalvaZa.Log;
 using DranoVan.Tools;
-using DranoVan.Controls;
+using DranoVan.Windows.Base;
 
 namespace DranoVan.Windows
 {
@@ -63,11 +63,24 @@ namespace DranoVan.Windows
         public SplashApplication()
             : base()
         {
+            // The splash is created first: WPF makes the first window the MainWindow, and the
+            // line below clears it again. Setting the flag shows it.
+            if (IsShowSplashScreen)
+            {
+                _splash = SplashScreenWindowInstance.Instance;
+                IsShowSplashScreen = true;
+            }
+
             // MainWindow starts empty, so the first non-splash window assigned later becomes the
             // main window.
             Current.MainWindow = null;
 
             ShutdownMode = ShutdownMode.OnMainWindowClose;
+
+            DispatcherUnhandledException += UnhandledException;
+            AppDomain.CurrentDomain.UnhandledException += UnhandledException;
+            Dispatcher.UnhandledException += UnhandledException;
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException += UnhandledException;
 
             if (SplashScreen != null)
             {

@@ -21,6 +21,14 @@ namespace CalvaZa.Programms
             /// </summary>
             Basic = 0,
             /// <summary>
+            /// Программы, не поддерживающие группировки шести токовых выходов и свою группировку выходов напряжения.
+            /// </summary>
+            RETOM = 1,
+            /// <summary>
+            /// Программы, не поддерживающие рабочий режим синхронизации.
+            /// </summary>
+            OBSSTM32 = 2,
+            /// <summary>
             /// Входят внутрь клиента как юай блок, например, manual control, sequencer, comtrade, harmonics. 
             /// </summary>
             Special = 1000,
