@@ -22,7 +22,7 @@ namespace Tests
                 Assert.Equal("smtp pass 1", CryptoSupport.Unsalt(stored, key));
             }
 
-            // The node once wrote with a placeholder key and read with the fixed one.
+            // Salted with another key, the text does not come back.
             string written = CryptoSupport.Salt("smtp pass 1", "<ENCRYPTION_KEY>");
             string read;
             try { read = CryptoSupport.Unsalt(written, fixedKey); }
