@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Input;
 using DranoVan.Windows.Controls.ViewModel;
 
 namespace DranoVan.Windows.Controls
