@@ -119,13 +119,6 @@ namespace DranoVan.RetomConfig.ViewModel
                         IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomTypeEnum._61850);
                 }
             };
-            // Whichever way the view is set (this property or the attached
-            // ViewModelBase.ParentProperty), its tabs and OK command are wired.
-            PropertyChanged += (sender, e) =>
-            {
-                if (e.PropertyName == "Parent")
-                    OnParentChanged();
-            };
         }
 
 
@@ -886,15 +879,13 @@ namespace DranoVan.RetomConfig.ViewModel
         }
 
         [NoMagic]
-        public new RetomConfigView Parent
+        public RetomConfigView Parent
         {
-            get { return base.Parent as RetomConfigView; }
-            set { base.Parent = value; }
-        }
-
-        private void OnParentChanged()
-        {
+            get { return (RetomConfigView)base.Parent; }
+            set
             {
+                base.Parent = value;
+
                 if (Parent != null)
                 {
                     // A resource key missing from the view just leaves that tab out.
