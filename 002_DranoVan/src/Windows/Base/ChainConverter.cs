@@ -39,26 +39,9 @@ namespace DranoVan.Windows.Base
 	}
 
 	/// <summary>
-	/// Multi-value twin of ChainConverter: the values are combined by Convert and the result goes
-	/// on through PostConverter when one is set.
+	/// Multi-value twin of ChainConverter: the values are combined by Convert, on the contract of
+	/// MultiConvertorBase.
 	/// </summary>
-	public abstract class MultiChainConverter : MarkupExtension, IMultiValueConverter {
-		public IValueConverter PostConverter { get; set; }
-		public object PostConverterParameter { get; set; }
-
-		public abstract object Convert(object[] values, Type targetType, object parameter, CultureInfo culture);
-
-		public virtual object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) {
-			throw new NotImplementedException();
-		}
-
-		object IMultiValueConverter.Convert(object[] values, Type targetType, object parameter, CultureInfo culture) {
-			var result = Convert(values, targetType, parameter, culture);
-			return PostConverter == null ? result : PostConverter.Convert(result, targetType, PostConverterParameter, culture);
-		}
-
-		public override object ProvideValue(IServiceProvider serviceProvider) {
-			return this;
-		}
+	public abstract class MultiChainConverter : MultiConvertorBase {
 	}
 }
