@@ -119,6 +119,13 @@ namespace DranoVan.RetomConfig.ViewModel
                         IsOnlyRetom61850 = _copuOfInfoModel.WorkingRetoms.All(x => x.Type == RetomTypeEnum._61850);
                 }
             };
+            // Whichever way the view is set (this property or the attached
+            // ViewModelBase.ParentProperty), its tabs and OK command are wired.
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Parent")
+                    OnParentChanged();
+            };
         }
 
 
@@ -879,13 +886,15 @@ namespace DranoVan.RetomConfig.ViewModel
         }
 
         [NoMagic]
-        public RetomConfigView Parent
+        public new RetomConfigView Parent
         {
-            get { return (RetomConfigView)base.Parent; }
-            set
-            {
-                base.Parent = value;
+            get { return base.Parent as RetomConfigView; }
+            set { base.Parent = value; }
+        }
 
+        private void OnParentChanged()
+        {
+            {
                 if (Parent != null)
                 {
                     // A resource key missing from the view just leaves that tab out.
