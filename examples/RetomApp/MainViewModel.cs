@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Microsoft.Win32;
 using DranoVan.Windows;
-using RetDriver.Info.Base;
 
 namespace RetomApp
 {
@@ -18,7 +17,7 @@ namespace RetomApp
 
         public override void FileNew()
         {
-            Load(new XElement("Info"));
+            _retomInfo.FromXElementWithValue(new XElement("Info"));
             FileName = null;
         }
 
@@ -30,7 +29,8 @@ namespace RetomApp
             var xml = XDocument.Load(dlg.FileName).XPathSelectElement("/*/RetomsSettings");
             if (xml == null || !(xml.FirstNode is XElement info))
                 return;
-            Load(info);
+            // The set values of the channels are read too, as when the hardware settings open a file.
+            _retomInfo.FromXElementWithValue(info);
             FileName = dlg.FileName;
         }
 
@@ -49,20 +49,6 @@ namespace RetomApp
                 return;
             Save(dlg.FileName);
             FileName = dlg.FileName;
-        }
-
-        private void Load(XElement info)
-        {
-            // The set values of the channels are read too, as when the hardware settings open a file.
-            ValueAttribute.LoadValue = true;
-            try
-            {
-                _retomInfo.FromXElement(info);
-            }
-            finally
-            {
-                ValueAttribute.LoadValue = false;
-            }
         }
 
         /// <summary>
