@@ -235,13 +235,10 @@ namespace RetDriver.Info.Find
     }
 
     /// <summary>
-    /// A message of the finder service: a device found, or (TimeindercIsComplite) the end of a
-    /// search round.
+    /// A message of the finder service about one device.
     /// </summary>
     public class RetomSearchEventHandlerArg : EventArgs
     {
-        public bool IsSuccesFinded { get; set; }
-        public bool TimeindercIsComplite { get; set; }
         public RetomTypeEnum RetomType { get; set; }
         public int RetomSN { get; set; }
         public ConnectTypeEnum Connection { get; set; }

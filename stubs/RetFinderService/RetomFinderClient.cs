@@ -28,8 +28,8 @@ namespace RetFinderService
         public bool CheckService() => true;
 
         /// <summary>
-        /// Runs one search round in the background: a message per device found, then a message
-        /// with TimeindercIsComplite and OnSearchComplite.
+        /// Runs one search round in the background: a message per device found, then
+        /// OnSearchComplite.
         /// </summary>
         public void StartSearchRetoms()
         {
@@ -42,7 +42,6 @@ namespace RetFinderService
                         break;
                     OnRetomSearchMessageResive?.Invoke(this, ToMessage(found));
                 }
-                OnRetomSearchMessageResive?.Invoke(this, new RetomSearchEventHandlerArg { TimeindercIsComplite = true, RetomSN = -1 });
                 OnSearchComplite?.Invoke(this, EventArgs.Empty);
             });
         }
@@ -119,7 +118,6 @@ namespace RetFinderService
             bool busy = found.Status == "busy" && associated != true;
             return new RetomSearchEventHandlerArg
             {
-                IsSuccesFinded = true,
                 RetomType = found.RetomType,
                 RetomSN = found.RetomSN,
                 Connection = found.ConnectType,
