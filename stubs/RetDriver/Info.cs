@@ -298,7 +298,7 @@ namespace RetDriver.Info.Commands
             Run(r => r.Driver.CheckConnected(), ok, null, true);
         }
 
-        public void OnConnect() => _info.WorkingRetoms.ToList().ForEach(x => x.RaiseStateChanged());
+        public void OnConnect() => _info.WorkingRetoms.ToList().ForEach(x => x.OnConnect());
 
         public void OnDisconnect() => OnConnect();
 

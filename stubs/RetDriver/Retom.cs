@@ -121,8 +121,6 @@ namespace RetDriver.Info
         /// </summary>
         public void Update61850Settings() { }
 
-        internal void RaiseStateChanged() => OnConnect();
-
         public override string ToString() => Resources.LanguageResource.GetNameByType(null, Type) + " " + RetomSN;
 
         private void BuildChanels()
