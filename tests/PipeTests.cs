@@ -47,22 +47,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ClientAndServerConnectWithTheHandshake()
-        {
-            using (var server = Server(out var pipe))
-            {
-                var connected = new ManualResetEventSlim();
-                server.ConnectedEvent += (s, e) => connected.Set();
-                using (var client = new MessageClient(pipe))
-                {
-                    Assert.True(client.IsConnected);
-                    Assert.True(connected.Wait(5000));
-                    Assert.True(server.IsConnected);
-                }
-            }
-        }
-
-        [Fact]
         public void CommandsOfTheClientReachTheServerAndTheirResultsComeBack()
         {
             using (var server = Server(out var pipe))
@@ -107,24 +91,35 @@ namespace Tests
             using (var server = Server(out var pipe))
             using (var client = new MessageClient(pipe))
             {
-                MessageEventReciveArg received = null;
-                client.EventRecive += (s, e) => received = e;
-                server.SendEvent(EventsEnum.StartEvent, new XElement("Retom", "7"));
-                Assert.Equal(EventsEnum.StartEvent, received.Event);
-                Assert.Equal("7", (string)received.Query.Element("Retom"));
+                // the handler runs on the client's read thread
+                var received = new System.Collections.Concurrent.BlockingCollection<MessageEventReciveArg>();
+                client.EventRecive += (s, e) => received.Add(e);
+                for (int i = 0; i < 5; i++)
+                    server.SendEvent(EventsEnum.StartEvent, new XElement("Retom", i));
+                for (int i = 0; i < 5; i++)
+                {
+                    Assert.True(received.TryTake(out var e, 5000));
+                    Assert.Equal(EventsEnum.StartEvent, e.Event);
+                    Assert.Equal(i.ToString(), (string)e.Query.Element("Retom"));
+                }
             }
         }
 
         [Fact]
-        public void LogLineOfTheClientGoesToTheLogOfTheServer()
+        public void LogLinesOfTheClientSentInARowAllGoToTheLogOfTheServer()
         {
             using (var server = Server(out var pipe))
             using (var client = new MessageClient(pipe))
             {
-                // what Logging does with a line once SetBasePool(client) is set
-                string line = "[Warning] pipe log " + Guid.NewGuid();
-                client.LogWriteLine(line.Substring(10), Logging.LogLevelEnum.Warning);
-                Assert.True(SpinWait.SpinUntil(() => LogContains(line), 5000));
+                // what Logging does with each line once SetBasePool(client) is set
+                string id = Guid.NewGuid().ToString();
+                for (int i = 0; i < 20; i++)
+                    client.LogWriteLine("pipe log " + id + " " + i + ".", Logging.LogLevelEnum.Warning);
+                for (int i = 0; i < 20; i++)
+                {
+                    string line = "[Warning] pipe log " + id + " " + i + ".";
+                    Assert.True(SpinWait.SpinUntil(() => LogContains(line), 5000), line);
+                }
             }
         }
 

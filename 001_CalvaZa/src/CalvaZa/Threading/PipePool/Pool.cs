@@ -288,7 +288,7 @@ namespace CalvaZa.Threading.PipePool
                 {
                     try
                     {
-                        using(XmlReader xmlreader = XmlReader.Create(_pipeStream, query_reader_settings))
+                        using(XmlReader xmlreader = XmlReader.Create(_isWindows ? (Stream)_pipeStream : new MessageReadStream(_pipeStream), query_reader_settings))
                         {
                             if(_pipeStream == null || !_pipeStream.IsConnected) { return; }
 
