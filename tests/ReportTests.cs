@@ -39,5 +39,17 @@ namespace Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void ExportIntoMissingFolderGivesNull()
+        {
+            XElement protocol = XElement.Load(Data("protocol.xml"));
+            protocol.SetAttributeValue("TemplateFilePath", Data("main.doc"));
+            string report = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Протокол.doc");
+
+            string result = new RetProtocolGeneratorManager().Export(report, protocol.ToString(), new Dictionary<string, object>());
+
+            Assert.Null(result);
+        }
     }
 }

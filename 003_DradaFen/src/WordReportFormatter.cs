@@ -1221,6 +1221,7 @@ namespace DradaFen
             catch (Exception ex)
             {
                 _LogMessages(LogEntryType.Continue, "Exception", ex.Message);
+                returnValue = false;
             }
 
             _LogMessages(LogEntryType.Exit, "_MakeMainPartialReport", returnValue.ToString());
