@@ -97,5 +97,22 @@ namespace Tests
             Assert.Equal(InternalResult.Error, _model.DeviceState.Result);
             Assert.Equal("Устройство не найдено", _model.DeviceState.Error.WideDescription);
         }
+
+        [Fact]
+        public void ConnectNeverAnsweredRaisesTimeOut()
+        {
+            // The server with its driver unloaded refuses the connect without any answer; the 30 s
+            // connect timer is shortened so the test need not wait for it.
+            var timer = (System.Timers.Timer)_model.GetType().GetField("_timerOut", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_model);
+            timer.Interval = 100;
+            var timedOut = new ManualResetEventSlim();
+            _model.TimeOut += (s, e) => { _events.Add("TimeOut"); timedOut.Set(); };
+            Assert.True(_model.UnLoad());
+
+            _model.Connect(new ConnectInfo { ComPort = "COM7", BaudRate = 115200, Address = 5 });
+
+            Assert.True(timedOut.Wait(10000));
+            Assert.Equal(new[] { "TimeOut" }, _events);
+        }
     }
 }

@@ -474,8 +474,9 @@ namespace DradaFen
 
         protected void OnTimerEvent(Object source, ElapsedEventArgs e)
         {
-            // The timer only disarms itself here; OnTimeOut is not raised from this handler.
+            // No connect answer came in time: the timer disarms itself and reports the timeout.
             _timerOut.Enabled = false;
+            OnTimeOut();
         }
 
         /// <summary>
