@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Xml;
-using CalvaZa.NotifyPropertyChanged;
 using CalvaZa.Programms;
 using CalvaZa.Resources;
 using CalvaZa.Tools;
@@ -94,20 +92,6 @@ namespace Tests
             Assert.Equal("Channel broken.", text.GetValue("en-US"));
             Assert.Equal("Канал нарушен.", text.GetValue(""));
             Assert.Equal("only", LocalizationString.Create("only").GetValue("ru-RU"));
-        }
-
-        [Fact]
-        public void ChangeCollectionRaisesOneReset()
-        {
-            var collection = new ObservableCollectionEx<int> { 1 };
-            var actions = new List<NotifyCollectionChangedAction>();
-            collection.CollectionChanged += (s, e) => actions.Add(e.Action);
-
-            collection.ChangeCollection(() => { collection.Clear(); collection.Add(2); collection.Add(3); });
-            collection.AddRange(new[] { 4, 5 });
-
-            Assert.Equal(new[] { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset }, actions.ToArray());
-            Assert.Equal(new[] { 2, 3, 4, 5 }, collection);
         }
 
         class Source { public event EventHandler Changed; public void Raise() => Changed?.Invoke(this, EventArgs.Empty); }

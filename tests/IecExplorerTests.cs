@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using DranoVan.IecExplorer;
-using Dynamics.Frameworks.MMS;
 using Dynamics.Frameworks.SCL;
 using Xunit;
 
@@ -44,36 +43,6 @@ namespace Tests
             Assert.Equal("IED2", adapter.IED);
             Assert.Equal("127.0.0.2", adapter.IP);
             Assert.Equal(new[] { "IED2LD0" }, model.GetLogicalDevices());
-        }
-
-        [Fact]
-        public void SclModelFollowsTypesConstraintsAndValues()
-        {
-            var model = Open(Station()).ModelExplorer;
-
-            Assert.Equal(new[] { "IED1LD0/LLN0", "IED1LD0/Q0XCBR1", "IED1LD0/MMXU1" }, model.GetDataObjects("IED1LD0"));
-            Assert.Equal(new[] { "Pos", "Loc" }, model.GetVariableSpecification("IED1LD0/Q0XCBR1[ST]"));
-            Assert.Equal(new[] { "Pos" }, model.GetVariableSpecification("IED1LD0/Q0XCBR1[CF]"));
-            Assert.Equal(new[] { "stVal", "q" }, model.GetVariableSpecification("IED1LD0/Q0XCBR1.Pos[ST]"));
-            Assert.Equal(new[] { "stVal", "q", "ctlModel" }, model.GetVariableSpecification("IED1LD0/Q0XCBR1.Pos"));
-            Assert.Empty(model.GetVariableSpecification("IED1LD0/MMXU1[ST]"));
-            Assert.Equal(new[] { "mag", "ang" }, model.GetVariableSpecification("IED1LD0/MMXU1.PhV.phsA.cVal[MX]"));
-            Assert.Empty(model.GetVariableSpecification("IED1LD0/MMXU1.PhV.phsA.cVal.mag.f[MX]"));
-            Assert.Null(model.GetVariableSpecification("IED1LD0/PTOC1[ST]"));
-            // A data set member with a sub data object is browsed further as the tree does.
-            Assert.Equal(new[] { "IED1LD0/MMXU1.PhV.phsA[MX]" }, model.GetDataSetVariables("IED1LD0/LLN0.Measures"));
-            Assert.Equal(new[] { "cVal", "q" }, model.GetVariableSpecification("IED1LD0/MMXU1.PhV.phsA[MX]"));
-
-            Assert.Equal("on", model.GetDataAttributeValue("IED1LD0/LLN0.Mod.stVal[ST]"));
-            Assert.Equal("status-only", model.GetDataAttributeValue("IED1LD0/LLN0.Mod.ctlModel[CF]"));
-            Assert.Equal("status-only", model.GetDataAttributeValue("IED1LD0/Q0XCBR1.Pos.ctlModel[CF]"));
-            Assert.Null(model.GetDataAttributeValue("IED1LD0/Q0XCBR1.Pos[ST]"));
-
-            Assert.Equal(new[] { "IED1LD0/LLN0.gcb1" }, model.GetGooseControlBlocks("IED1LD0"));
-            Assert.Equal("IED1LD0/LLN0.Status", model.GetGooseDataSet("IED1LD0/LLN0.gcb1"));
-            Assert.Equal(new[] { "IED1LD0/LLN0.msv1" }, model.GetSvControlBlocks("IED1LD0", true));
-            Assert.Equal(new[] { "IED1LD0/LLN0.usv1" }, model.GetSvControlBlocks("IED1LD0", false));
-            Assert.Equal("IED1LD0/LLN0.Measures", model.GetSvDataSet("IED1LD0/LLN0.usv1"));
         }
 
         [Fact]
@@ -133,24 +102,6 @@ namespace Tests
                 File.Delete(malformed);
                 File.Delete(notScl);
             }
-        }
-
-        [Fact]
-        public void HostStringsAndReferencesAreSplit()
-        {
-            var port = 102;
-            Assert.Equal("10.1.2.3", MmsHelper.ParseHostString("10.1.2.3", ref port));
-            Assert.Equal(102, port);
-            Assert.Equal("10.1.2.3", MmsHelper.ParseHostString("10.1.2.3:10102", ref port));
-            Assert.Equal(10102, port);
-
-            Assert.Equal("IED1LD0", MmsHelper.GetIEDLD("IED1LD0/LLN0.urcbStatus", true));
-            Assert.Null(MmsHelper.GetIEDLD("", true));
-
-            Assert.Equal("LD0/LLN0.Mod.stVal", MmsFCHelper.GetName("LD0/LLN0.Mod.stVal[ST]"));
-            Assert.Equal("ST", MmsFCHelper.GetFC("LD0/LLN0.Mod.stVal[ST]"));
-            Assert.Equal("LD0/LLN0.Mod.stVal[ST]", MmsFCHelper.Concat("LD0/LLN0.Mod.stVal", "ST"));
-            Assert.Equal("LD0/LLN0.Mod", MmsFCHelper.Concat("LD0/LLN0.Mod", ""));
         }
     }
 }

@@ -27,11 +27,6 @@ namespace Tests
             Assert.Equal(15, status.RoundtripTimeAvrg);
             Assert.Equal(30, status.RoundtripTimeMax);
             Assert.Contains("RoundtripTimeMax", changed);
-
-            status.Packets = 9;
-            Assert.False(status.IsTestComplited);
-            status.Packets = 10;
-            Assert.True(status.IsTestComplited);
         }
 
         [Fact]

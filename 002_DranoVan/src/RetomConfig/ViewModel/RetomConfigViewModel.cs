@@ -894,7 +894,6 @@ namespace DranoVan.RetomConfig.ViewModel
 
         private void OnParentChanged()
         {
-            {
                 if (Parent != null)
                 {
                     // A resource key missing from the view just leaves that tab out.
@@ -983,7 +982,6 @@ namespace DranoVan.RetomConfig.ViewModel
                 {
                     CopyOfInfoModel = Info.RetomInfo;
                 }
-            }
         }
 
 
