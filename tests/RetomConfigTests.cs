@@ -1,6 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+using System.Xml.XPath;
 using DranoVan.RetomConfig.ViewModel;
 using DranoVan.RetomConfig.ViewModel.MmsReportDialogs;
+using RetDriver.Info.Base;
 using RetDriver.Info.Mms;
 using Xunit;
 
@@ -13,6 +19,11 @@ namespace Tests
     /// </summary>
     public class RetomConfigTests
     {
+        static string Data(string name, [CallerFilePath] string source = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(source), "Data", "RetomConfig", name);
+        }
+
         [Fact]
         public void ConnectionCheckKeepsAverageAndLargestRoundTrip()
         {
@@ -52,6 +63,35 @@ namespace Tests
             Assert.Equal("IED1LD0/LLN0$BR$brcb01", record.RCB);
             Assert.Equal("IED1LD0/MMXU1$MX$Hz", record.Variable);
             Assert.Equal(2, closed);
+        }
+
+        /// <summary>
+        /// The settings window's way: the configuration of a .retx is copied by its XML, the IEC
+        /// 61850 tab edits a record of the copy, and OK loads the copy's XML into the configuration.
+        /// </summary>
+        [Fact]
+        public void MmsRecordEditedInTheSettingsCopyReachesTheConfiguration()
+        {
+            var live = new InfoBase();
+            var file = XDocument.Load(Data("mms.retx"));
+            live.FromXElement(file.XPathSelectElement("/*/RetomsSettings").FirstNode as XElement);
+            var copy = new InfoBase();
+            copy.FromXElement(live.XSerialize());
+            var changed = new List<InfoChangeEventEnum>();
+            copy.InfoChangeEvent += (s, e) => changed.Add(e.InfoChangeType);
+
+            var manager = new MmsReportRetomViewModel(null, copy).Manager;
+            var editor = new MmsReportRecordEditorViewModel(manager, manager.Records.Single());
+            editor.EditingRecord.Variable = "IED1LD0/MMXU1$MX$Hz";
+            editor.ConfirmCommand.Execute(null);
+            Assert.NotEmpty(changed);
+            Assert.Equal("IED1LD0/MMXU1$MX$Hz", new MmsReportRecordEditorViewModel(manager, manager.Records.Single()).EditingRecord.Variable);
+
+            live.FromXElementWithValue(copy.XSerialize());
+            var record = live.MmsLogic.MmsReportManager.Records.Single();
+            Assert.Equal("127.0.0.1", record.IP);
+            Assert.Equal("IED1LD0/LLN0$BR$brcb01", record.RCB);
+            Assert.Equal("IED1LD0/MMXU1$MX$Hz", record.Variable);
         }
     }
 }

@@ -66,7 +66,6 @@ namespace RetDriver.Info
         public IInfoClientServer Client => _client;
         public InfoCommands RetomCommands { get; }
         public StatusInfo StatusInfo { get; } = new StatusInfo();
-        public MmsLogic MmsLogic { get; } = new MmsLogic();
         /// <summary>Log of the driver's errors.</summary>
         public ILogPool ErrorLogger { get; } = new DriverLog();
         /// <summary>Runs the driver's events on the caller's thread (the UI) when set.</summary>

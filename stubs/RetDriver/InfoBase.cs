@@ -1,6 +1,6 @@
 // Stand-in for the RetDriver device driver library of the Retom test devices: the configuration
-// model (working devices and the four virtual channel collections), its change events and its
-// XML form (the content of a .retx file's RetomsSettings element):
+// model (working devices, the four virtual channel collections and the MMS report records), its
+// change events and its XML form (the content of a .retx file's RetomsSettings element):
 //   <Info IsGroupDigitalInputs= IsOscilloscopeOn= OscilloscopeTime= RetomSyncRunningMode=>
 //     <WorkingRetoms><Retom Type="model number" RetomSN= GUID= CurrentOutputsGrouping= VoltageOutputsGrouping=
 //         Addons= OscilloscopeTime= ConnectionType= IPAddress= Netmask= Gateway=>
@@ -9,6 +9,7 @@
 //     <AnalogOutputs|AnalogInputs|DigitalInputs|DigitalOutputs>
 //       <Group Name= ...><Chanel Name= ...><Ref Retom="device GUID" Index="device channel"/></Chanel></Group>
 //     </...>
+//     <MmsReports><Record Path="IP|RCB|Variable" IsEnabled=/></MmsReports>
 //   </Info>
 // Values marked [Value] (AnalogData.Value) are read only while ValueAttribute.LoadValue is set.
 using System;
@@ -22,6 +23,7 @@ using System.Net;
 using System.Xml.Linq;
 using CalvaZa.NotifyPropertyChanged;
 using RetDriver.Info.Enums;
+using RetDriver.Info.Mms;
 using RetDriver.Info.Model;
 
 namespace RetDriver.Info.Model
@@ -56,6 +58,7 @@ namespace RetDriver.Info.Base
             Track(VirtualAnalogInputChanels, InfoChangeEventEnum.EventRetomInfoAnalogInputChanelsCollectionChanged, InfoChangeEventEnum.AnalogInput);
             Track(VirtualDigitalInputs, InfoChangeEventEnum.EventRetomInfoDigitalInputsCollectionChanged, InfoChangeEventEnum.DigitalInput);
             Track(VirtualDigitalOutputs, InfoChangeEventEnum.EventRetomInfoDigitalOutputsCollectionChanged, InfoChangeEventEnum.DigitalOutput);
+            Track(MmsLogic.MmsReportManager.Records, InfoChangeEventEnum.UpdateProtectionMmsLogics, InfoChangeEventEnum.UpdateProtectionMmsLogics);
         }
 
         /// <summary>
@@ -71,6 +74,7 @@ namespace RetDriver.Info.Base
         public bool? IsOscilloscopeOn { get => _isOscilloscopeOn; set => Set(ref _isOscilloscopeOn, value); }
         public double OscilloscopeTime { get => _oscilloscopeTime; set => Set(ref _oscilloscopeTime, value); }
         public RetomSyncRunningModeEnum RetomSyncRunningMode { get => _syncMode; set => Set(ref _syncMode, value); }
+        public MmsLogic MmsLogic { get; } = new MmsLogic();
         public Retom Master => RetomSyncRunningMode == RetomSyncRunningModeEnum.Invalid ? null : WorkingRetoms.FirstOrDefault();
         /// <summary>True while FromXElement runs.</summary>
         public bool LoadXmlData { get; private set; }
@@ -132,7 +136,9 @@ namespace RetDriver.Info.Base
                 WriteVirtual("AnalogOutputs", VirtualAnalogOutputChanels, x => x.Parent as AnalogOutputInfo),
                 WriteVirtual("AnalogInputs", VirtualAnalogInputChanels, x => x.Parent as AnalogInputInfo),
                 WriteVirtual("DigitalInputs", VirtualDigitalInputs, x => x.Parent),
-                WriteVirtual("DigitalOutputs", VirtualDigitalOutputs, x => x.Parent));
+                WriteVirtual("DigitalOutputs", VirtualDigitalOutputs, x => x.Parent),
+                new XElement("MmsReports", MmsLogic.MmsReportManager.Records.Select(x =>
+                    new XElement("Record", new XAttribute("Path", x.Path ?? ""), new XAttribute("IsEnabled", x.IsEnabled)))));
         }
 
         /// <summary>
@@ -183,6 +189,11 @@ namespace RetDriver.Info.Base
                 ReadVirtual(xml.Element("AnalogInputs"), VirtualAnalogInputChanels, () => new VirtualAnalogInputInfo(), r => r.RetomAnalogInputChanels);
                 ReadVirtual(xml.Element("DigitalInputs"), VirtualDigitalInputs, () => new VirtualDigitalInputInfo(), r => r.RetomDigitalInputs);
                 ReadVirtual(xml.Element("DigitalOutputs"), VirtualDigitalOutputs, () => new VirtualDigitalOutputInfo(), r => r.RetomDigitalOutputs);
+
+                var records = MmsLogic.MmsReportManager.Records;
+                records.Clear();
+                foreach (var record in xml.Element("MmsReports")?.Elements("Record") ?? Enumerable.Empty<XElement>())
+                    records.Add(new MmsReportVariablePathManagerRecord((string)record.Attribute("Path"), Bool(record, "IsEnabled") ?? false));
             }
             finally
             {

@@ -2,6 +2,7 @@
 // records of IEC 61850 devices and the driver's strings.
 using System;
 using System.Globalization;
+using CalvaZa.NotifyPropertyChanged;
 using RetDriver.Info.Base;
 
 namespace RetDriver.Info.Mms
@@ -15,11 +16,13 @@ namespace RetDriver.Info.Mms
     {
         /// <summary>When set, MMS faults are not shown to the user.</summary>
         public bool MuteMmsFaults { get; set; }
+        /// <summary>The report variables of the configuration, kept in its XML.</summary>
+        public ObservableCollectionEx<MmsReportVariablePathManagerRecord> Records { get; } = new ObservableCollectionEx<MmsReportVariablePathManagerRecord>();
     }
 
     /// <summary>
     /// One report variable: device address, report control block and variable. The path is read
-    /// as "IP|RCB|Variable" when it has that form.
+    /// as "IP|RCB|Variable" when it has that form, and follows the three as they are edited.
     /// </summary>
     public class MmsReportVariablePathManagerRecord : InfoObject
     {
@@ -27,7 +30,6 @@ namespace RetDriver.Info.Mms
 
         public MmsReportVariablePathManagerRecord(object path, bool isEnabled)
         {
-            Path = path;
             IsEnabled = isEnabled;
             var parts = path?.ToString().Split('|');
             if (parts != null && parts.Length == 3)
@@ -40,7 +42,7 @@ namespace RetDriver.Info.Mms
                 _variable = path?.ToString();
         }
 
-        public object Path { get; }
+        public object Path => _ip == null && _rcb == null ? _variable : _ip + "|" + _rcb + "|" + _variable;
         public bool IsEnabled { get; }
         public string IP { get => _ip; set => Set(ref _ip, value); }
         public string RCB { get => _rcb; set => Set(ref _rcb, value); }

@@ -2,7 +2,6 @@ using System.Windows.Input;
 using Dynamics.Frameworks.Relay.ComponentModel;
 using DranoVan.RetomConfig.View.MmsReportDialog;
 using DranoVan.Windows.Base;
-using RetDriver.Info;
 using RetDriver.Info.Base;
 using RetDriver.Info.Mms;
 
@@ -24,8 +23,8 @@ namespace DranoVan.RetomConfig.ViewModel.MmsReportDialogs
 
         public IEC61850InfoViewModel Owner { get; private set; }
         public InfoBase RetomInfo { get; private set; }
-        /// <summary>Only the live configuration has a report manager.</summary>
-        public MmsReportManager Manager => (RetomInfo as Info)?.MmsLogic.MmsReportManager;
+        /// <summary>The report manager of the configuration the tab edits (the settings' copy).</summary>
+        public MmsReportManager Manager => RetomInfo?.MmsLogic.MmsReportManager;
 
         /// <summary>
         /// Opens the record given as parameter in the record editor; Confirm there writes it back.
