@@ -30,23 +30,9 @@ namespace DranoVan.Windows.Base
 	}
 
 	/// <summary>
-	/// Same contract as the non-generic base. T must be a reference type with a public
+	/// The non-generic base, typed by its converter. T must be a reference type with a public
 	/// parameterless constructor.
 	/// </summary>
-	public abstract class ConvertorBase<T> : MarkupExtension, IValueConverter where T : class, new() {
-		#region IValueConverter Members
-		public virtual object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-			return value;
-		}
-
-		public virtual object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
-			throw new NotImplementedException();
-		}
-		#endregion
-		#region MarkupExtension Members
-		public override object ProvideValue(IServiceProvider serviceProvider) {
-			return this;
-		}
-		#endregion
+	public abstract class ConvertorBase<T> : ConvertorBase where T : class, new() {
 	}
 }
