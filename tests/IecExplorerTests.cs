@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Xml;
 using DranoVan.IecExplorer;
 using Dynamics.Frameworks.SCL;
@@ -11,8 +10,7 @@ namespace Tests
 {
     public class IecExplorerTests
     {
-        static string Station([CallerFilePath] string source = "") =>
-            Path.Combine(Path.GetDirectoryName(source), "Data", "Iec", "station.scd");
+        static string Station() => TestData.File("Iec", "station.scd");
 
         static SclSourceAdapter Open(string fileName)
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using DradaFen;
 using Xunit;
@@ -13,10 +12,7 @@ namespace Tests
     /// </summary>
     public class ReportTests
     {
-        static string Data(string name, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "Data", "Dradafen", "Report", name);
-        }
+        static string Data(string name) => TestData.File("Dradafen", "Report", name);
 
         [Fact]
         public void TemplateLinksAreFilledFromProtocolXml()

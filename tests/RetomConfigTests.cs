@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using DranoVan.RetomConfig.ViewModel;
@@ -19,10 +17,7 @@ namespace Tests
     /// </summary>
     public class RetomConfigTests
     {
-        static string Data(string name, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "Data", "RetomConfig", name);
-        }
+        static string Data(string name) => TestData.File("RetomConfig", name);
 
         [Fact]
         public void ConnectionCheckKeepsAverageAndLargestRoundTrip()

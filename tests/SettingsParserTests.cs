@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using DradaFen;
 using Xunit;
@@ -14,10 +13,7 @@ namespace Tests
     /// </summary>
     public class SettingsParserTests
     {
-        static string Data(string name, [CallerFilePath] string source = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(source), "Data", "Dradafen", name);
-        }
+        static string Data(string name) => TestData.File("Dradafen", name);
 
         static XElement Convert(string selector, string dcf, string txt)
         {
