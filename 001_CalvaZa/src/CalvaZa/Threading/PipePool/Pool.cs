@@ -176,7 +176,7 @@ namespace CalvaZa.Threading.PipePool
                 pipeSa = new PipeSecurity();
 
                 pipeSa.AddAccessRule(
-                    new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                    new PipeAccessRule(WindowsIdentity.GetCurrent().User,
                                        PipeAccessRights.ReadData | PipeAccessRights.WriteData |
                                        PipeAccessRights.ReadAttributes | PipeAccessRights.WriteAttributes |
                                        PipeAccessRights.ReadExtendedAttributes | PipeAccessRights.WriteExtendedAttributes |
@@ -617,6 +617,7 @@ namespace CalvaZa.Threading.PipePool
             catch(Exception ex)
             {
                 Logging.LogWriteLine(ex.Message, Logging.LogLevelEnum.LogLevelError);
+                fail = ex;
                 connectEvent.Set();
             }
 
@@ -1113,7 +1114,7 @@ namespace CalvaZa.Threading.PipePool
                                     using (var reader = XmlReader.Create(memStream, query_reader_settings))
                                     {
                                         reader.MoveToContent();
-                                        postCommandAction.BeginInvoke(reader, postCommandAction.EndInvoke, null);
+                                        postCommandAction(reader);
                                     }
                                 }
                             }));
