@@ -142,10 +142,18 @@ namespace CalvaZa.Tools.SettingsProvider {
                 _globals_file_watcher = new FileSystemWatcher() {
                     Path = GetGlobalSettingsPath,
                     Filter = FileName,
-                    NotifyFilter = NotifyFilters.LastWrite
+                    NotifyFilter = NotifyFilters.LastWrite,
+                    EnableRaisingEvents = true
                 };
-                _globals_file_watcher.Changed += (s, e) =>
-                    LoadSettings(null, true);
+                // Raised on a pool thread, also while this process saves the file; a failed read
+                // must not end the program, the next change reads the file again.
+                _globals_file_watcher.Changed += (s, e) => {
+                    try {
+                        LoadSettings(null, true);
+                    }
+                    catch {
+                    }
+                };
             }
 
             // Loads the local file, then the global one. If either throws, the status becomes
