@@ -24,10 +24,13 @@ namespace Dynamics.Frameworks.Relay
         {
             TypeConverter converter;
 
-            if (!converters.TryGetValue(type, out converter))
+            lock (converters)
             {
-                converter = TypeDescriptor.GetConverter(type);
-                converters[type] = converter;
+                if (!converters.TryGetValue(type, out converter))
+                {
+                    converter = TypeDescriptor.GetConverter(type);
+                    converters[type] = converter;
+                }
             }
 
             return converter;
