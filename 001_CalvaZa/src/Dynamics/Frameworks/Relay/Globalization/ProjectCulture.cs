@@ -34,10 +34,15 @@ namespace Dynamics.Frameworks.Relay.Globalization
         public static CultureInfo InvariantView { get { return _InvariantView ?? (_InvariantView = GetInvariantViewCulture()); } }
 
         private static CultureInfo _Current;
+        private static CultureInfo _Evaluated;
         public static CultureInfo Current { get {
             // An empty language falls back to the default thread culture. A new CultureInfo is
             // built only when the language name changes, and an unknown name throws
             // CultureNotFoundException.
+            if (_Evaluated != null)
+            {
+                return _Evaluated;
+            }
             var current = LocalizationClassBase.Language;
             if (string.IsNullOrEmpty(current))
             {
@@ -51,10 +56,16 @@ namespace Dynamics.Frameworks.Relay.Globalization
 
         public static void Evaluate(CultureInfo culture, Action action)
         {
-            var tempCurrent = _Current;
-            _Current = culture;
-            action();
-            _Current = tempCurrent;
+            var tempEvaluated = _Evaluated;
+            _Evaluated = culture;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                _Evaluated = tempEvaluated;
+            }
         }
     }
 }
