@@ -9,6 +9,7 @@ using CalvaZa.Resources;
 using CalvaZa.Tools;
 using CalvaZa.Tools.SettingsProvider;
 using Dynamics.Frameworks.Relay;
+using Dynamics.Frameworks.Relay.IO;
 using Xunit;
 
 namespace Tests
@@ -128,6 +129,28 @@ namespace Tests
             finally
             {
                 Thread.CurrentThread.CurrentCulture = old;
+            }
+        }
+
+        [Fact]
+        public void IniStorageReadWhileLockedKeepsTheFileWhenAValueIsSaved()
+        {
+            string storage = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".ini");
+            File.WriteAllLines(storage, new[] { "Kept=1" });
+            try
+            {
+                // another process holds the file: the read fails
+                using (new FileStream(storage, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    Assert.Null(InitializationFilesStorage.GetValue(storage, "Kept"));
+
+                InitializationFilesStorage.SetValue(storage, "Added", "2", saveToFile: true);
+
+                Assert.Equal(new[] { "Kept=1", "Added=2" }, File.ReadAllLines(storage));
+            }
+            finally
+            {
+                InitializationFilesStorage.ClearCache();
+                File.Delete(storage);
             }
         }
     }

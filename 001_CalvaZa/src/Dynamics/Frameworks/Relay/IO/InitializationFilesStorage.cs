@@ -89,6 +89,7 @@ namespace Dynamics.Frameworks.Relay.IO
             if (!_IniFiles.TryGetValue(storage, out result))
             {
                 result = GetDictionaryFromFile(storage);
+                if (result == null) return new Dictionary<string, string>();
                 _IniFiles.Add(storage, result);
             }
 
@@ -123,8 +124,8 @@ namespace Dynamics.Frameworks.Relay.IO
                 }
                 catch
                 {
-                    // A read failure leaves an empty store rather than a partial one.
-                    result = new Dictionary<string, string>();
+                    // A read failure returns null, so neither a partial nor an empty store is cached.
+                    result = null;
                 }
             }
             return result;
