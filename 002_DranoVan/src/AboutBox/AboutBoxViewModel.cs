@@ -44,7 +44,7 @@ namespace DranoVan.AboutBox
         public AboutBoxViewModel(Assembly assembly = null)
         {
             //
-            _assembly = assembly;
+            _assembly = assembly ?? Assembly.GetEntryAssembly();
             //
             string log_fn = Path.GetFileName(_assembly.Location);
             // "." is resolved against the current working directory, and the file name is used as
