@@ -479,6 +479,8 @@ namespace DranoVan.DockingControl
             // put. Example: Top 10 with delta -30 becomes -10, giving Top 0 and Height 10 larger.
             // Height 150 with minimum 100 and delta 80 becomes 50, giving Height 100.
             double minHeight = Math.Abs(MinHeight) > CalvaZa.Tools.GlobalConstants.epsilon ? MinHeight : DefaultMinHeight;
+            if (double.IsNaN(Height))
+                Height = ActualHeight;
             if (Top + top < 0)
             {
                 top = -Top;
@@ -497,6 +499,8 @@ namespace DranoVan.DockingControl
             // Only shrinking is limited; growing has no upper bound here. Example: Height 120,
             // minimum 100, delta -50 becomes -20, giving Height 100.
             double minHeight = Math.Abs(MinHeight) > CalvaZa.Tools.GlobalConstants.epsilon ? MinHeight : DefaultMinHeight;
+            if (double.IsNaN(Height))
+                Height = ActualHeight;
             if (Math.Sign(bottom) < 0 && Height + bottom < minHeight)
             {
                 bottom = minHeight - Height;
@@ -511,6 +515,8 @@ namespace DranoVan.DockingControl
             // shrinking stops at the minimum width. Left moves before Width, so the right edge
             // stays put. Example: Left 5 with delta -20 becomes -5, giving Left 0.
             double minWidth = Math.Abs(MinWidth) > CalvaZa.Tools.GlobalConstants.epsilon ? MinWidth : DefaultMinWidth;
+            if (double.IsNaN(Width))
+                Width = ActualWidth;
             if (Left + left < 0)
             {
                 left = -Left;
@@ -529,6 +535,8 @@ namespace DranoVan.DockingControl
             // Mirror of ChangeBottomCoordinate: only shrinking is limited. Example: Width 130,
             // minimum 100, delta -60 becomes -30.
             double minWidth = Math.Abs(MinWidth) > CalvaZa.Tools.GlobalConstants.epsilon ? MinWidth : DefaultMinWidth;
+            if (double.IsNaN(Width))
+                Width = ActualWidth;
             if (Math.Sign(right) < 0 && Width + right < minWidth)
             {
                 right = minWidth - Width;
