@@ -204,6 +204,7 @@ namespace DranoVan.DockingControl
 
             _isApplyTemplate = true;
 
+            ((INotifyCollectionChanged)Items).CollectionChanged -= Items_CollectionChanged;
             ((INotifyCollectionChanged)Items).CollectionChanged += Items_CollectionChanged;
 
             // ShowHeader値が無い、かつ、自分がSplitterGridのアイテムにいる場合
