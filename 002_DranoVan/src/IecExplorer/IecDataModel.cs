@@ -212,8 +212,8 @@ namespace DranoVan.IecExplorer
             OnPropertyChanged("CategoryElementCollection");
             // A non-null collection from the FC enum or the Get* helpers is never empty, because
             // those helpers return null instead of an empty array. GetDataSets, however, may
-            // return an empty array, and then First() throws.
-            if (CategoryElementCollection != null)
+            // return an empty array, which is skipped here.
+            if (!LinesIsNullOrEmpty(CategoryElementCollection))
                 SelectedCategoryElement = CategoryElementCollection.First();
         }
 
@@ -548,15 +548,18 @@ namespace DranoVan.IecExplorer
         /// <param name="paths"></param>
         private void UpdateTrees(List<string> paths)
         {
-            BuildTrees(paths);
-            MergeSteps();
-            if (AlphabeticalOrder) Tree = SortChilds(Tree);
-            // Order matters: the steps are build, then merge single-child chains, then sort, then
-            // hide. The description and value code expects merged LD/LN names.
-            if (!DetailedView) HideExtras(Tree);
+            lock (_TreeLock)
+            {
+                BuildTrees(paths);
+                MergeSteps();
+                if (AlphabeticalOrder) Tree = SortChilds(Tree);
+                // Order matters: the steps are build, then merge single-child chains, then sort, then
+                // hide. The description and value code expects unmerged LD, LN and DO levels.
+                if (!DetailedView) HideExtras(Tree);
 
-            // extract description
-            ExtractDescriptions();
+                // extract description
+                ExtractDescriptions();
+            }
         }
 
         /// <summary>
@@ -612,8 +615,8 @@ namespace DranoVan.IecExplorer
             {
                 foreach (var ln in ld)
                 {
-                    // Level 0 of the tree is the LD and level 1 the LN, joined as "LD/LN". After
-                    // merging, these names may already contain several segments.
+                    // Level 0 of the tree is the LD and level 1 the LN, joined as "LD/LN". Merging
+                    // leaves these two levels as single names.
                     string lnReference = ld.Name + "/" + ln.Name;
                     string lnDescription = IedModelExplorerHelper.GetLogicalNodeDescription(SelectedSourceAdapter.ModelExplorer, lnReference);
                     if (!string.IsNullOrEmpty(lnDescription))
@@ -682,6 +685,8 @@ namespace DranoVan.IecExplorer
 
         private bool _MonitoringRequired = false;
 
+        private readonly object _TreeLock = new object();
+
         private void DataAttributeValuesMonitoring()
         {
             // Runs on a worker thread and reads the UI-bound tree and the IsExpanded flags
@@ -689,8 +694,9 @@ namespace DranoVan.IecExplorer
             // expanded.
             while (_MonitoringRequired)
             {
-                // Skips a pass while Update is rebuilding the tree, but a rebuild may still start
-                // partway through a pass.
+                // Skips a pass while Update is rebuilding the tree; the lock keeps a rebuild from
+                // starting partway through a pass.
+                lock (_TreeLock)
                 if (!IsUpdating)
                     if (Tree != null)
                     {
@@ -808,7 +814,7 @@ namespace DranoVan.IecExplorer
                         case "Loc":
                             return Pretty_stVal_True(dataAttributeValue);
                         case "Pos":
-                            return Pretty_stVal_On(dataAttributeValue);
+                            return Pretty_stVal_Pos(dataAttributeValue);
                         default:
                             return dataAttributeValue.ToString();
                     }
@@ -859,6 +865,24 @@ namespace DranoVan.IecExplorer
                         return "error";
                     case 1:
                         return "ok";
+                }
+                return dataAttributeValue.ToString();
+            }
+            catch
+            {
+                return dataAttributeValue.ToString();
+            }
+        }
+        private string Pretty_stVal_Pos(object dataAttributeValue)
+        {
+            try
+            {
+                switch (ObjectToLong(dataAttributeValue))
+                {
+                    case 1:
+                        return "off";
+                    case 2:
+                        return "on";
                 }
                 return dataAttributeValue.ToString();
             }
@@ -1015,9 +1039,9 @@ namespace DranoVan.IecExplorer
         {
             string sumKey = parentNode.Name;
             var context = parentNode;
-            // Folds any chain of single children into one node. The first join uses '/' and later
-            // joins use '.', e.g. LD -> LLN0 -> Mod gives "LD/LLN0.Mod" when each has one child.
-            while (context.Count == 1)
+            // Folds any chain of single children below the DO level into one node, joined with
+            // '.', e.g. mag -> f gives "mag.f". The LD, LN and DO levels are never merged.
+            while (context.Count == 1 && treeDeep >= 3)
             {
                 var singleChild = context[0];
                 sumKey += ((char)(treeDeep == 0 ? '/' : '.')) + singleChild.Name;
@@ -1361,19 +1385,25 @@ namespace DranoVan.IecExplorer
             UpdatingTarget = target;
             OnPropertyChanged("UpdatingTarget");
 
-            // If the action throws, _UpdateOwner stays set and IsUpdating remains true.
-            action.Invoke();
-
-            // 更新状态为假(1. UpdatingTarget)
-            UpdatingTarget = null;
-            OnPropertyChanged("UpdatingTarget");
-
-            // 修改状态为假
-            if (_UpdateOwner == target)
+            // If the action throws, the state below is still reset.
+            try
             {
-                _UpdateOwner = null;
-                IsUpdating = false;
-                OnPropertyChanged("IsUpdating");
+                lock (_TreeLock)
+                    action.Invoke();
+            }
+            finally
+            {
+                // 更新状态为假(1. UpdatingTarget)
+                UpdatingTarget = null;
+                OnPropertyChanged("UpdatingTarget");
+
+                // 修改状态为假
+                if (_UpdateOwner == target)
+                {
+                    _UpdateOwner = null;
+                    IsUpdating = false;
+                    OnPropertyChanged("IsUpdating");
+                }
             }
         }
 
