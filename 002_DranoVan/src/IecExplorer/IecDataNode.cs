@@ -74,13 +74,13 @@ namespace DranoVan.IecExplorer
 						}
 
 						if (cntChecked == parent.Items.Count)
-							parent._IsChecked = true;
+							parent.SetChecked(true);
 						else if (cntUnchecked == parent.Items.Count)
-							parent._IsChecked = false;
+							parent.SetChecked(false);
 						else
-							parent._IsChecked = null;
+							parent.SetChecked(null);
 
-						// Ancestors are set through the field, not the setter, so the change does
+						// Ancestors are set through SetChecked, not the setter, so the change does
 						// not cascade back down.
 						parent = (IecDataNode)parent.Parent;
 					}
@@ -616,7 +616,7 @@ namespace DranoVan.IecExplorer
 				currentNode = (IecDataNode)currentNode.Parent;
 			}
 			result = result.Substring(1);
-			if (!result.Contains("/"))
+			if (!result.Contains("/") && result.Contains("."))
 			{
 				var ix = result.IndexOf('.');
 				result = result.Substring(0, ix) + "/" + result.Substring(ix + 1);
