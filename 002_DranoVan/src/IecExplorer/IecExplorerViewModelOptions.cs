@@ -40,7 +40,11 @@ namespace DranoVan.IecExplorer
             {
                 string[] ss = ipAddress.Split('.');
                 for (int i = 0; i < ss.Length; i++)
-                    ss[i] = ss[i].TrimStart('0');
+                {
+                    // A zero octet keeps one "0", also before a port: "00" gives "0", "0:102" stays.
+                    string trimmed = ss[i].TrimStart('0');
+                    ss[i] = trimmed.Length < ss[i].Length && (trimmed.Length == 0 || trimmed[0] == ':') ? "0" + trimmed : trimmed;
+                }
                 IpAddress = string.Join(".", ss);
             }
             if (string.IsNullOrEmpty(logicalDevice))
