@@ -29,8 +29,8 @@ namespace DranoVan.RetomConfig.Base.AnalogInputsBase
     {
         private static readonly VirtualChanelsToRetomListConverter _converter = null;
         /// <summary>
-        /// Static and never cleared: it holds every registered group and its control, and the first
-        /// control registered for a group keeps receiving updates.
+        /// Static: it holds every registered group and its control, and the control most recently
+        /// registered for a group receives its updates.
         /// </summary>
         private static readonly Dictionary<IAnalogInfo, ItemsControl> _dictionary = new Dictionary<IAnalogInfo, ItemsControl>();
 
@@ -68,8 +68,12 @@ namespace DranoVan.RetomConfig.Base.AnalogInputsBase
             // is only enumerable throws here.
             IAnalogInfo group = (IAnalogInfo)groups;
 
-            if (group != null && !_dictionary.Keys.Contains(group))
-                _dictionary.Add(group, groupingItems);
+            IAnalogInfo oldGroup = e.OldValue as IAnalogInfo;
+            if (oldGroup != null && _dictionary.ContainsKey(oldGroup) && _dictionary[oldGroup] == groupingItems)
+                _dictionary.Remove(oldGroup);
+
+            if (group != null)
+                _dictionary[group] = groupingItems;
 
             if (groups is INotifyCollectionChanged)
             {
