@@ -22,8 +22,9 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
 
         private static readonly VirtualChanelsToRetomListConverter _converter = null;
         /// <summary>
-        /// Static map from group to control; entries are never removed, so the groups and controls
-        /// stay referenced for the lifetime of the process.
+        /// Static map from group to control; an entry is removed only when its control moves to
+        /// another group, so the groups and controls otherwise stay referenced for the lifetime of
+        /// the process.
         /// </summary>
         private static readonly Dictionary<IAnalogInfo, ItemsControl> _dictionary =
             new Dictionary<IAnalogInfo, ItemsControl>();
@@ -76,10 +77,14 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
                 return;
 
             var item = collection as IAnalogInfo;
-            // The first control bound to a group keeps the slot, and later controls for the same
-            // group are not refreshed by change events.
-            if (item != null && !_dictionary.Keys.Contains(item))
-                _dictionary.Add(item, itemsControl);
+            var oldItem = e.OldValue as IAnalogInfo;
+            if (oldItem != null && _dictionary.ContainsKey(oldItem) && _dictionary[oldItem] == itemsControl)
+                _dictionary.Remove(oldItem);
+
+            // The latest control bound to a group takes the slot, and earlier controls for the same
+            // group are no longer refreshed by change events.
+            if (item != null)
+                _dictionary[item] = itemsControl;
 
             // Setting the property again adds these handlers again, so a single change then
             // triggers repeated rebuilds.
