@@ -83,7 +83,11 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
             if (ide == null || ide.AssociatedObject == null)
                 return;
 
+            ide.AssociatedObject.Checked -= ide.AssociatedObject_Checked;
+            ide.AssociatedObject.Unchecked -= ide.AssociatedObject_Unchecked;
             ide.AssociatedObject.IsChecked = ide.CheckSelected();
+            ide.AssociatedObject.Checked += ide.AssociatedObject_Checked;
+            ide.AssociatedObject.Unchecked += ide.AssociatedObject_Unchecked;
         }
 
         private bool CheckSelected()
