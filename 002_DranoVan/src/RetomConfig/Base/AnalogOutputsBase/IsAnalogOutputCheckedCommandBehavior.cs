@@ -51,11 +51,16 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
         public IsAnalogOutputCheckedCommandBehavior()
         {
             _command = new RelayCommand(param => this.DoCommand(param));
+        }
 
-            // Static events hold this behavior for the life of the process; any grouping change
-            // re-reads the data context of every instance ever created.
-            RetomAnalogGroupingExtension.CurrentGroupChangedEvent += (s, e) => RetomAnalogGroupingExtension_CurrentGroupChangedEvent(e);
-            RetomAnalogGroupingExtension.VoltageGroupChangedEvent += (s, e) => RetomAnalogGroupingExtension_VoltageGroupChangedEvent(e);
+        private void OnCurrentGroupChanged(object s, RetomAnalogGroupingEventArg e)
+        {
+            RetomAnalogGroupingExtension_CurrentGroupChangedEvent(e);
+        }
+
+        private void OnVoltageGroupChanged(object s, RetomAnalogGroupingEventArg e)
+        {
+            RetomAnalogGroupingExtension_VoltageGroupChangedEvent(e);
         }
 
         private void RetomAnalogGroupingExtension_CurrentGroupChangedEvent(RetomAnalogGroupingEventArg e)
@@ -64,7 +69,8 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
             // touched on the dispatcher thread.
             Application.Current.Dispatcher.Invoke((Action)(() =>
             {
-                InitDataContext(this.AssociatedObject.DataContext);
+                if (this.AssociatedObject != null)
+                    InitDataContext(this.AssociatedObject.DataContext);
             }));
         }
 
@@ -72,7 +78,8 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
         {
             Application.Current.Dispatcher.Invoke((Action)(() =>
             {
-                InitDataContext(this.AssociatedObject.DataContext);
+                if (this.AssociatedObject != null)
+                    InitDataContext(this.AssociatedObject.DataContext);
             }));
         }
 
@@ -91,6 +98,10 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
 
             base.OnAttached();
             AssociatedObject.DataContextChanged += AssociatedObjectOnDataContextChanged;
+
+            // Any grouping change re-reads the data context while this behavior is attached.
+            RetomAnalogGroupingExtension.CurrentGroupChangedEvent += OnCurrentGroupChanged;
+            RetomAnalogGroupingExtension.VoltageGroupChangedEvent += OnVoltageGroupChanged;
         }
 
         private void AssociatedObjectOnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -106,6 +117,8 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
         protected override void OnDetaching()
         {
             AssociatedObject.DataContextChanged -= AssociatedObjectOnDataContextChanged;
+            RetomAnalogGroupingExtension.CurrentGroupChangedEvent -= OnCurrentGroupChanged;
+            RetomAnalogGroupingExtension.VoltageGroupChangedEvent -= OnVoltageGroupChanged;
         }
 
         /// <summary>
@@ -278,6 +291,9 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
 
         private void SetEnabled()
         {
+            if (_virtualAnalogChanel == null || _retomAnalogChanel == null)
+                return;
+
             DefaultVirtualOutputConfigEnum groupingDefinition = DefaultVirtualOutputConfigEnum.None;
 
             if (_retomAnalogChanel.ParentRetom != null && _retomAnalogChanel.SourceType == SourceTypeEnum.Current)
