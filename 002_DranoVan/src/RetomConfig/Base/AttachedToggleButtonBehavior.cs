@@ -591,6 +591,10 @@ namespace DranoVan.RetomConfig.Base
                                 }
                             }
                             break;
+                        case NotifyCollectionChangedAction.Reset:
+                            if (button.IsChecked == true && chanel is IAnalogInfo analogChanel) analogChanel.IsEnabled = false;
+                            button.IsChecked = false;
+                            break;
                     }
                 }
 
@@ -627,6 +631,7 @@ namespace DranoVan.RetomConfig.Base
                         // A Reset gives no OldItems, so the button is unchecked without any
                         // per-item check.
                         case NotifyCollectionChangedAction.Reset:
+                            if (button.IsChecked == true && chanel is IAnalogInfo analogChanel) analogChanel.IsEnabled = false;
                             button.IsChecked = false;
                             break;
                     }
