@@ -105,6 +105,7 @@ namespace DranoVan.RetomConfig.Base
 
         private void AddRetom(Retom retom)
         {
+            if (AssociatedObject == null) return;
             AttachRetomListeners(retom);
             
             if(_DataTemplate==null)
@@ -263,6 +264,7 @@ namespace DranoVan.RetomConfig.Base
             // The header list is handed to the grid through Tag, so Tag is not free for other
             // uses.
             AssociatedObject.Tag = _HeadersCollection;
+            AddRetoms();
         }
 
         protected abstract void AttachRetomListeners(Retom retom);
