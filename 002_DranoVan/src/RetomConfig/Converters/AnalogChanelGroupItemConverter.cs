@@ -63,10 +63,12 @@ namespace DranoVan.RetomConfig.Converters
                     }
 
                     break;
-                // Reset does nothing, so the copy goes stale after the source is cleared.
+                // Reset rebuilds the copy from the current contents of the source.
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
-
-
+                    list.Clear();
+                    if (sender is System.Collections.IEnumerable)
+                        foreach (var item in (System.Collections.IEnumerable)sender)
+                            list.Add(item);
                     break;
             }
         }
