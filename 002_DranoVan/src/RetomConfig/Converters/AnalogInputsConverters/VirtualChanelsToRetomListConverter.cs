@@ -43,7 +43,7 @@ namespace DranoVan.RetomConfig.Converters.AnalogInputsConverters
                 .Select(x => new System.Tuple<Retom, IList<IAnalogInfo>>(
                     x,
                     sortedChanels.Where(p => ((IAnalogChannelInfo)p).ParentRetom.GUID.Equals(x.GUID)).ToList()
-                    ));
+                    )).ToList();
 
             return groupedChanels;
         }
