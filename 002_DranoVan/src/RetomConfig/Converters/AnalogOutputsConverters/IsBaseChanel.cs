@@ -24,8 +24,10 @@ namespace DranoVan.RetomConfig.Converters.AnalogOutputsConverters
                 || channels == null
                 || !channels.Any(x => x != null))
                 return false;
+            if (!device.RetomAnalogOutputChanels.Any(x => x.Parent != null))
+                return false;
             var index = device.RetomAnalogOutputChanels.Where(x => x.Parent != null).Min(x => x.Index);
-            return channels.Any(x => x.Index == index);
+            return channels.Any(x => x != null && x.Index == index);
         }
     }
 }
