@@ -36,9 +36,11 @@ namespace DranoVan.RetomConfig.Converters.GeneralConverters
                                                              .Where(chanel => chanel.SourceType == RetDriver.Info.Base.SourceTypeEnum.Current)
                                                              .Select(chain => chain.RangeList
                                                                                    .Where(range => range.IsDC == isDC)
-                                                                                   .Select(rainge => rainge.Magnitude.MaxValue)
+                                                                                   .Select(rainge => (double?)rainge.Magnitude.MaxValue)
                                                                                    .Max())
-                                                             .Max());
+                                                             .Max())
+                                       .Where(max => max.HasValue)
+                                       .Select(max => max.Value);
                 // When every device is IEC61850 the previous maximum is kept.
                 if (collection.Any())
                     _last_value = collection.Max();
