@@ -37,12 +37,13 @@ namespace DranoVan.RetomConfig.Converters.GeneralConverters
                                                              .Where(chanel => chanel.SourceType == RetDriver.Info.Base.SourceTypeEnum.Voltage)
                                                              .Select(chain => chain.RangeList
                                                                                    .Where(range => range.IsDC == isDC)
-                                                                                   .Select(rainge => rainge.Magnitude.MaxValue)
+                                                                                   .Select(rainge => (double?)rainge.Magnitude.MaxValue)
                                                                                    .Max())
                                                              .Max());
                 // When every device is IEC61850 the previous maximum is kept.
-                if (collection.Any())
-                    _last_value = collection.Max();
+                var maximum = collection.Max();
+                if (maximum.HasValue)
+                    _last_value = maximum.Value;
                 return _last_value;
             }
         }
