@@ -18,7 +18,7 @@ namespace DranoVan.RetomConfig.Converters.GeneralConverters
             "Maximum", typeof(double), typeof(TextBoxValidBehavior), new PropertyMetadata(double.NaN, OnMaximumPropertyChanged));
 
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value",
-            typeof(double?), typeof(TextBoxValidBehavior), new PropertyMetadata(double.NaN, OnValuePropertyChanged));
+            typeof(double?), typeof(TextBoxValidBehavior), new PropertyMetadata(null, OnValuePropertyChanged));
 
 
         public double Maximum
@@ -54,6 +54,7 @@ namespace DranoVan.RetomConfig.Converters.GeneralConverters
                     {
                         behavior._change_flag = true;
                         behavior.AssociatedObject.Value = newMaximum;
+                        behavior._change_flag = false;
                     }
                 }
             }
