@@ -19,7 +19,7 @@ namespace DranoVan.RetomConfig.Converters
                 var rel = info as AnalogOutputInfo;
                 // Walks down through first children while Count is above zero and the output has
                 // no owning device, stopping at the first output that has one.
-                while (rel.Count > 0 && rel.ParentRetom == null)
+                while (rel != null && rel.Count > 0 && rel.ParentRetom == null)
                     rel = rel.Childs[0] as AnalogOutputInfo;
                 if (rel != null && rel.ParentRetom != null)
                     return rel.ParentRetom.SystemOscillatorList;
