@@ -126,19 +126,16 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             {
                 if (!th.Join(1000))
                     th.Abort();
-                th = null;
+                _association_thread = null;
             }
         }
 
         /// <summary>
-        /// Clears the thread reference so that WizzardPage_Enter starts a fresh association.
+        /// Stops any running association before WizzardPage_Enter starts a fresh one.
         /// </summary>
         public void Reload()
         {
-            lock (_lockObject)
-            {
-                _association_thread = null;
-            }
+            WizzardPage_Leave(null, null);
             WizzardPage_Enter(null, null);
         }
 
@@ -265,9 +262,10 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             {
                 _stop_wait.Set();
 
-                if (_association_wait_thread != null)
+                var wait_th = _association_wait_thread;
+                if (wait_th != null)
                 {
-                    _association_wait_thread.Join();
+                    wait_th.Join();
                     _association_wait_thread = null;
                 }
 
