@@ -356,11 +356,12 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             // Reset before starting so a stop signal left from the previous leave does not end the
             // new run at once.
             _stop_test_event.Reset();
-            // Only one test thread is ever created, because _test_thread is never set back to null
-            // here or in WizzardPage_Leave.
+            // A new test thread is created only when none is current; WizzardPage_Leave sets
+            // _test_thread back to null.
             if (_test_thread == null)
             {
                 _test_thread = new Thread(DoDeviceTestConnection);
+                _test_thread.IsBackground = true;
                 _test_thread.Start();
             }
         }
@@ -384,14 +385,17 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
             
             if (thread != null)
             {
-                // Allow one second for a clean exit; the thread may still be in the search wait
-                // loop, which does not watch the stop event.
+                // Allow one second for a clean exit; both the search wait loop and the ping loop
+                // watch the stop event.
                 if (!thread.Join(1000))
                 {
                     thread.Abort();
                 }
 
-                thread = null;
+                lock (_locker)
+                {
+                    _test_thread = null;
+                }
             }
         }
         
@@ -462,11 +466,12 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                         plugin.StartSearchRetoms();
                     });
 
-                    // Polls once a second until some plugin reports the device; the stop event is
-                    // not checked here.
+                    // Polls once a second until some plugin reports the device or the stop event
+                    // is set.
                     for (; ; )
                     {
-                        Thread.Sleep(1000);
+                        if (_stop_test_event.WaitOne(1000))
+                            return;
                         lock (_locker)
                         {
                             if (_ipaddress_dictionary.Any())
@@ -476,7 +481,13 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                         }
                     }
 
-                    if (_ipaddress_dictionary.Any())
+                    int[] found_addresses;
+                    lock (_locker)
+                    {
+                        found_addresses = _ipaddress_dictionary.Keys.ToArray();
+                    }
+
+                    if (found_addresses.Any())
                     {
                         // The device's configured address and mask, packed the same way as the
                         // reply keys.
@@ -506,7 +517,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                             });
 
                             // Get intersection device addresses with local interfaces
-                            foreach (var item in _ipaddress_dictionary.Keys.Where(x => addreses.Any(y => y.Address == x)))
+                            foreach (var item in found_addresses.Where(x => addreses.Any(y => y.Address == x)))
                             {
                                 // This filter does not use item. It keeps the local addresses
                                 // inside the device's own subnet, applying the device mask to both
@@ -538,10 +549,10 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
                 using (var pingSender = new Ping())
                 {
                     // Set of ip address
-                    InterfaceIPAddress = new IPAddress(BitConverter.GetBytes(targetaddress.Address));
+                    InterfaceIPAddress = targetaddress.Address != 0 ? new IPAddress(BitConverter.GetBytes(targetaddress.Address)) : null;
                     // BitConverter.GetBytes reverses the ToInt32 packing, giving the dotted form
                     // back.
-                    InterfaceNetmask = new IPAddress(BitConverter.GetBytes(targetaddress.Mask));
+                    InterfaceNetmask = targetaddress.Address != 0 ? new IPAddress(BitConverter.GetBytes(targetaddress.Mask)) : null;
                     InterfaceIPGateway = targetaddress.Gateway != 0 ? new IPAddress(BitConverter.GetBytes(targetaddress.Gateway)) : null;
                     
                     // Send packets for checking connection with retom
