@@ -212,6 +212,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 			bool isRetomFindIPAddressEventFire = false;
 			var retomFindEvent = new ManualResetEvent(false);
 			var addressFindEvent = new ManualResetEvent(false);
+			bool isAddressFound = false;
 			// Each plugin raises this once per search; the counter reaches zero only when every
 			// plugin started in the current attempt has finished.
 			EventHandler RetomFindComplite = ( s, e ) =>
@@ -245,13 +246,22 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 				}
 
 				if( e2.PingReplay.ClientIPAddress == null || e2.PingReplay.ClientNetMask == null )
+				{
+					addressFindEvent.Set();
 					return;
+				}
 
 				byte[] newIpAdrress = e2.PingReplay.ClientIPAddress.GetAddressBytes();
 				byte[] subnetMask = e2.PingReplay.ClientNetMask.GetAddressBytes();
 
 				if( newIpAdrress.Count() != 4 )
+				{
+					addressFindEvent.Set();
 					throw new ArgumentException( "Lengths of IP address and subnet mask do not match." );
+				}
+				// The candidates repeat once every reachable one was tried, also when the walk
+				// does not come back to the client's own address.
+				var triedAddresses = new System.Collections.Generic.HashSet<IPAddress>();
 				while( true )
 				{
 					if( newIpAdrress[ 3 ] < 254 )
@@ -263,13 +273,13 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 							newIpAdrress[ 2 ]++;
 					}
 					IPAddress newIp = new IPAddress( newIpAdrress );
-					if( newIp.Equals( e2.PingReplay.ClientIPAddress ) )
+					if( newIp.Equals( e2.PingReplay.ClientIPAddress ) || !triedAddresses.Add( newIp ) )
 					{
-						MessageBox.Show( Parent != null ? Window.GetWindow( Parent as DependencyObject ) : null,
+						Dispatcher.Invoke( new Action( () => MessageBox.Show( Parent != null ? Window.GetWindow( Parent as DependencyObject ) : null,
 							RetomConfigLocalization.NewIPAddressWizardPageVM.NoFreeIPMessage.GetValue(),
 							RetomConfigLocalization.Message.ErrorTitle.GetValue() ,
 							MessageBoxButton.OK,
-	  MessageBoxImage.Hand );
+	  MessageBoxImage.Hand ) ) );
 						break;
 					}
 
@@ -291,6 +301,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 							NewMask = e2.PingReplay.ClientNetMask;
 							NewGateway = e2.PingReplay.ClientGatway;
 						} ) );
+						isAddressFound = true;
 						break;
 					}
 				}
@@ -388,7 +399,7 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 					MessageBoxImage.Hand);
 				retomFindEvent.Reset();
 			}
-			else if( !addressFindEvent.WaitOne( 100 ) )
+			else if( !addressFindEvent.WaitOne( 100 ) || !isAddressFound )
 			{
 				string errorTitle = null;
 				string errorMessage = null;
