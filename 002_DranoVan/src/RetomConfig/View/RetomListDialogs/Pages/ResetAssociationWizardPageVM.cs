@@ -112,12 +112,8 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
 
 		public void Reload()
 		{
-			// Clearing the thread reference lets WizzardPage_Enter start a fresh wait even if one
-			// is still running.
-			lock( _lockObject )
-			{
-				_association_thread = null;
-			}
+			// Stops any running wait before WizzardPage_Enter starts a fresh one.
+			WizzardPage_Leave( null, null );
 			WizzardPage_Enter( null, null );
 		}
 
