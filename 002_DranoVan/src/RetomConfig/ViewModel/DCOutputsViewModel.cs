@@ -244,7 +244,7 @@ namespace DranoVan.RetomConfig.ViewModel
                         Logging.LogWriteException(error);
                         MessageBox.Show(
                             null,
-                            string.Format("{0}:\n{1}", error.Message, error.InnerException.Message),
+                            error.InnerException != null ? string.Format("{0}:\n{1}", error.Message, error.InnerException.Message) : error.Message,
                             error.ExceptionTitle, MessageBoxButton.OK, MessageBoxImage.Error);
                         _isSwitchONCheckedCommand = false;
                     });
