@@ -73,10 +73,11 @@ namespace DranoVan.RetomConfig.ViewModel
                     }
                     break;
                 case "selectedtab":
-                    // Unlike the window state case, the empty element is not read past here, so
-                    // the reader stays on it when control returns to the caller.
+                    // As in the window state case, the empty element is read past here, so the
+                    // reader does not stay on it when control returns to the caller.
                     if( reader.IsEmptyElement )
                     {
+                        reader.Read();
                         SelectedTab = View.RetomConfigTabContent.RetomFinder;
                     }
                     else
