@@ -46,7 +46,7 @@ namespace DranoVan.Themes
 
         private static void OnDefaultColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is GradientStopBehavior item && item.AssociatedObject != null && e.NewValue != null)
+            if (d is GradientStopBehavior item && item.AssociatedObject != null && e.NewValue != null && !item.Color.HasValue)
                 item.AssociatedObject.Color = (Color)e.NewValue;
         }
 
