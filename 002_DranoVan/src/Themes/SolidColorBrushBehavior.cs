@@ -11,8 +11,7 @@ namespace DranoVan.Themes
     {
         #region Private Fields
         /// <summary>
-        /// Set by the first DefaultColor change seen while attached, which does not repaint because
-        /// OnAttached has already applied DefaultColor. Only later changes repaint the brush.
+        /// Set by the first DefaultColor change seen while attached.
         /// </summary>
         private bool _isLoadedDefaultValue = false;
         #endregion
@@ -84,7 +83,7 @@ namespace DranoVan.Themes
             if (target == null || target.AssociatedObject == null)
                 return;
 
-            if (e.NewValue != null && target._isLoadedDefaultValue)
+            if (e.NewValue != null && !target.Color.HasValue)
                 target.AssociatedObject.Color = (Color)e.NewValue;
 
             target._isLoadedDefaultValue = true;
