@@ -152,9 +152,8 @@ namespace DranoVan.Themes
             Name = name;
             FullPath = fullPath;
 
-            // Errors while creating or loading this dictionary reach the caller; only the name
-            // lookup below is guarded.
-            var dict = new ResourceDictionary { Source = new Uri(fullPath) };
+            // Reuses the dictionary loaded by the FullPath setter; the name lookup below is guarded.
+            var dict = _dictionary;
             try
             {
                 Name = dict["Theme_Name"] as string;
