@@ -19,7 +19,7 @@ namespace DranoVan.Windows.Base
         /// </summary>
         public static readonly DependencyProperty TemplatesProperty =
             DependencyProperty.RegisterAttached("Templates", typeof(TemplateCollection), typeof(DynamicTemplateSelector),
-                                                new FrameworkPropertyMetadata(new TemplateCollection(),
+                                                new FrameworkPropertyMetadata(null,
                                                                               FrameworkPropertyMetadataOptions.Inherits));
 
         /// <summary>
@@ -30,9 +30,15 @@ namespace DranoVan.Windows.Base
         public static TemplateCollection GetTemplates(UIElement element)
         {
             // Templates inherits down the tree, so setting it on a parent applies to its
-            // descendants. Elements with no set or inherited value all get the same default
-            // collection instance, so adding to that one affects all of them.
-            return (TemplateCollection)element.GetValue(TemplatesProperty);
+            // descendants. Elements with no set or inherited value get a new collection of
+            // their own on first read.
+            var collection = (TemplateCollection)element.GetValue(TemplatesProperty);
+            if (collection == null)
+            {
+                collection = new TemplateCollection();
+                element.SetValue(TemplatesProperty, collection);
+            }
+            return collection;
         }
 
         /// <summary>
@@ -114,7 +120,7 @@ namespace DranoVan.Windows.Base
                 item = data;
 
             // Priority 2 - Attached Templates property
-            TemplateCollection templates = GetTemplates(container as UIElement);
+            TemplateCollection templates = (TemplateCollection)((UIElement)container).GetValue(TemplatesProperty);
 
             // The base result is not returned here. An empty collection falls through the loop to
             // the final base call.
