@@ -16,7 +16,7 @@ namespace DranoVan.Windows.Controls
         /// Static, so groups are shared by every instance across the process.
         /// </summary>
         static readonly ObservableCollection<stGroups> listGroups = new ObservableCollection<stGroups>();
-        static readonly ObservableCollection<TextBoxValidGroup> listThis = new ObservableCollection<TextBoxValidGroup>();
+        static readonly List<WeakReference<TextBoxValidGroup>> listThis = new List<WeakReference<TextBoxValidGroup>>();
 
         class stGroups
         {
@@ -29,14 +29,30 @@ namespace DranoVan.Windows.Controls
         /// </summary>
         public TextBoxValidGroup()
         {
-            listThis.Add(this);
+            lock (listThis)
+                listThis.Add(new WeakReference<TextBoxValidGroup>(this));
+        }
+
+        private static List<TextBoxValidGroup> LiveGroups()
+        {
+            var result = new List<TextBoxValidGroup>();
+            lock (listThis)
+            {
+                foreach (var reference in listThis)
+                {
+                    TextBoxValidGroup target;
+                    if (reference.TryGetTarget(out target))
+                        result.Add(target);
+                }
+            }
+            return result;
         }
 
         ~TextBoxValidGroup()
         {
-            // Removal runs only from the finalizer, but listThis still references every instance,
-            // so instances are kept reachable and stay in the list.
-            listThis.Remove(this);
+            // listThis holds only weak references; the finalizer drops entries whose instance is gone.
+            lock (listThis)
+                listThis.RemoveAll(x => { TextBoxValidGroup t; return !x.TryGetTarget(out t); });
         }
 
         /// <summary>
@@ -73,7 +89,7 @@ namespace DranoVan.Windows.Controls
                 // the previous item's Selected flag are left as they are.
                 if (tmpgroups.list == item)
                 {
-                    foreach (var textBoxValidGroup in listThis)
+                    foreach (var textBoxValidGroup in LiveGroups())
                         textBoxValidGroup?.RaisePropertyChanged(groupName);
                     return;
                 }
@@ -88,7 +104,7 @@ namespace DranoVan.Windows.Controls
 
             // The group name is used as the property name, so bindings on that name re-read the
             // selection.
-            foreach (var textBoxValidGroup in listThis)
+            foreach (var textBoxValidGroup in LiveGroups())
             {
                 textBoxValidGroup?.RaisePropertyChanged(groupName);
             }
