@@ -228,7 +228,7 @@ namespace DranoVan.Windows.Controls.ViewModel
                     // does not turn it back into VisibleValue.
                     bool block = _blockValueChange;
                     _blockValueChange = true;
-                    if (_fixedPoint >= -1)
+                    if (_fixedPoint >= 0)
                         ValueString = Roind(_visibleValue);
                     else
                         ValueString = _visibleValue.ToString();
@@ -1582,7 +1582,9 @@ namespace DranoVan.Windows.Controls.ViewModel
         {
             // The value is rounded to FixedPoint + 2 places, then truncated to FixedPoint places.
             // With FixedPoint 2, 1.2389 gives "1.23", while 1.23999 rounds to 1.2400 first and
-            // gives "1.24".
+            // gives "1.24". A FixedPoint below 0 turns masking off, so the value is not rounded.
+            if (_fixedPoint < 0)
+                return value.ToString();
             return (Math.Truncate(Math.Round(value, _fixedPoint + 2) * Math.Pow(10, _fixedPoint)) / Math.Pow(10, _fixedPoint)).ToString("F" + _fixedPoint);
         }
 
