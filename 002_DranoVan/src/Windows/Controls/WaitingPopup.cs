@@ -195,6 +195,7 @@ namespace DranoVan.Windows.Controls
                         window.Activate();
                         // _is_show is false here unless Show was called meanwhile, so the popup
                         // only appears if a caller asked for it before the owner loaded.
+                        ovner.Loaded -= window._loaded_parent_routed_event;
                         if (window._is_show) window.Show();
                     };
 
@@ -209,6 +210,7 @@ namespace DranoVan.Windows.Controls
 
                     window._visible_parent_routed_event = (object s, DependencyPropertyChangedEventArgs e) =>
                     {
+                        ovner.IsVisibleChanged -= window._visible_parent_routed_event;
                         window.Owner = ovner;
                         window.Activate();
                         if (window._is_show) window.Show();
@@ -246,6 +248,7 @@ namespace DranoVan.Windows.Controls
                     window._is_show = false;
                     window._loaded_parent_routed_event = (object s, RoutedEventArgs e) =>
                     {
+                        ovner.Loaded -= window._loaded_parent_routed_event;
                         window.Owner = ovner;
                         window.Activate();
                         if (window._is_show) window.Show();
@@ -262,6 +265,7 @@ namespace DranoVan.Windows.Controls
                     {
                         window.Owner = ovner;
                         window.Activate();
+                        ovner.IsVisibleChanged -= window._visible_parent_routed_event;
                         if (window._is_show) window.Show();
                     };
                     ovner.IsVisibleChanged += window._visible_parent_routed_event;
@@ -280,19 +284,15 @@ namespace DranoVan.Windows.Controls
         {
             if (_timer != null)
             {
-                _timer.Change(1000, Timeout.Infinite);
+                _timer.Dispose();
             }
-            else
-            {
-                _timer = new Timer(CompliteWaite, null, 1000, Timeout.Infinite);
-            }
+            _timer = new Timer(CompliteWaite, null, 1000, Timeout.Infinite);
             this._stop_watch.Stop();
         }
         private void CompliteWaite(object state)
         {
             // Runs on a thread-pool thread, so the UI work below is posted to the dispatcher.
-            _timer.Dispose();
-            _timer = null;
+            Interlocked.Exchange(ref _timer, null)?.Dispose();
 
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -343,11 +343,7 @@ namespace DranoVan.Windows.Controls
         }
         private void CompliteHide(object state)
         {
-            if (_timer != null)
-            {
-                _timer.Dispose();
-            }
-            _timer = null;
+            Interlocked.Exchange(ref _timer, null)?.Dispose();
             // Cleared before dispatching; a Show called in between sets it back and the check
             // below skips the hide.
             _is_show = false;
