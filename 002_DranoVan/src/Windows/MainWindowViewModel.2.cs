@@ -267,13 +267,14 @@ namespace DranoVan.Windows
 							}
 							// With two devices, each of the two slot states must be taken by a
 							// different device. Two devices in the same slot are rejected.
-							if (_retomInfo.WorkingRetoms.Count == 2)
+							var testSets = _retomInfo.WorkingRetoms.Where(p => p.Type != RetDriver.Info.Base.RetomTypeEnum.IEC61850).ToList();
+							if (testSets.Count == 2)
 							{
-								if (!(((_retomInfo.WorkingRetoms[0].Communication.TM_9 == TM_9States.TM_9_SlotRetom30Num0) &&
-						   (_retomInfo.WorkingRetoms[1].Communication.TM_9 == TM_9States.TM_9_SlotRetom35Num2))
+								if (!(((testSets[0].Communication.TM_9 == TM_9States.TM_9_SlotRetom30Num0) &&
+						   (testSets[1].Communication.TM_9 == TM_9States.TM_9_SlotRetom35Num2))
 						  ||
-						  ((_retomInfo.WorkingRetoms[1].Communication.TM_9 == TM_9States.TM_9_SlotRetom30Num0) &&
-						  (_retomInfo.WorkingRetoms[0].Communication.TM_9 == TM_9States.TM_9_SlotRetom35Num2))))
+						  ((testSets[1].Communication.TM_9 == TM_9States.TM_9_SlotRetom30Num0) &&
+						  (testSets[0].Communication.TM_9 == TM_9States.TM_9_SlotRetom35Num2))))
 								{
 									c.IsExcepts = true;
 									c.ExceptionMessage = DranoVan.Windows.Core.MessageBox.ShowError(new Exception
@@ -351,6 +352,10 @@ namespace DranoVan.Windows
 							postAction(vm);
 					}, settings))
 					{
+						_retomInfo.WorkingRetoms.ForEach(retom =>
+						{
+							this.RemoveWaitPopUpStatus(retom, DriverCommandsEnum.PowerOn);
+						});
 						this.OnStartFailed();
 					}
 				},
@@ -376,7 +381,7 @@ namespace DranoVan.Windows
 				});
 				return true;
 			}
-			return this.StartProcess((vm) =>
+			var started = this.StartProcess((vm) =>
 			{
 				_retomInfo.WorkingRetoms.ForEach(retom =>
 				{
@@ -384,6 +389,14 @@ namespace DranoVan.Windows
 				});
 				if (postAction != null) postAction(vm);
 			}, settings);
+			if (!started)
+			{
+				_retomInfo.WorkingRetoms.ForEach(retom =>
+				{
+					this.RemoveWaitPopUpStatus(retom, DriverCommandsEnum.PowerOn);
+				});
+			}
+			return started;
 
 		}
 
@@ -538,7 +551,12 @@ namespace DranoVan.Windows
 							   postAction();
 						   this._is_in_stop_process = false;
 						   this.OnProcessStoped();
-					   }, null);
+					   }, (RetDriver.Info.InfoException ex) =>
+					   {
+						   Logging.LogWriteException(ex);
+						   this.CanStart = true;
+						   this._is_in_stop_process = false;
+					   });
 					this.IsRetomRunning = false;
 				},
 				(RetDriver.Info.InfoException ex) =>
@@ -724,14 +742,14 @@ namespace DranoVan.Windows
 
 		/// <summary>
 		/// Same flow as HardwareSettings, but with parameters for a single setting. The existing
-		/// instance is reused even when it was closed.
+		/// instance is reused unless it was closed.
 		/// </summary>
 		public virtual bool SinglHardwareSettings(MainWindowCommands.SinglHardwareSettingsParam parameters)
 		{
 			var owner = System.Windows.Application.Current.MainWindow;
 			RetomConfigTabContent TMP_tabs = RetomConfigTabContent.All;
 			this._retomConfigDialog = RetomConfigView.Instance;
-			if (this._retomConfigDialog == null)
+			if (this._retomConfigDialog == null || this._retomConfigDialog.IsClosed)
 				this._retomConfigDialog = new RetomConfigView(parameters.SelectedTab, IsRetomRunning, true, IsAdvancedMode);
 			else
 				TMP_tabs = this._retomConfigDialog.ContentTabs(parameters.SelectedTab);
