@@ -584,7 +584,9 @@ namespace DranoVan.Windows
             ObservableCollectionEx<RetomCommandsListType> message_list = new ObservableCollectionEx<RetomCommandsListType>();
             while (_isWorkerRunning)
             {
-                Dictionary<RetomCommandsListType, int>.KeyCollection waitingPopupCommandsCollection = _waitingPopupCommandsDictionary.Keys;
+                List<RetomCommandsListType> waitingPopupCommandsCollection;
+                lock (_lockWaiteEvent)
+                    waitingPopupCommandsCollection = _waitingPopupCommandsDictionary.Keys.ToList();
                 if (waitingPopupCommandsCollection.Any())
                 {
                     if (firstQuick)
@@ -645,15 +647,17 @@ namespace DranoVan.Windows
                 // Commands are counted per device and command pair, so overlapping calls of the
                 // same command share one popup entry. The entry is removed only when every
                 // matching Remove has been made.
-                IEnumerable<KeyValuePair<RetomCommandsListType, int>> command =
-                    _waitingPopupCommandsDictionary.Where(x => x.Key.Retom == Retom && x.Key.Command == Command);
+                IEnumerable<KeyValuePair<RetomCommandsListType, int>> command;
+                lock (_lockWaiteEvent)
+                    command = _waitingPopupCommandsDictionary.Where(x => x.Key.Retom == Retom && x.Key.Command == Command).ToList();
                 RetomCommandsListType command_type = null;
                 int count = 1;
                 if (command.Any())
                 {
                     command_type = command.First().Key;
                     count = command.First().Value + 1;
-                    _waitingPopupCommandsDictionary[command_type] = count;
+                    lock (_lockWaiteEvent)
+                        _waitingPopupCommandsDictionary[command_type] = count;
                 }
                 else
                 {
@@ -661,8 +665,8 @@ namespace DranoVan.Windows
                     lock (_lockWaiteEvent)
                     {
                         // A new key changes the dictionary's size, so it is added under the lock
-                        // the worker's enumeration can race with. Updating an existing count does
-                        // not change the size, which is why that path skips the lock.
+                        // the worker's enumeration can race with. Updating an existing count takes
+                        // the same lock.
                         _waitingPopupCommandsDictionary.Add(command_type, count);
                     }
                     Console.WriteLine("*** WatchDog Start: Retom='{2}' Command='{0}' Count='{1}'", Command, count, Retom);
@@ -678,15 +682,17 @@ namespace DranoVan.Windows
         }
         private void RemoveWaitPopUpStatus(Retom Retom, DriverCommandsEnum Command)
         {
-            IEnumerable<KeyValuePair<RetomCommandsListType, int>> command =
-                _waitingPopupCommandsDictionary.Where(x => x.Key.Retom == Retom && x.Key.Command == Command);
+            IEnumerable<KeyValuePair<RetomCommandsListType, int>> command;
+            lock (_lockWaiteEvent)
+                command = _waitingPopupCommandsDictionary.Where(x => x.Key.Retom == Retom && x.Key.Command == Command).ToList();
             // A Remove with no matching Add is ignored, so the count cannot go below zero.
             if (!command.Any())
                 return;
             RetomCommandsListType command_type = command.First().Key;
             int count = command.First().Value;
             Console.WriteLine("*** WatchDog Stop: Retom='{2}' Command='{0}' Count='{1}'", Command, count, Retom);
-            _waitingPopupCommandsDictionary[command_type] = --count;
+            lock (_lockWaiteEvent)
+                _waitingPopupCommandsDictionary[command_type] = --count;
             // At zero the entry is dropped and the worker is woken, so it can hide the popup if no
             // commands remain.
             if (count == 0)
