@@ -613,10 +613,9 @@ namespace DranoVan.Windows
             get { return _threadStatus == MainThreadStatus.Runing || _threadStatus == MainThreadStatus.Paused; }
             protected set
             {
-                // The change is raised only when the requested state already matches the current
-                // status, so the notification follows the status that was in place before the
-                // assignment below.
-                bool isRaise = (value && ThreadStatus == MainThreadStatus.Runing) || (!value && ThreadStatus == MainThreadStatus.Stoped);
+                // The change is raised when the running state changes, and also when the caller
+                // has already put _threadStatus in the requested state (StartProcess and Stop do).
+                bool isRaise = IsRetomRunning != value || ThreadStatus == (value ? MainThreadStatus.Runing : MainThreadStatus.Stoped);
 
                 if (value) ThreadStatus = MainThreadStatus.Runing;
                 else ThreadStatus = MainThreadStatus.Stoped;
