@@ -63,7 +63,7 @@ namespace DranoVan.Windows
         {
             // Re-resolves the URI already in use. This works because the patterns match any
             // suffix, so Template-A can become Template-B.
-            SetSource(Source);
+            if (Source != null) SetSource(Source);
         }
         
         private Uri GetTemplateUri(Uri source)
