@@ -56,9 +56,8 @@ namespace DranoVan.Windows.ViewConfig
             ColorPickerBehavior colorPickerBehavor = d as ColorPickerBehavior;
             if (colorPickerBehavor == null || colorPickerBehavor.AssociatedObject == null)
                 return;
-            // This replaces the picker's selection even when Color holds a value that differs from
-            // the default.
-            if (e.NewValue != null)
+            // This replaces the picker's selection only when Color holds no override.
+            if (e.NewValue != null && !colorPickerBehavor.Color.HasValue)
                 colorPickerBehavor.AssociatedObject.SelectedColor = (Color)e.NewValue;
         }
 
