@@ -46,6 +46,31 @@ namespace Tests
             Assert.Equal("Выкл", (string)current.ElementsAfterSelf().Single().Attribute("value"));
         }
 
+        [Fact]
+        public void Id6SettingsAreFoundWhenANewConverterUpdatesTheXmlFile()
+        {
+            string xml = Path.GetTempFileName();
+            try
+            {
+                var converter = new DcfToXElementConverter("Id6");
+                converter.DcfFileName = Data("v400.dcf");
+                converter.XmlFileName = xml;
+                Assert.True(converter.ConvertToXmlFile());
+
+                var updater = new DcfToXElementConverter("Id6");
+                updater.XmlFileName = xml;
+                updater.SettingsFileName = Data("v400.txt");
+                Assert.True(updater.UpdateXmlFile());
+
+                XElement settings = XElement.Load(xml);
+                Assert.True(XNode.DeepEquals(XElement.Load(Data("v400.expected.xml")), settings), settings.ToString());
+            }
+            finally
+            {
+                File.Delete(xml);
+            }
+        }
+
         /// <summary>
         /// A parameter row with fewer than 15 fields throws out of the conversion; Execute catches
         /// it, shows it in a message box and returns an empty string.

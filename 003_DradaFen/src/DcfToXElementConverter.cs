@@ -727,10 +727,11 @@ namespace DradaFen
             string[] d = { s };
 
             var settingsList = _xmlDocElement.Descendants().Where(node => node.Attribute(attrType) != null && node.Attribute(attrType).Value == attrTypeSetting);
+            bool version400 = _version400 || settingsList.Any(n => n.Attribute(attrID6) != null);
 
             foreach (XElement node in settingsList)
             {
-                if (_version400)
+                if (version400)
                 {
                     if (node.Attribute(attrID6) != null)
                     {
@@ -751,7 +752,7 @@ namespace DradaFen
                     lineFromFile = str.Trim(MyChars);
                     // The id match uses Contains, so "[1]" also matches lines with "[1]" anywhere
                     // in them, not only at the start.
-                    if (_version400 && idToSearch != "")
+                    if (version400 && idToSearch != "")
                     {
                         found = lineFromFile.Contains(idToSearch);   //сначала проба с id
                     }
