@@ -449,12 +449,20 @@ namespace DradaFen
                 Request = RequestState.InProgress;
                 Process = InternalProcess.ReadingCheckPoint;
                 Result = InternalResult.NoResult;
-                // If the update returns no request object, no completion callback ever fires, and
-                // Process stays ReadingCheckPoint until another path resets it.
+                // If the update returns no request object, the read has completed at once and its
+                // completion is handled here directly.
                 _checkPoint.Update(false, out _request);
                 _request?.AssignEvents(this);               
+                if (_request == null)
+                    OnEndHandling(null);
             }
-            catch { return false; }
+            catch
+            {
+                Request = RequestState.Ready;
+                Process = InternalProcess.Ready;
+                Result = InternalResult.Error;
+                return false;
+            }
             return true;
         }
         /// <summary>
@@ -476,8 +484,8 @@ namespace DradaFen
                 _request?.AssignEvents(this);
                 if(_request==null)
                 {
-                    // CheckPointKey holds the last value read back, not a fresh read made after
-                    // this write.
+                    // CheckPointKey is read back from the device after this write.
+                    CheckPointKey = (_checkPoint as IHSMapTag).ActiveKey();
                     if (CheckPointKey==_CheckPointKeyToWrite)
                     {
                         Request = RequestState.Ready;
@@ -495,6 +503,8 @@ namespace DradaFen
                             (_checkPoint as IHSMapTag).SetNewActiveKey(0);
                             _checkPoint.ApplyChanges(out _request);
                             _request?.AssignEvents(this);
+                            if (_request == null)
+                                OnEndHandling(null);
                         }
                         else
                         {
@@ -506,6 +516,9 @@ namespace DradaFen
             }
             catch
             {
+                Request = RequestState.Ready;
+                Process = InternalProcess.Ready;
+                Result = InternalResult.Error;
                 return false;
             }
             return true;
@@ -530,6 +543,11 @@ namespace DradaFen
                 _request?.AssignEvents(this);
                 if (_request == null)
                 {
+                    // CheckPointKey and CheckPointValue are read back from the device after this write.
+                    CheckPointKey = (_checkPoint as IHSMapTag).ActiveKey();
+                    string value;
+                    (_checkPoint as IHSMapTag).ActiveValue(out value);
+                    CheckPointValue = value;
                     if (CheckPointValue == _CheckPointValueToWrite)
                     {
                         Request = RequestState.Ready;
@@ -544,6 +562,8 @@ namespace DradaFen
                             (_checkPoint as IHSMapTag).SetNewActiveKey(0);
                             _checkPoint.ApplyChanges(out _request);
                             _request?.AssignEvents(this);
+                            if (_request == null)
+                                OnEndHandling(null);
                         }
                         else
                         {
@@ -555,6 +575,9 @@ namespace DradaFen
             }
             catch
             {
+                Request = RequestState.Ready;
+                Process = InternalProcess.Ready;
+                Result = InternalResult.Error;
                 return false;
             }
             return true;
