@@ -464,12 +464,19 @@ namespace DradaFen
         {
             // The timeout is armed before the blocking connect call, and OnOleConnected disarms it
             // on success. The connect runs on a worker thread so the caller's thread is not
-            // blocked, and its return value is discarded.
+            // blocked, and its return value is discarded. A call that throws is caught here and,
+            // like a connect that never answers, is reported by the timeout.
             _timerOut.Enabled = true;
-            bool result = await Task.Run(() =>
+            try
             {
-                return _sybenorConnector.ConnectFoundDevice();
-            });
+                bool result = await Task.Run(() =>
+                {
+                    return _sybenorConnector.ConnectFoundDevice();
+                });
+            }
+            catch
+            {
+            }
         }
 
         protected void OnTimerEvent(Object source, ElapsedEventArgs e)
