@@ -1251,6 +1251,7 @@ namespace DradaFen
                 // again.
                 _ClearTempFiles();
                 if (_temporaryFiles == null) _temporaryFiles = new List<string>();
+                if (_temporaryMainFile == null || _temporaryMainFile == string.Empty) _temporaryMainFile = _GetTempDocFileName();
                 if (_templatesRelative != null && _templatesRelative.Count > 0)
                 {
                     returnValue = _MakePartialReport(_templatesRelative);
