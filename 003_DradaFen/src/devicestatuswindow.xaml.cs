@@ -397,7 +397,11 @@ public partial class DeviceStatusWindow : Window
             // to Count. The next OnSettingsWritten then falls through to the check-point branch.
             // Settings are therefore always written before any check point.
             _currentSettingCommandIndex = _internalSettingCommands.Count;
-            WriteSettings(settingsInfo);
+            if (!WriteSettings(settingsInfo))
+            {
+                _resultOfCommands = false;
+                _ExecuteNextParameter();
+            }
 
             return;
         }
@@ -413,7 +417,11 @@ public partial class DeviceStatusWindow : Window
             // The index advances before the write, so a written-callback that arrives at once
             // already sees the next position.
             _currentCPCommandIndex++;
-            WriteCheckPoint(cpKey);
+            if (!WriteCheckPoint(cpKey))
+            {
+                _resultOfCommands = false;
+                _ExecuteNextParameter();
+            }
             
             return;
         }
