@@ -190,14 +190,11 @@ namespace DranoVan.RetomConfig.View.RetomListDialogs.Pages
       }
 
       /// <summary>
-      /// Clearing the reference makes Enter start a new worker even if one is still recorded.
+      /// Stops any running worker before Enter starts a new one.
       /// </summary>
       public void Reload()
       {
-         lock (_lockObject)
-         {
-            _ip_thread = null;
-         }
+         WizzardPage_Leave(null, null);
          WizzardPage_Enter(null, null);
       }
 
