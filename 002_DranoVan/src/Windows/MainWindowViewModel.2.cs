@@ -371,10 +371,10 @@ namespace DranoVan.Windows
 						Logging.LogWriteException(ex);
 						this._is_starting = false;
 
-						// This message box uses the inner exception's message, so this path
-						// expects the driver to wrap the cause.
+						// This message box uses the inner exception's message where
+						// the driver wraps the cause, else its own message.
 						DranoVan.Windows.Core.MessageBox.Show((Window)this.Parent,
-							ex.InnerException.Message,
+							ex.InnerException != null ? ex.InnerException.Message : ex.Message,
 							ex.ExceptionTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
 						this.OnStartFailed();
 					});
@@ -567,7 +567,7 @@ namespace DranoVan.Windows
 						Logging.LogWriteException(ex);
 						this._is_starting = false;
 						DranoVan.Windows.Core.MessageBox.Show((Window)this.Parent,
-							string.Format("{0}:\n{1}", ex.Message, ex.InnerException.Message),
+							ex.InnerException != null ? string.Format("{0}:\n{1}", ex.Message, ex.InnerException.Message) : ex.Message,
 							ex.ExceptionTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
 						this.OnStartFailed();
 					}));
@@ -610,7 +610,7 @@ namespace DranoVan.Windows
 						{
 							Logging.LogWriteException(ex);
 							DranoVan.Windows.Core.MessageBox.Show((Window)this.Parent,
-								string.Format("{0}:\n{1}", ex.Message, ex.InnerException.Message),
+								ex.InnerException != null ? string.Format("{0}:\n{1}", ex.Message, ex.InnerException.Message) : ex.Message,
 								ex.ExceptionTitle, MessageBoxButton.OK, MessageBoxImage.Hand);
 						}));
 					});
