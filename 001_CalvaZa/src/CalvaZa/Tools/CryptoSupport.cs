@@ -2,13 +2,13 @@ namespace CalvaZa.Tools
 {
     /// <summary>
     /// Salts a text with a key for storing it in the settings, and takes the salt off again. The
-    /// cipher is A's AES with the key padded to 24 bytes; the salted text is Base64.
+    /// cipher is AesText's AES-ECB with the key padded to 24 bytes; the salted text is Base64.
     /// </summary>
     public static class CryptoSupport
     {
         public static string Salt(string text, string key)
         {
-            return A.ab(text, key);
+            return AesText.EncryptEcb(text, key);
         }
 
         /// <summary>
@@ -16,7 +16,7 @@ namespace CalvaZa.Tools
         /// </summary>
         public static string Unsalt(string saltedText, string key)
         {
-            return A.ba(saltedText, key);
+            return AesText.DecryptEcb(saltedText, key);
         }
     }
 }

@@ -9,9 +9,9 @@ namespace CalvaZa.Tools
     /// Class for AES encrypt and decrypt strings
     /// </summary>
     /// To use just:
-    /// string encryptedString = A.Encrypt("my password", "my secret key");
-    /// string dencryptedString = A.Decrypt(encryptedString, "my secret key");
-    public static class A
+    /// string encryptedString = AesText.Encrypt("my password", "my secret key");
+    /// string dencryptedString = AesText.Decrypt(encryptedString, "my secret key");
+    public static class AesText
     {
         static private byte[] BuildKeyBytes(string password)
         {
@@ -25,7 +25,7 @@ namespace CalvaZa.Tools
             return Encoding.UTF8.GetBytes(key);
         }
 
-        static public string ab(string data, string key = "KEY_PLACEHOLDER")
+        static public string EncryptEcb(string data, string key = "KEY_PLACEHOLDER")
         {
             AesCryptoServiceProvider cspr = new AesCryptoServiceProvider()
             {
@@ -41,7 +41,7 @@ namespace CalvaZa.Tools
         }
 
 
-        static public string ba(string data, string key = "KEY_PLACEHOLDER")
+        static public string DecryptEcb(string data, string key = "KEY_PLACEHOLDER")
         {
             AesCryptoServiceProvider cspr = new AesCryptoServiceProvider()
             {
