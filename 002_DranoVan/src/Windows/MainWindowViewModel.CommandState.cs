@@ -90,12 +90,12 @@ namespace DranoVan.Windows
         }
         public virtual bool CanPause
         {
-            get { return md; }
+            get { return _canPause; }
             protected set
             {
-                if (md != value)
+                if (_canPause != value)
                 {
-                    md = value;
+                    _canPause = value;
                     RaisePropertyChanged("CanPause");
                 }
             }
@@ -115,12 +115,12 @@ namespace DranoVan.Windows
         }
         public virtual bool CanPower
         {
-            get { return mf; }
+            get { return _canPower; }
             protected set
             {
-                if (mf != value)
+                if (_canPower != value)
                 {
-                    mf = value;
+                    _canPower = value;
                     RaisePropertyChanged("CanPower");
                 }
             }
@@ -184,24 +184,24 @@ namespace DranoVan.Windows
         }
         public virtual bool CanReportCommand
         {
-            get { return mg; }
+            get { return _canReportCommand; }
             set
             {
-                if (mg != value)
+                if (_canReportCommand != value)
                 {
-                    mg = value;
+                    _canReportCommand = value;
                     RaisePropertyChanged("CanReportCommand");
                 }
             }
         }
         public virtual bool CanTestObjectCommand
         {
-            get { return mh; }
+            get { return _canTestObjectCommand; }
             set
             {
-                if (mh != value)
+                if (_canTestObjectCommand != value)
                 {
-                    mh = value;
+                    _canTestObjectCommand = value;
                     RaisePropertyChanged("CanTestObjectCommand");
                 }
             }

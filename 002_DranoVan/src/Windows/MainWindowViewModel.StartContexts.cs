@@ -22,17 +22,17 @@ namespace DranoVan.Windows
 {
 	public abstract partial class MainWindowViewModel : ViewModelBase
     {
-        private sealed class u{
-        	public MainWindowViewModel qa;
+        private sealed class ConnectStartState{
+        	public MainWindowViewModel viewModel;
         	public bool isSetNewRetom;
         	public Retom findRetom;
         	public AutoResetEvent compliteEvent;
         }
-        private sealed partial class v{
+        private sealed partial class RetomSearchTarget{
         	public Retom retom;
-        	public MainWindowViewModel.u qd;
-        	public Action qe;
-        	public Action<IRetomFinderClient> qf;
+        	public MainWindowViewModel.ConnectStartState state;
+        	public Action replaceFoundRetomAction;
+        	public Action<IRetomFinderClient> startCheckAccessAction;
         	/// <summary>
         	/// Swaps the found device in for the configured one. A different type is removed and
         	/// added again with a default virtual configuration. The same type keeps its place, and
@@ -41,10 +41,10 @@ namespace DranoVan.Windows
         	internal void ReplaceFoundRetom(){
         		// Across types the channel sets may not line up, so no channel relinking is tried
         		// here.
-        		if (qd.findRetom.Type != retom.Type) {
-        			qd.qa._retomInfo.RemoveWorkingRetom (retom, true);
-        			qd.qa._retomInfo.WorkingRetoms.Add(qd.findRetom);
-        			qd.findRetom.ResetVirtualConfigurationToDefault(qd.qa._retomInfo);
+        		if (state.findRetom.Type != retom.Type) {
+        			state.viewModel._retomInfo.RemoveWorkingRetom (retom, true);
+        			state.viewModel._retomInfo.WorkingRetoms.Add(state.findRetom);
+        			state.findRetom.ResetVirtualConfigurationToDefault(state.viewModel._retomInfo);
         		} else {
         			// Each old channel that has a parent gets the new channel with the same Index
         			// inserted at its position, and then the old one is removed. If no index
@@ -55,7 +55,7 @@ namespace DranoVan.Windows
         				// are.
         				if (null == parent)
         					continue;
-        				var selectedSources = qd.findRetom.RetomAnalogOutputChanels.Where (x => x.Index == analogOldOutput.Index);
+        				var selectedSources = state.findRetom.RetomAnalogOutputChanels.Where (x => x.Index == analogOldOutput.Index);
         				var selectAnalogOutputInfos = selectedSources as AnalogOutputInfo [] ?? selectedSources.ToArray ();
         				if (selectAnalogOutputInfos.Count () > 0)
         					parent.Insert (parent.IndexOf (analogOldOutput), selectAnalogOutputInfos.First ());
@@ -66,7 +66,7 @@ namespace DranoVan.Windows
         				var parent = analogOldInputs.Parent;
         				if (null == parent)
         					continue;
-        				var selectedSources = qd.findRetom.RetomAnalogInputChanels.Where (x => x.Index == analogOldInputs.Index);
+        				var selectedSources = state.findRetom.RetomAnalogInputChanels.Where (x => x.Index == analogOldInputs.Index);
         				var analogInputInfos = selectedSources as AnalogInputInfo [] ?? selectedSources.ToArray ();
         				if (analogInputInfos.Count () > 0)
         					parent.Insert (parent.IndexOf (analogOldInputs), analogInputInfos.First ());
@@ -77,7 +77,7 @@ namespace DranoVan.Windows
         				var parent = binaryOldOutput.Parent;
         				if (null == parent)
         					continue;
-        				var selectedSources = qd.findRetom.RetomDigitalOutputs.Where (x => x.Index == binaryOldOutput.Index);
+        				var selectedSources = state.findRetom.RetomDigitalOutputs.Where (x => x.Index == binaryOldOutput.Index);
         				var digitalOutputInfos = selectedSources as DigitalOutputInfo [] ?? selectedSources.ToArray ();
         				if (digitalOutputInfos.Count () > 0)
         					parent.Insert (parent.IndexOf (binaryOldOutput), digitalOutputInfos.First ());
@@ -88,7 +88,7 @@ namespace DranoVan.Windows
         				var parent = binaryOldInput.Parent;
         				if (null == parent)
         					continue;
-        				var selectedSources = qd.findRetom.RetomDigitalInputs.Where (x => x.Index == binaryOldInput.Index);
+        				var selectedSources = state.findRetom.RetomDigitalInputs.Where (x => x.Index == binaryOldInput.Index);
         				var digitalInputInfos = selectedSources as DigitalInputInfo [] ?? selectedSources.ToArray ();
         				if (digitalInputInfos.Count () > 0)
         					parent.Insert (parent.IndexOf (binaryOldInput), digitalInputInfos.First ());
@@ -97,8 +97,8 @@ namespace DranoVan.Windows
 
         			// Insert comes before Remove here too, so the found device keeps the old
         			// device's position in WorkingRetoms.
-        			qd.qa._retomInfo.WorkingRetoms.Insert(qd.qa._retomInfo.WorkingRetoms.IndexOf(retom), qd.findRetom);
-        			qd.qa._retomInfo.WorkingRetoms.Remove(retom);
+        			state.viewModel._retomInfo.WorkingRetoms.Insert(state.viewModel._retomInfo.WorkingRetoms.IndexOf(retom), state.findRetom);
+        			state.viewModel._retomInfo.WorkingRetoms.Remove(retom);
         		}
         	}
         	
@@ -108,7 +108,7 @@ namespace DranoVan.Windows
         	public AutoResetEvent complete;
         	public EventHandler<RetomSearchEventHandlerArg> RetomFindEvent;
         	public WaitingPopup PopupWindow;
-        	public MainWindowViewModel.v retomContext;
+        	public MainWindowViewModel.RetomSearchTarget retomContext;
         	public Action closePopupAction;
         	public RetomSearchContext() {}
         	/// <summary>
@@ -117,19 +117,19 @@ namespace DranoVan.Windows
         	/// ignored.
         	/// </summary>
         	internal void OnRetomFound(object s2, RetomSearchEventHandlerArg e2){
-        		lock (retomContext.qd.qa._lockObject) {
+        		lock (retomContext.state.viewModel._lockObject) {
         			// "IsAssociated != false" also accepts a null value when IsAssociated is
         			// nullable, so only an explicit false rejects the reply.
-        			if (CheckRetom.IsRetomWork (e2.RetomType) && e2.IsAssociated != false && !retomContext.qd.isSetNewRetom) {
-        				retomContext.qd.findRetom = new Retom (e2.RetomType) { RetomSN = e2.RetomSN, };
-        				retomContext.qd.findRetom.Communication.ConnectionType = e2.Connection;
-        				retomContext.qd.findRetom.Communication.NET_IPAddress = e2.PingReplay.RetomIPAddress;
-        				retomContext.qd.findRetom.Communication.NET_Netmask = e2.PingReplay.RetomNetMask;
-        				retomContext.qd.findRetom.Communication.NET_IPGateway = e2.PingReplay.RetomtGatway;
+        			if (CheckRetom.IsRetomWork (e2.RetomType) && e2.IsAssociated != false && !retomContext.state.isSetNewRetom) {
+        				retomContext.state.findRetom = new Retom (e2.RetomType) { RetomSN = e2.RetomSN, };
+        				retomContext.state.findRetom.Communication.ConnectionType = e2.Connection;
+        				retomContext.state.findRetom.Communication.NET_IPAddress = e2.PingReplay.RetomIPAddress;
+        				retomContext.state.findRetom.Communication.NET_Netmask = e2.PingReplay.RetomNetMask;
+        				retomContext.state.findRetom.Communication.NET_IPGateway = e2.PingReplay.RetomtGatway;
         				// complete is set before isSetNewRetom. Both happen inside the lock, so
         				// the flag is set before any other reply can be handled.
         				complete.Set ();
-        				retomContext.qd.isSetNewRetom = true;
+        				retomContext.state.isSetNewRetom = true;
         			}
         		}
         	}
@@ -152,16 +152,16 @@ namespace DranoVan.Windows
         			// A reply does not stop the loop. The following rounds still ask the plugins
         			// again, but isSetNewRetom makes them ignore further replies.
         			if (complete.WaitOne (2000)) {
-        				if (retomContext.qd.findRetom != null) {
+        				if (retomContext.state.findRetom != null) {
         					// The swap runs on the UI thread through Invoke because it changes
         					// collections that may be bound to the view. The delegate is created
-        					// once and cached in qe.
-        					retomContext.qd.qa.Invoke (retomContext.qe ?? (retomContext.qe = new Action(retomContext.ReplaceFoundRetom)));
+        					// once and cached in replaceFoundRetomAction.
+        					retomContext.state.viewModel.Invoke (retomContext.replaceFoundRetomAction ?? (retomContext.replaceFoundRetomAction = new Action(retomContext.ReplaceFoundRetom)));
         				}
 
         				// compliteEvent is set before the popup is closed.
-        				retomContext.qd.compliteEvent.Set ();
-        				retomContext.qd.qa.Invoke (closePopupAction ?? (closePopupAction = new Action(ClosePopup)));
+        				retomContext.state.compliteEvent.Set ();
+        				retomContext.state.viewModel.Invoke (closePopupAction ?? (closePopupAction = new Action(ClosePopup)));
         			}
 
         			Thread.Yield ();
@@ -174,7 +174,7 @@ namespace DranoVan.Windows
         	public AutoResetEvent wait_testing_starting;
         	public AutoResetEvent wait_testing_complite;
         	public WaitingPopup PopupWindow;
-        	public MainWindowViewModel.v retomContext;
+        	public MainWindowViewModel.RetomSearchTarget retomContext;
         	public PingTestContext() {}
         	/// <summary>
         	/// Polls every 100 ms while the status is Progress. The counter caps this at 99 rounds,
@@ -188,7 +188,7 @@ namespace DranoVan.Windows
         			Thread.Sleep (100);
         		}
         		wait_testing_complite.Set ();
-        		retomContext.qd.qa.Invoke (new Action(() => {
+        		retomContext.state.viewModel.Invoke (new Action(() => {
         			PopupWindow.Close (true); }));
         	}
         	internal void ClosePopup() => PopupWindow.Close (true);
@@ -198,7 +198,7 @@ namespace DranoVan.Windows
         	public AutoResetEvent waite_assign_running;
         	public WaitingPopup whaitDialog;
         	public AutoResetEvent waite_assign_complite;
-        	public MainWindowViewModel.v retomContext;
+        	public MainWindowViewModel.RetomSearchTarget retomContext;
         	public Action statusChangedAction;
         	public Action assignCompletedAction;
         	public FirmwareCheckContext() {}
@@ -211,17 +211,17 @@ namespace DranoVan.Windows
         		waite_assign_running.Set ();
         		for (int i = 0; i < 20; ++i) {
         			if (retomContext.retom.Communication.NET_RetomFindStatus != RetomStatusEnum.Finded && retomContext.retom.Communication.NET_RetomFindStatus != RetomStatusEnum.PingFailed) {
-        				retomContext.qd.qa.Invoke (statusChangedAction ?? (statusChangedAction = new Action(CloseOnStatusChanged)));
+        				retomContext.state.viewModel.Invoke (statusChangedAction ?? (statusChangedAction = new Action(CloseOnStatusChanged)));
         				return;
         			}
 
         			if (waite_assign_complite.WaitOne (500)) {
-        				retomContext.qd.qa.Invoke (assignCompletedAction ?? (assignCompletedAction = new Action(CloseOnAssignCompleted)));
+        				retomContext.state.viewModel.Invoke (assignCompletedAction ?? (assignCompletedAction = new Action(CloseOnAssignCompleted)));
         				return;
         			}
         		}
 
-        		retomContext.qd.qa.Invoke (new Action(CloseOnTimeout));
+        		retomContext.state.viewModel.Invoke (new Action(CloseOnTimeout));
         	}
         	
         	internal void CloseOnStatusChanged() => whaitDialog.Close(true);
@@ -234,7 +234,7 @@ namespace DranoVan.Windows
         	public AutoResetEvent waite_assign_running;
         	public AutoResetEvent waite_assign_complite;
         	public WaitingPopup whaitDialog;
-        	public MainWindowViewModel.v retomContext;
+        	public MainWindowViewModel.RetomSearchTarget retomContext;
         	public Action connectedAction;
         	public Action assignCompletedAction;
         	public FindProcessAssignContext() {}
@@ -246,23 +246,23 @@ namespace DranoVan.Windows
         		waite_assign_running.Set ();
         		for (int i = 0; i < 30; ++i) {
         			if (i % 10 == 0)
-        				MainWindowViewModel.FinderPlugins.ForEach (retomContext.qf ?? (retomContext.qf = new Action<IRetomFinderClient>(retomContext.StartCheckAccess)));
+        				MainWindowViewModel.FinderPlugins.ForEach (retomContext.startCheckAccessAction ?? (retomContext.startCheckAccessAction = new Action<IRetomFinderClient>(retomContext.StartCheckAccess)));
         			// Once ping succeeds and the status has moved past Finded/PingFailed, it waits
         			// up to 15 s more for the assign event. The dialog is closed whether or not
         			// that event arrives.
         			if (retomContext.retom.Communication.NET_IPStatus == System.Net.NetworkInformation.IPStatus.Success && retomContext.retom.Communication.NET_RetomFindStatus != RetomStatusEnum.Finded && retomContext.retom.Communication.NET_RetomFindStatus != RetomStatusEnum.PingFailed) {
         				waite_assign_complite.WaitOne (15000);
-        				retomContext.qd.qa.Invoke (connectedAction ?? (connectedAction = new Action(CloseOnConnected)));
+        				retomContext.state.viewModel.Invoke (connectedAction ?? (connectedAction = new Action(CloseOnConnected)));
         				return;
         			}
 
         			if (waite_assign_complite.WaitOne (1000)) {
-        				retomContext.qd.qa.Invoke (assignCompletedAction ?? (assignCompletedAction = new Action(CloseOnAssignCompleted)));
+        				retomContext.state.viewModel.Invoke (assignCompletedAction ?? (assignCompletedAction = new Action(CloseOnAssignCompleted)));
         				return;
         			}
         		}
 
-        		retomContext.qd.qa.Invoke (new Action(CloseOnTimeout));
+        		retomContext.state.viewModel.Invoke (new Action(CloseOnTimeout));
         	}
         	
         	internal void CloseOnConnected() => whaitDialog.Close(true);
@@ -273,7 +273,7 @@ namespace DranoVan.Windows
         }
         private sealed class RetomContext{
         	public Retom retom;
-        	public MainWindowViewModel.u owner;
+        	public MainWindowViewModel.ConnectStartState owner;
         	public RetomContext() {}
         }
         private sealed class FirmwareUpdateQuestionContext{
@@ -286,7 +286,7 @@ namespace DranoVan.Windows
         	/// version, in that order.
         	/// </summary>
         	internal void ShowFirmwareUpdateQuestion(){
-        		messres = DranoVan.Windows.Core.MessageBox.Show ((System.Windows.Window)retomContext.owner.qa.Parent, string.Format (LanguageResource.GetResource().MainWindow_StartRetomFirmwareUpdate, retomContext.retom.RetomSN, retomContext.retom.FirmwareVersion, retomContext.retom.RequiredVersion), LanguageResource.GetResource().MainWindow_FirmwareVersionLessThanRecommended, MessageBoxButton.YesNoCancel, MessageBoxImage.Hand);
+        		messres = DranoVan.Windows.Core.MessageBox.Show ((System.Windows.Window)retomContext.owner.viewModel.Parent, string.Format (LanguageResource.GetResource().MainWindow_StartRetomFirmwareUpdate, retomContext.retom.RetomSN, retomContext.retom.FirmwareVersion, retomContext.retom.RequiredVersion), LanguageResource.GetResource().MainWindow_FirmwareVersionLessThanRecommended, MessageBoxButton.YesNoCancel, MessageBoxImage.Hand);
         	}
         }
         [Serializable]

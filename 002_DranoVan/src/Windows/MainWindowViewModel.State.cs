@@ -118,7 +118,7 @@ namespace DranoVan.Windows
 
         private bool _isCanConnect = true;
 
-        private bool md, mf, mg, mh;
+        private bool _canPause, _canPower, _canReportCommand, _canTestObjectCommand;
 
         private readonly MainWindowModel _mainWindowModel = null;
 

@@ -36,7 +36,7 @@ namespace DranoVan.Windows
 		/// </summary>
 		protected virtual bool ConnectAndPowerOnAndStartProcess(Action<MainWindowViewModel> postAction, StartTestSettings settings)
 		{
-			var qd = new u { qa = this, compliteEvent = new AutoResetEvent(false) };
+			var state = new ConnectStartState { viewModel = this, compliteEvent = new AutoResetEvent(false) };
 			while (true)
 			{
 				if (!_retomInfo.IsConnected || _retomInfo.IsDisconnected)
@@ -48,7 +48,7 @@ namespace DranoVan.Windows
 						// through search, address checks and association.
 						foreach (var retom in _retomInfo.WorkingRetoms.Where(x => x.Type != RetDriver.Info.Base.RetomTypeEnum.IEC61850))
 						{
-							var retomContext = new v { retom = retom, qd = qd };
+							var retomContext = new RetomSearchTarget { retom = retom, state = state };
 							// A negative serial number means the device has not been found yet, so
 							// a search popup is shown until the finder reports a working, associated
 							// device (which is swapped in) or five search rounds have passed.
@@ -70,7 +70,7 @@ namespace DranoVan.Windows
 								});
 								thread.Start();
 								dlg.ShowDialog();
-								if (qd.compliteEvent.WaitOne(1))
+								if (state.compliteEvent.WaitOne(1))
 								{
 									restart = true;
 									break;
@@ -288,7 +288,7 @@ namespace DranoVan.Windows
 						// it. Only No goes on with the start; Yes and Cancel refuse the connect.
 						foreach (var retom in _retomInfo.WorkingRetoms.Where(p => p.FirmwareVersion?.CompareTo(p.RequiredVersion) < 0))
 						{
-							var question = new FirmwareUpdateQuestionContext { retomContext = new RetomContext { retom = retom, owner = qd } };
+							var question = new FirmwareUpdateQuestionContext { retomContext = new RetomContext { retom = retom, owner = state } };
 							Invoke(new Action(question.ShowFirmwareUpdateQuestion));
 							if (question.messres != MessageBoxResult.No)
 							{
