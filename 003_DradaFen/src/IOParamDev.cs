@@ -116,8 +116,8 @@ namespace DradaFen
                     fsSource.Close();
                     return null;
                 }
-                int is1 = 0;
-                int is2 = 0;
+                int sectionOpened = 0;
+                int sectionClosed = 0;
                 while ((line = strRead.ReadLine()) != null)
                 {
                     // проверка на коментарии или пустые строки
@@ -136,15 +136,15 @@ namespace DradaFen
                         }
                         else if (line.StartsWith("{"))
                         {
-                            // A '{' line is followed by a line holding the group name. is1 marks
+                            // A '{' line is followed by a line holding the group name. sectionOpened marks
                             // that a section has been opened; while it is still open (no '}'
-                            // since, is2 == 0), the new section nests under it, also after its
+                            // since, sectionClosed == 0), the new section nests under it, also after its
                             // parameters.
-                            if (is1 == 1 && is2 == 0)
+                            if (sectionOpened == 1 && sectionClosed == 0)
                             {
                                 MenuItemGroup = MenuItemSect;
                             }
-                            is2 = 0;
+                            sectionClosed = 0;
                             // Throws if the file ends right after '{', because line is then null.
                             line = strRead.ReadLine();
                             // Parsing stops at the oscillograph group for old versions and at the
@@ -167,7 +167,7 @@ namespace DradaFen
                             arrm.m_ob = new ObservableCollection<DataParam>();
                             arrList.Add(arrm);
 
-                            is1 = 1;
+                            sectionOpened = 1;
                         }
                         else if (line.StartsWith("}"))
                         {
@@ -183,7 +183,7 @@ namespace DradaFen
                             stRez = stRez.Trim(new char[] { '_' });
                             // Two consecutive '}' lines close a nested group, so the tree moves up
                             // one level. Reaching the root's parent stops parsing.
-                            if (is2 == 1)
+                            if (sectionClosed == 1)
                             {
                                 MenuItemSect = MenuItemGroup;
                                 MenuItemGroup = MenuItemGroup.Parent as TreeViewItem;
@@ -192,11 +192,11 @@ namespace DradaFen
                                     break;
                                 }
                             }
-                            is2 = 1;
+                            sectionClosed = 1;
                         }
                         else
                         {
-                            if (is2 != 1)
+                            if (sectionClosed != 1)
                             {
                                 if (arrm != null)
                                 {
@@ -214,7 +214,7 @@ namespace DradaFen
                                     }
                                     (arrm.m_ob as ObservableCollection<DataParam>).Add(new DataParam(0, strP, "", st2, line, min, max));
                                 }
-                                is2 = 0;
+                                sectionClosed = 0;
                             }
                         }
                     }

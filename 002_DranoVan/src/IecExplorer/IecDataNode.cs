@@ -34,10 +34,10 @@ namespace DranoVan.IecExplorer
 			set
 			{
 				// For the collection DataModel always links to the root IecDataNode
-				var imm = this;
-				while (imm.Parent is IecDataNode)
-					imm = imm.Parent as IecDataNode;
-				var dataModel = imm.Parent as IecDataModel;
+				var root = this;
+				while (root.Parent is IecDataNode)
+					root = root.Parent as IecDataNode;
+				var dataModel = root.Parent as IecDataModel;
 				var ouwner = dataModel.ExplorerViewModel;
 				var parent = Parent as IecDataNode;
 
@@ -86,7 +86,7 @@ namespace DranoVan.IecExplorer
 					}
 
 					var chosenPaths = new List<string>();
-					RecursivePathSearch(imm, chosenPaths);
+					RecursivePathSearch(root, chosenPaths);
 
 					var pref = IecExplorerViewModel.GetPrefix(dataModel.LogicalDeviceCollection);
 					for (var i = 0; i < chosenPaths.Count; i++)

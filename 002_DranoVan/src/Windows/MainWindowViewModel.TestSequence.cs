@@ -159,9 +159,9 @@ namespace DranoVan.Windows
 									{
 										HWSelectedTab = RetomConfigTabContent.RetomFinder;
 										var dlg = new ReplaceRetomWizard(retom, _retomInfo, CalvaZa.Programms.ProgrammUID.GetProgramUid() != 2);
-										var c = false;
-										dlg.ShowDialog(out c);
-										if (c)
+										var replaced = false;
+										dlg.ShowDialog(out replaced);
+										if (replaced)
 										{
 											// The flag is cleared around the call so that the
 											// parameterless HardwareSettings returns at once

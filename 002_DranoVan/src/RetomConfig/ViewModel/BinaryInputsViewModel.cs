@@ -114,9 +114,9 @@ namespace DranoVan.RetomConfig.ViewModel
 
                         if (masters.Count() == 1)
                     {
-                            var tem = masters.First();
-                            // перемещаем в tem virtual
-                            if (tem.Parent != null)
+                            var masterChanel = masters.First();
+                            // перемещаем в masterChanel virtual
+                            if (masterChanel.Parent != null)
                         {
                                 // удаляем из текущего 
                                 if (chanel.Parent != null)
@@ -132,7 +132,7 @@ namespace DranoVan.RetomConfig.ViewModel
                                 }
 
                                 // переносим в соотсветствующий virtual
-                                tem.Parent.Add(chanel);
+                                masterChanel.Parent.Add(chanel);
                             }
                         }
                 }

@@ -70,24 +70,24 @@ namespace DranoVan.RetomConfig.Base.AnalogOutputsBase
 
         private static void SystemOscillatorListProperty_PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ide = d as AttachedSystemOcillatorCheckBoxBehavior;
-            if (ide == null || ide.AssociatedObject == null)
+            var behavior = d as AttachedSystemOcillatorCheckBoxBehavior;
+            if (behavior == null || behavior.AssociatedObject == null)
                 return;
 
-            ide.AssociatedObject.IsChecked = ide.CheckSelected();
+            behavior.AssociatedObject.IsChecked = behavior.CheckSelected();
         }
 
         private static void SelectedSystemOscillatorProperty_PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var ide = d as AttachedSystemOcillatorCheckBoxBehavior;
-            if (ide == null || ide.AssociatedObject == null)
+            var behavior = d as AttachedSystemOcillatorCheckBoxBehavior;
+            if (behavior == null || behavior.AssociatedObject == null)
                 return;
 
-            ide.AssociatedObject.Checked -= ide.AssociatedObject_Checked;
-            ide.AssociatedObject.Unchecked -= ide.AssociatedObject_Unchecked;
-            ide.AssociatedObject.IsChecked = ide.CheckSelected();
-            ide.AssociatedObject.Checked += ide.AssociatedObject_Checked;
-            ide.AssociatedObject.Unchecked += ide.AssociatedObject_Unchecked;
+            behavior.AssociatedObject.Checked -= behavior.AssociatedObject_Checked;
+            behavior.AssociatedObject.Unchecked -= behavior.AssociatedObject_Unchecked;
+            behavior.AssociatedObject.IsChecked = behavior.CheckSelected();
+            behavior.AssociatedObject.Checked += behavior.AssociatedObject_Checked;
+            behavior.AssociatedObject.Unchecked += behavior.AssociatedObject_Unchecked;
         }
 
         private bool CheckSelected()
