@@ -408,7 +408,7 @@ namespace DranoVan.Windows
             // For this program UID the command is marked handled and disabled, so no other binding
             // can enable it. Otherwise it is enabled only when the executable sits next to this
             // assembly.
-            if (ProgrammUID.GetProgramUid() == 1000001)
+            if (ProgrammUID.GetProgramUid() == ProgrammUID.Osilloscope)
             {
                 e.Handled = true;
                 e.CanExecute = false;

@@ -158,7 +158,7 @@ namespace DranoVan.Windows
 									if ((dlg_res == MessageBoxResult.Yes || dlg_res == MessageBoxResult.OK))
 									{
 										HWSelectedTab = RetomConfigTabContent.RetomFinder;
-										var dlg = new ReplaceRetomWizard(retom, _retomInfo, CalvaZa.Programms.ProgrammUID.GetProgramUid() != 2);
+										var dlg = new ReplaceRetomWizard(retom, _retomInfo, CalvaZa.Programms.ProgrammUID.GetProgramUid() != CalvaZa.Programms.ProgrammUID.Sequencer);
 										var replaced = false;
 										dlg.ShowDialog(out replaced);
 										if (replaced)

@@ -749,11 +749,11 @@ namespace DranoVan.Threading.Communication.Server
                         if (srv.Remote_Type == ProgrammType.NotGroup || srv.IsMaster || !isMasterExists)
                         {
                             // Receivers are connected pools other than the sender that are
-                            // NotApplicable or have Remote_UID 1.
+                            // NotApplicable or are the manual-control program.
                             foreach (var server in _serverPools
                                 .Where(x => x != sender
                                     && x.IsConnected
-                                    && (x.Remote_Type == ProgrammType.NotGroup || x.Remote_UID == 1)))
+                                    && (x.Remote_Type == ProgrammType.NotGroup || x.Remote_UID == CalvaZa.Programms.ProgrammUID.ManualControl)))
                             {
                                 // Each relay runs on the thread pool. Query must start with an
                                 // element: either an XQuery wrapper whose first child is the
