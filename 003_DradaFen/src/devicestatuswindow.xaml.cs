@@ -574,14 +574,12 @@ public partial class DeviceStatusWindow : Window
 
     private void _SetErrorLogEntry()
     {
-        var logStr = "";
-        logStr = "Ошибка " + _model.DeviceState.Error.Source + ": " + _model.DeviceState.Error.WideDescription;
+        var logStr = "Ошибка " + _model.DeviceState.Error.Source + ": " + _model.DeviceState.Error.WideDescription;
         _AddLogEntry(logStr);
     }
     private void _SetTimeOutLogEntry()
     {
-        var logStr = "";
-        logStr = "Ошибка: превышено время ожидания ответа от устройства";
+        var logStr = "Ошибка: превышено время ожидания ответа от устройства";
         _AddLogEntry(logStr);
     }
 
@@ -599,8 +597,7 @@ public partial class DeviceStatusWindow : Window
     }
     private void _SetFoundLogEntry()
     {
-        var logStr = "";
-        logStr = "Найдено: №" + _model.Device.Number
+        var logStr = "Найдено: №" + _model.Device.Number
             + ", тип " + _model.Device.DeviceType
             + ", версия " + _model.Device.Version
             + " от " + DateTime.FromOADate(_model.Device.CreationDateTime).ToString("dd/MM/yyyy");
@@ -629,8 +626,7 @@ public partial class DeviceStatusWindow : Window
     }
     private void _SetConnectedLogEntry()
     {
-        var logStr = "";
-        logStr = "Подключено: №" + _model.Device.Number
+        var logStr = "Подключено: №" + _model.Device.Number
             + ", тип " + _model.Device.DeviceType
             + ", версия " + _model.Device.Version
             + " от " + DateTime.FromOADate(_model.Device.CreationDateTime).ToString("dd/MM/yyyy");

@@ -24,7 +24,7 @@ namespace DranoVan.RetomConfig.Converters
         /// </summary>
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
 

@@ -430,35 +430,35 @@ namespace DranoVan.RetomConfig.ViewModel
                     if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoRetomsCollectionChanged) > 0)
                     {
                         //Working Retoms Changed
-                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") as String + "\n";
+                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") + "\n";
                         foundError = true;
                     }
 
                     if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoAnalogOutputChanelsCollectionChanged) > 0)
                     {
                         //Analog Outputs Changed
-                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") as String + "\n";
+                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") + "\n";
                         foundError = true;
                     }
 
                     if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoAnalogInputChanelsCollectionChanged) > 0)
                     {
                         //Analog Inputs Changed
-                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogInputsCollectionChange") as String + "\n";
+                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogInputsCollectionChange") + "\n";
                         foundError = true;
                     }
 
                     if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoDigitalInputsCollectionChanged) > 0)
                     {
                         //Binary Inputs Changed
-                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalInputsCollectionChange") as String + "\n";
+                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalInputsCollectionChange") + "\n";
                         foundError = true;
                     }
 
                     if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoDigitalOutputsCollectionChanged) > 0)
                     {
                         //Binary Outputs Changed
-                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalOutputsCollectionChange") as String + "\n";
+                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalOutputsCollectionChange") + "\n";
                         foundError = true;
                     }
 
@@ -476,7 +476,7 @@ namespace DranoVan.RetomConfig.ViewModel
                                 retom1.VoltageOutputsGrouping != retom2.VoltageOutputsGrouping)
                             {
                                 //Analog Outputs Changed
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") + "\n";
                                 foundError = true;
                             }
                         }
@@ -486,7 +486,7 @@ namespace DranoVan.RetomConfig.ViewModel
                     // removed. Added retoms are caught by the collection-changed flag above.
                     if (_retomInfo.WorkingRetoms.Select(x => x.GUID).Except(CopyOfInfoModel.WorkingRetoms.Select(x => x.GUID)).Any())
                     {
-                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") as String + "\n";
+                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") + "\n";
                         foundError = true;
                     }
 
@@ -591,35 +591,35 @@ namespace DranoVan.RetomConfig.ViewModel
                             if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoRetomsCollectionChanged) > 0)
                             {
                                 //Working Retoms Changed
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") + "\n";
                                 foundError = true;
                             }
 
                             if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoAnalogOutputChanelsCollectionChanged) > 0)
                             {
                                 //Analog Outputs Changed
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") + "\n";
                                 foundError = true;
                             }
 
                             if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoAnalogInputChanelsCollectionChanged) > 0)
                             {
                                 //Analog Inputs Changed
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogInputsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogInputsCollectionChange") + "\n";
                                 foundError = true;
                             }
 
                             if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoDigitalInputsCollectionChanged) > 0)
                             {
                                 //Binary Inputs Changed
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalInputsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalInputsCollectionChange") + "\n";
                                 foundError = true;
                             }
 
                             if ((_infoChangeEventEnum & InfoChangeEventEnum.EventRetomInfoDigitalOutputsCollectionChanged) > 0)
                             {
                                 //Binary Outputs Changed
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalOutputsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_DigitalOutputsCollectionChange") + "\n";
                                 foundError = true;
                             }
 
@@ -634,7 +634,7 @@ namespace DranoVan.RetomConfig.ViewModel
                                         retom1.VoltageOutputsGrouping != retom2.VoltageOutputsGrouping)
                                     {
                                         //Analog Outputs Changed
-                                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") as String + "\n";
+                                        errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_AnalogOutputsCollectionChange") + "\n";
                                         foundError = true;
                                     }
                                 }
@@ -642,7 +642,7 @@ namespace DranoVan.RetomConfig.ViewModel
 
                             if (_retomInfo.WorkingRetoms.Select(x => x.GUID).Except(CopyOfInfoModel.WorkingRetoms.Select(x => x.GUID)).Count() > 0)
                             {
-                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") as String + "\n";
+                                errorMessage += "\t" + Parent.TryFindResource("RetomIsBusyMessag_WorkingRetomsCollectionChange") + "\n";
                                 foundError = true;
                             }
 
