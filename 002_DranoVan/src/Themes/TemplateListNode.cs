@@ -153,10 +153,9 @@ namespace DranoVan.Themes
             FullPath = fullPath;
 
             // Reuses the dictionary loaded by the FullPath setter; the name lookup below is guarded.
-            var dict = _dictionary;
             try
             {
-                Name = dict["Theme_Name"] as string;
+                Name = _dictionary["Theme_Name"] as string;
             }
             catch
             {
