@@ -69,7 +69,7 @@ namespace DranoVan.Windows.Base
         /// <returns></returns>
         public static object GetData(UIElement element)
         {
-            return (object)element.GetValue(DataProperty);
+            return element.GetValue(DataProperty);
         }
 
         /// <summary>
