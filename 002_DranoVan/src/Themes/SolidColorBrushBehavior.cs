@@ -9,13 +9,6 @@ namespace DranoVan.Themes
     /// </summary>
     public class SolidColorBrushBehavior : Behavior<SolidColorBrush>
     {
-        #region Private Fields
-        /// <summary>
-        /// Set by the first DefaultColor change seen while attached.
-        /// </summary>
-        private bool _isLoadedDefaultValue = false;
-        #endregion
-
 
         #region DependencyProperties
         /// <summary>
@@ -85,8 +78,6 @@ namespace DranoVan.Themes
 
             if (e.NewValue != null && !target.Color.HasValue)
                 target.AssociatedObject.Color = (Color)e.NewValue;
-
-            target._isLoadedDefaultValue = true;
         }
         #endregion
 
