@@ -469,7 +469,7 @@ namespace DradaFen
             _timerOut.Enabled = true;
             try
             {
-                bool result = await Task.Run(() =>
+                await Task.Run(() =>
                 {
                     return _sybenorConnector.ConnectFoundDevice();
                 });
