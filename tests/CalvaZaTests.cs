@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Xml;
+using CalvaZa.NotifyPropertyChanged;
 using CalvaZa.Programms;
 using CalvaZa.Resources;
 using CalvaZa.Tools;
@@ -110,6 +112,26 @@ namespace Tests
             source.Raise();
 
             Assert.Single(listener);
+        }
+
+        class Item : INotifyPropertyChanged
+        {
+            public event PropertyChangedEventHandler PropertyChanged;
+            public void Raise() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
+        }
+
+        [Fact]
+        public void NotifyObservableCollectionForwardsItemChangesAfterAMove()
+        {
+            var first = new Item();
+            var collection = new NotifyObservableCollection<Item> { first, new Item() };
+            var changed = new List<object>();
+            ((INotifyPropertyChanged)collection).PropertyChanged += (s, e) => { if (e is NotifyObservableChangedEventArgs item) changed.Add(item.ItemChanged); };
+
+            collection.Move(0, 1);
+            first.Raise();
+
+            Assert.Equal(new object[] { first }, changed);
         }
 
         [Fact]

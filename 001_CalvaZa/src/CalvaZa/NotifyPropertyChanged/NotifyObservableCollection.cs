@@ -65,19 +65,20 @@ namespace CalvaZa.NotifyPropertyChanged
         {
             if (_SuppressCollectionChanged == false)
             {
+                // Old items first: a Move or a Replace by the same item lists it in both.
+                if(e.OldItems != null)
+                {
+                    foreach(var item in e.OldItems)
+                    {
+                        ((T)item).PropertyChanged -= ItemsCollection_PropertyChanged;
+                    }
+                }
                 if(e.NewItems != null)
                 {
                     foreach(var item in e.NewItems)
                     {
                         ((T)item).PropertyChanged -= ItemsCollection_PropertyChanged;
                         ((T)item).PropertyChanged += ItemsCollection_PropertyChanged;
-                    }
-                }
-                if(e.OldItems != null)
-                {
-                    foreach(var item in e.OldItems)
-                    {
-                        ((T)item).PropertyChanged -= ItemsCollection_PropertyChanged;
                     }
                 }
                 base.OnCollectionChanged(e);
