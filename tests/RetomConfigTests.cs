@@ -33,6 +33,11 @@ namespace Tests
             Assert.Equal(15, status.RoundtripTimeAvrg);
             Assert.Equal(30, status.RoundtripTimeMax);
             Assert.Contains("RoundtripTimeMax", changed);
+
+            // a sample equal to the average counts too: (15*4+35)/5
+            status.RoundtripTimeAvrg = 15;
+            status.RoundtripTimeAvrg = 35;
+            Assert.Equal(19, status.RoundtripTimeAvrg);
         }
 
         [Fact]

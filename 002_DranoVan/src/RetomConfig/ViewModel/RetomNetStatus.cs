@@ -55,20 +55,16 @@ namespace DranoVan.RetomConfig.ViewModel
             }
             set
             {
-                // The comparison is against the current average, not the last sample, so a sample
-                // equal to the average is dropped and never counted.
-                if (_roundtripTimeAvrg != value)
-                {
-                    // Running mean: the old average is weighted by the samples so far, then _count
-                    // is bumped before the division. From avg 10 over 2 samples, a new 16 gives
-                    // (10*2+16)/3 = 12. Integer division truncates each step, so small errors
-                    // accumulate.
-                    this._roundtripTimeAvrg = (this._roundtripTimeAvrg * _count++ + value) / this._count;
-                    // Each sample also raises the shown maximum when it exceeds it.
-                    if (value > this.RoundtripTimeMax)
-                        this.RoundtripTimeMax = value;
-                    RaisePropertyChanged("RoundtripTimeAvrg");
-                }
+                // Every value set is a sample, also one equal to the current average.
+                // Running mean: the old average is weighted by the samples so far, then _count
+                // is bumped before the division. From avg 10 over 2 samples, a new 16 gives
+                // (10*2+16)/3 = 12. Integer division truncates each step, so small errors
+                // accumulate.
+                this._roundtripTimeAvrg = (this._roundtripTimeAvrg * _count++ + value) / this._count;
+                // Each sample also raises the shown maximum when it exceeds it.
+                if (value > this.RoundtripTimeMax)
+                    this.RoundtripTimeMax = value;
+                RaisePropertyChanged("RoundtripTimeAvrg");
             }
         }
 
