@@ -51,14 +51,19 @@ namespace Tests
         {
             using (var server = Server(out var pipe))
             using (var client = new MessageClient(pipe))
+            using (var other = new MessageClient(pipe))
             {
                 server.GetAdvancedModeFunction = () => true;
                 Assert.True(client.GetAdvancedMode());
 
                 object advancedBy = null;
+                bool? relayed = null;
                 server.SetAdvancedModeAction = (mode, sender) => advancedBy = mode ? sender : null;
+                other.SetAdvancedModeAction = (mode, sender) => relayed = mode;
                 client.SetAdvancedMode(true);
                 Assert.Same(server, advancedBy);
+                // the server hands the new mode on to the other connected programs
+                Assert.True(relayed);
 
                 XElement config = null;
                 server.SetRetomConfigXMLAction = (pool, xml, done) => { config = xml; return null; };

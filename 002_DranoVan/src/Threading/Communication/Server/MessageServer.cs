@@ -808,7 +808,7 @@ namespace DranoVan.Threading.Communication.Server
                 foreach (var item in _serverPools)
                 {
                     if (item.IsConnected && item != sender)
-                        item.SetAdvancedMode(_isAdvancedMode);
+                        item.SetAdvancedMode(param);
                 }
             }
         }
