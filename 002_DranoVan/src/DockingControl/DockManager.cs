@@ -199,9 +199,9 @@ namespace DranoVan.DockingControl
 					xmlWriter.Flush();
 				}
 
-			// Hard cast: a host window that is not a MainWindow throws here. Settings are only
-			// registered for a main window with a view model.
-			MainWindow parentWindow = (MainWindow)Window.GetWindow(this);
+			// Settings are only registered for a main window with a view model; any other host
+			// window gives null here.
+			MainWindow parentWindow = Window.GetWindow(this) as MainWindow;
 			if (parentWindow != null && parentWindow.MainViewModel != null)
 			{
 				if (LoadFromXML)
@@ -660,7 +660,7 @@ namespace DranoVan.DockingControl
 							XmlReader wndSubTree = subTree.ReadSubtree();
 							wndSubTree.MoveToContent();
 							// Read the child windows
-							Window newItem = XmlObjectReader.Load(reader.ReadSubtree()) as Window;
+							Window newItem = XmlObjectReader.Load(wndSubTree) as Window;
 							if (newItem != null)
 							{
 								// Windows are set up at Loaded priority so the owner window and
