@@ -285,24 +285,28 @@ namespace DranoVan.DockingControl
         void dockTitle_TouchDown(object sender, TouchEventArgs e)
         {
             var dockTitle = this.GetTemplateChild("DockTitleName") as FrameworkElement;
+            dockTitle.TouchEnter -= dockTitle_TouchEnter;
             dockTitle.TouchEnter += dockTitle_TouchEnter;
         }
 
         void dockTitle_TouchEnter(object sender, TouchEventArgs e)
         {
             var dockTitle = this.GetTemplateChild("DockTitleName") as FrameworkElement;
+            dockTitle.TouchEnter -= dockTitle_TouchEnter;
             dockTitle.PreviewMouseMove -= dockTitle_PreviewMouseMove;
             if (this.ParentGrid != null)
                 this.ParentGrid.OnDockingWindowDrag(this);
         }
 
         /// <summary>
-        /// Each press subscribes to the next mouse move. The first move with the left button down
-        /// unsubscribes again, so only one drag starts per press.
+        /// Each press subscribes to the next mouse move, once however many presses came before.
+        /// The first move with the left button down unsubscribes again, so only one drag starts
+        /// per press.
         /// </summary>
         void dockTitle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var dockTitle = this.GetTemplateChild("DockTitleName") as FrameworkElement;
+            dockTitle.PreviewMouseMove -= dockTitle_PreviewMouseMove;
             dockTitle.PreviewMouseMove += dockTitle_PreviewMouseMove;
         }
 
@@ -394,6 +398,10 @@ namespace DranoVan.DockingControl
                 }
             }
 
+            // Without a manager no window can be created, so the control stays where it is.
+            if (manager == null)
+                return;
+
             if (ParentSplitter != null)
             {
                 ParentSplitter.Items.Remove(this);
@@ -408,11 +416,6 @@ namespace DranoVan.DockingControl
             {
                 ((ItemsControl)this.Parent).Items.Remove(this);
             }
-
-            // Without a manager the control has already been detached at this point, and no window
-            // is created.
-            if (manager == null)
-                return;
 
             this.AllowsTransparency = tr;
             if (ParentGrid == null)
