@@ -223,21 +223,33 @@ namespace DranoVan.RetomConfig.ViewModel
                 return;
 
             // A missing file, or one without a RetomsSettings element under its root, leaves the
-            // copy unchanged and shows no message.
+            // copy unchanged and shows no message. A file that cannot be read shows the error.
             if (!File.Exists(_filePath))
                 return;
-            var xdoc = XDocument.Load(_filePath);
-            var xml = xdoc.XPathSelectElement("/*/RetomsSettings");
-            if (xml == null)
-                return;
+            try
+            {
+                var xdoc = XDocument.Load(_filePath);
+                var xml = xdoc.XPathSelectElement("/*/RetomsSettings");
+                if (xml == null)
+                    return;
 
-            ValueAttribute.LoadValue = true;
-            IsLoadData = true;
-            // Only the first child node of RetomsSettings is read. DoSaveSettings writes exactly
-            // one serialized element there.
-            _copuOfInfoModel.FromXElement(xml.FirstNode as XElement);
-            IsLoadData = false;
-            ValueAttribute.LoadValue = false;
+                ValueAttribute.LoadValue = true;
+                IsLoadData = true;
+                // Only the first child node of RetomsSettings is read. DoSaveSettings writes exactly
+                // one serialized element there.
+                _copuOfInfoModel.FromXElement(xml.FirstNode as XElement);
+            }
+            catch (Exception ex)
+            {
+                DranoVan.Windows.Core.MessageBox.Show(Parent, ex.Message, DranoVan.Windows.Resources.LanguageResource.GetResource(null).Error_Title,
+                    MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            finally
+            {
+                IsLoadData = false;
+                ValueAttribute.LoadValue = false;
+            }
 
             // The same copy object was refilled, so bindings are told to read it again.
             RaisePropertyChanged(() => CopyOfInfoModel);
@@ -578,6 +590,9 @@ namespace DranoVan.RetomConfig.ViewModel
                             _retomInfo.FromXElementWithValue(xml);
                             if (Parent != null)
                                 Parent.XMLConfig = xml;
+
+                            // As on OK: the client gets the live info just updated.
+                            SendRetomConfig();
 
                             _isInfoChanged = false;
                         }
