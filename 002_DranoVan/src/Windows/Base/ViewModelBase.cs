@@ -113,7 +113,9 @@ namespace DranoVan.Windows.Base
 
         public void BeginInvoke(Action action)
         {
-            if (CheckAccess)
+            // On the UI thread the action is queued to that thread; only a thread without a UI
+            // context runs it on the pool.
+            if (CheckAccess && _uiFactory == null)
             {
                 action.BeginInvoke(action.EndInvoke, null);
                 return;
