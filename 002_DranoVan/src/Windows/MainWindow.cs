@@ -141,13 +141,14 @@ namespace DranoVan.Windows
                         if (info.WorkingRetoms.Count == 1)
                         {
                             // The expected format is "IP;address", "USB" or "COM". Only the IP
-                            // form reads a second field. Any other first field leaves the
-                            // connection type unchanged, although it is still logged.
+                            // form reads a second field. Any other first field, or an IP form
+                            // without a valid address, leaves the connection type unchanged,
+                            // although it is still logged.
                             string[] props = options.DeviceCommunicationString.Split(';');
-                            if (props[0] == "IP")
+                            if (props[0] == "IP" && props.Length > 1 && System.Net.IPAddress.TryParse(props[1], out System.Net.IPAddress address))
                             {
                                 info.WorkingRetoms[0].Communication.ConnectionType = ConnectTypeEnum.ETHERNET;
-                                info.WorkingRetoms[0].Communication.NET_IPAddress = System.Net.IPAddress.Parse(props[1]);
+                                info.WorkingRetoms[0].Communication.NET_IPAddress = address;
                             }
                             else if (props[0] == "USB")
                             {
@@ -519,19 +520,18 @@ namespace DranoVan.Windows
 
         private void LocalizationClassBase_TemplateChangedEvent(object sender, EventArgs e)
         {
-            LocalizationClass.ChangeTemplateMergedDictionaries(_Localization.GetParentElement(), Application.Current.Resources.MergedDictionaries);
-
             Dispatcher dispatcher = Application.Current.Dispatcher;
-            // Template changes can be raised from another thread. Applying the template must
-            // happen on the UI dispatcher.
+            // Template changes can be raised from another thread. Changing the application's
+            // dictionaries and applying the template must happen on the UI dispatcher.
             if (dispatcher == null || dispatcher.CheckAccess())
             {
+                LocalizationClass.ChangeTemplateMergedDictionaries(_Localization.GetParentElement(), Application.Current.Resources.MergedDictionaries);
                 ApplyTemplate();
                 InvalidateVisual();
             }
             else
             {
-                dispatcher.Invoke(new Action(() => { ApplyTemplate(); InvalidateVisual(); }));
+                dispatcher.Invoke(new Action(() => LocalizationClassBase_TemplateChangedEvent(sender, e)));
             }
         }
 
