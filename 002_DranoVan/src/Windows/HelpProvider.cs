@@ -96,9 +96,9 @@ namespace DranoVan.Windows
         {
             try
             {
-                // A '#' anchor is stripped only to test the file and build the path; the full
-                // topic still goes to Help.ShowHelp.
-                string str = Path.Combine(localpath, helpTopic.Replace("#", ""));
+                // A '#' anchor and its text are stripped only to test the file and build the path;
+                // the full topic still goes to Help.ShowHelp.
+                string str = Path.Combine(localpath, helpTopic.Split('#')[0]);
                 if (!File.Exists(str))
                 {
                     string helpNotFound = LanguageResource.GetResource(null).Help_NotFound;
