@@ -51,6 +51,7 @@ namespace DradaFen
         {
             base.OnApplyTemplate();
 
+            m_stMenu = StrMenu;
             // Each ';'-separated entry becomes one menu item, including empty ones. For example,
             // "a;;b" gives three items. The menu is built once, when the template is applied.
             if (m_stMenu != "")
@@ -215,10 +216,9 @@ namespace DradaFen
                     {
                         if (this.SelectionLength > 0)
                         { 
-                            // With a selection, the input is written into Text immediately, before
-                            // the range check. It stays even if the input is then marked handled.
-                            this.SelectedText = e.Text;
-                            sNewStr = this.Text;
+                            // With a selection, the input replaces the selected text; Text itself
+                            // is left to the base handler, so a rejected input changes nothing.
+                            sNewStr = sNewStr.Remove(this.SelectionStart, this.SelectionLength).Insert(this.SelectionStart, e.Text);
                         }
                         else
                             sNewStr = sNewStr.Insert(this.CaretIndex, e.Text);
