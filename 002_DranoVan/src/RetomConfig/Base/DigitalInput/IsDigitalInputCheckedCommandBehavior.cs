@@ -69,9 +69,9 @@ namespace DranoVan.RetomConfig.Base.DigitalInput
             AssociatedObject.IsVisibleChanged += (sender, e) =>
             {
                 if (_retomDiscreteInput != null &&
-                    _retomDiscreteInput.Parent != null &&
                     _virtualDiscreteInput != null)
                     AssociatedObject.IsChecked =
+                        _retomDiscreteInput.Parent != null &&
                         _virtualDiscreteInput.GUID.Equals(_retomDiscreteInput.Parent.GUID);       
             };
 
@@ -88,6 +88,10 @@ namespace DranoVan.RetomConfig.Base.DigitalInput
 
         private void InitDataContext(object value)
         {
+            // The button listens to the group of its current data context alone.
+            if (_virtualDiscreteInput != null)
+                _virtualDiscreteInput.CollectionChanged -= _virtualDiscreteInput_CollectionChanged;
+
             if (value is Tuple<object, object, object>)
             {
                 var tuple = (Tuple<object, object, object>)value;
@@ -103,8 +107,6 @@ namespace DranoVan.RetomConfig.Base.DigitalInput
                     AssociatedObject.IsChecked =
                             _retomDiscreteInput.Parent != null &&
                             _virtualDiscreteInput.GUID.Equals(_retomDiscreteInput.Parent.GUID);
-                    // A handler is added on each tuple data context and is never removed, so a
-                    // reused button can keep listening to earlier groups.
                     _virtualDiscreteInput.CollectionChanged += _virtualDiscreteInput_CollectionChanged;
 
                 }
