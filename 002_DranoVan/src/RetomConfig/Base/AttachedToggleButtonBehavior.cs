@@ -72,11 +72,7 @@ namespace DranoVan.RetomConfig.Base
                     }
 
                     //选中改变事件
-                    toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                    toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                    //集合改变事件
-                    chanellist.CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                    Wire(toggleButton, chanellist);
                 }
                 else if (virtualchanel is VirtualAnalogInputInfo chanellist2)
                 {
@@ -88,10 +84,7 @@ namespace DranoVan.RetomConfig.Base
                         }
                     }
 
-                    toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                    toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                    chanellist2.CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                    Wire(toggleButton, chanellist2);
                 }
 
             }
@@ -107,10 +100,7 @@ namespace DranoVan.RetomConfig.Base
                         }
                     }
 
-                    toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                    toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                    ((VirtualDigitalOutputInfo)virtualchanel).CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                    Wire(toggleButton, (VirtualDigitalOutputInfo)virtualchanel);
                 }
                 else if (virtualchanel is VirtualDigitalInputInfo)
                 {
@@ -122,10 +112,7 @@ namespace DranoVan.RetomConfig.Base
                         }
                     }
 
-                    toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                    toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                    ((VirtualDigitalInputInfo)virtualchanel).CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                    Wire(toggleButton, (VirtualDigitalInputInfo)virtualchanel);
                 }
             }
         }
@@ -237,11 +224,7 @@ namespace DranoVan.RetomConfig.Base
                 }
 
                 //选中改变事件
-                toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                //集合改变事件
-                chanellist.CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                Wire(toggleButton, chanellist);
             }
             else if (virtualchanel is VirtualAnalogInputInfo)
             {
@@ -256,10 +239,7 @@ namespace DranoVan.RetomConfig.Base
                 }
 
 
-                toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                chanellist.CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                Wire(toggleButton, chanellist);
             }
             else if (virtualchanel is VirtualDigitalOutputInfo)
             {
@@ -271,10 +251,7 @@ namespace DranoVan.RetomConfig.Base
                     }
                 }
 
-                toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                ((VirtualDigitalOutputInfo)virtualchanel).CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                Wire(toggleButton, (VirtualDigitalOutputInfo)virtualchanel);
             }
             else if (virtualchanel is VirtualDigitalInputInfo)
             {
@@ -286,15 +263,41 @@ namespace DranoVan.RetomConfig.Base
                     }
                 }
 
-                toggleButton.Checked += (sender, args) => CheckedChanged(toggleButton);
-                toggleButton.Unchecked += (sender, args) => UnCheckedChanged(toggleButton);
-
-                ((VirtualDigitalInputInfo)virtualchanel).CollectionChanged += (sender, args) => CollectionChanged(toggleButton, args);
+                Wire(toggleButton, (VirtualDigitalInputInfo)virtualchanel);
             }
         }
         #endregion
 
         #region CommonFunc
+
+        /// <summary>
+        /// Undoes a button's earlier wiring, kept on the button, so that a button bound again
+        /// listens to its new group alone and has one Checked and one Unchecked handler.
+        /// </summary>
+        private static readonly DependencyProperty UnwireProperty =
+            DependencyProperty.RegisterAttached("Unwire", typeof(Action), typeof(AttachedToggleButtonBehavior));
+
+        /// <summary>
+        /// Checking and unchecking the button change the group, and changes of the group update
+        /// the button.
+        /// </summary>
+        private static void Wire(ToggleButton toggleButton, INotifyCollectionChanged chanellist)
+        {
+            (toggleButton.GetValue(UnwireProperty) as Action)?.Invoke();
+
+            RoutedEventHandler isChecked = (sender, args) => CheckedChanged(toggleButton);
+            RoutedEventHandler isUnchecked = (sender, args) => UnCheckedChanged(toggleButton);
+            NotifyCollectionChangedEventHandler collectionChanged = (sender, args) => CollectionChanged(toggleButton, args);
+            toggleButton.Checked += isChecked;
+            toggleButton.Unchecked += isUnchecked;
+            chanellist.CollectionChanged += collectionChanged;
+            toggleButton.SetValue(UnwireProperty, new Action(() =>
+            {
+                toggleButton.Checked -= isChecked;
+                toggleButton.Unchecked -= isUnchecked;
+                chanellist.CollectionChanged -= collectionChanged;
+            }));
+        }
 
         /// <summary>
         /// Runs on Checked. Setting IsChecked = true inside CollectionChanged also raises Checked,
