@@ -10,6 +10,7 @@ using System.Linq;
 using CalvaZa.Programms;
 using System.ComponentModel.Composition;
 using System.Reflection;
+using System.IO;
 
 namespace CalvaZa.Tools
 {
@@ -92,7 +93,7 @@ namespace CalvaZa.Tools
 			var signerInfos = GetSignerInfoCollectionOnModule(fileName);
 			if (signerInfos == null || !IsTimestamped(signerInfos)) return false;
 
-			var reference_signerInfos = GetSignerInfoCollectionOnModule("C:\\Program Files (x86)\\Dynamics\\RETOM\\CalvaZa.dll");
+			var reference_signerInfos = GetSignerInfoCollectionOnModule(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CalvaZa.dll"));
 			if (reference_signerInfos == null || !IsTimestamped(reference_signerInfos)) return false;
 
 			var used_certificates = reference_signerInfos.Cast<SignerInfo>()
@@ -100,7 +101,7 @@ namespace CalvaZa.Tools
 				SecureStringEqual(ConvertToSecureString(x.Certificate.SerialNumber), refeerence.SerialNumber)));
 			if (!used_certificates.Any()) return false;
 
-			var reference_signerInfos1 = GetSignerInfoCollectionOnModule("C:\\Program Files (x86)\\Dynamics\\RETOM\\RetDriver.dll");
+			var reference_signerInfos1 = GetSignerInfoCollectionOnModule(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RetDriver.dll"));
 			if (reference_signerInfos1 == null || !IsTimestamped(reference_signerInfos1)) return false;
 
 			if (!reference_signerInfos1.Cast<SignerInfo>()
@@ -119,7 +120,7 @@ namespace CalvaZa.Tools
 		internal static bool IsSignModule(Assembly assembly)
 		{
 			bool result = false;
-            if (assembly == null || !IsSignModule("C:\\Program Files (x86)\\Dynamics\\RETOM\\RetMainProject.exe")) return result;
+            if (assembly == null || !IsSignModule(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RetMainProject.exe"))) return result;
 
 			var types = assembly.GetTypes()
 				.Where(x => typeof(IApplicationPlugin).IsAssignableFrom(x));
