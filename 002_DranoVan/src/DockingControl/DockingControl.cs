@@ -118,9 +118,10 @@ namespace DranoVan.DockingControl
         private static void AllowsTransparencyPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // The value reaches a window only when the control is already hosted in a
-            // DockingWindow. Otherwise it is just stored and passed on by ShowAsWindow.
+            // DockingWindow that is not yet shown, as WPF rejects the change after that.
+            // Otherwise it is just stored and passed on by ShowAsWindow.
             DockingWindow window = Window.GetWindow(d) as DockingWindow;
-            if (window == null)
+            if (window == null || PresentationSource.FromVisual(window) != null)
             {
                 return;
             }
