@@ -70,6 +70,7 @@ namespace DranoVan.Windows
         private LocalizationClass _Localization = null;
 
         private static MessageClient _client = null;
+        private readonly List<InputBinding> _viewModelInputBindings = new List<InputBinding>();
 
 
         private static ILanguageResource _cli_localization = LanguageResource.GetResource(null);
@@ -254,6 +255,10 @@ namespace DranoVan.Windows
 
             DataContextChanged += (sender, e) =>
             {
+                // The shortcuts of the previous view model no longer reach its commands.
+                foreach (InputBinding binding in _viewModelInputBindings) InputBindings.Remove(binding);
+                _viewModelInputBindings.Clear();
+
                 // Any other DataContext clears MainViewModel. The window bindings and shortcuts
                 // are set up only for a MainWindowViewModel.
                 if (e.NewValue != null && typeof(MainWindowViewModel).IsAssignableFrom(e.NewValue.GetType()))
@@ -304,8 +309,9 @@ namespace DranoVan.Windows
                     Binding windowstatebinding = new Binding() { Source = e.NewValue, Path = new PropertyPath("WindowState"), Mode = BindingMode.TwoWay };
                     SetBinding(Window.WindowStateProperty, windowstatebinding);
 
-                    // Each assignment of a view model adds these key bindings again. The entries
-                    // already in InputBindings are not removed.
+                    // The shortcuts are kept in _viewModelInputBindings, so that the next
+                    // DataContext removes them before it adds its own.
+                    int firstViewModelInputBinding = InputBindings.Count;
                     InputBindings.Add(new KeyBinding(MainViewModel.StartCommand, Key.Add, ModifierKeys.Control));
                     InputBindings.Add(new KeyBinding(MainViewModel.StopCommand, Key.Subtract, ModifierKeys.Control));
                     InputBindings.Add(new KeyBinding(MainViewModel.StopCommand, Key.F6, ModifierKeys.None));
@@ -318,6 +324,7 @@ namespace DranoVan.Windows
                     InputBindings.Add(new KeyBinding(MainViewModel.FileOpenCommand, Key.O, ModifierKeys.Control));
                     InputBindings.Add(new KeyBinding(MainViewModel.FileNewCommand, Key.N, ModifierKeys.Control));
                     InputBindings.Add(new KeyBinding(MainViewModel.TestObjectCommand, Key.J, ModifierKeys.Control));
+                    _viewModelInputBindings.AddRange(InputBindings.Cast<InputBinding>().Skip(firstViewModelInputBinding));
                 }
                 else
                 {
@@ -601,17 +608,15 @@ namespace DranoVan.Windows
                 ? (e.DeltaManipulation.Scale.Y - 1) * 0.1 + 1
                 : 1 - (1 - e.DeltaManipulation.Scale.Y) * 0.1;
 
-            // Rounding to one decimal means a factor of 1.0 times 1.02 gives 1.0 again. Each step
-            // therefore has to move the product past a rounding boundary before the zoom visibly
-            // changes.
-            double x = Math.Round(scaleTransformationFactor.ScaleX * scaleDiffX, 1);
-            double y = Math.Round(scaleTransformationFactor.ScaleY * scaleDiffY, 1);
+            // The product is not rounded, so the small damped steps add up over the gesture.
+            double x = scaleTransformationFactor.ScaleX * scaleDiffX;
+            double y = scaleTransformationFactor.ScaleY * scaleDiffY;
             // Zoom is meant to stay between 0.75 and 1.5. Values outside that range end the
             // manipulation.
             if (x < 0.75 || y < 0.75 || x > 1.5 || y > 1.5) e.Cancel();
 
-            scaleTransformationFactor.ScaleX = Math.Round(scaleTransformationFactor.ScaleX * scaleDiffX, 1);
-            scaleTransformationFactor.ScaleY = Math.Round(scaleTransformationFactor.ScaleY * scaleDiffY, 1);
+            scaleTransformationFactor.ScaleX = x;
+            scaleTransformationFactor.ScaleY = y;
 
             e.Handled = true;
         }
